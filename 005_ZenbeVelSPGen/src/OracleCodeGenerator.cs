@@ -1,0 +1,242 @@
+using System;
+using System.IO;
+using System.Xml;
+using System.Collections;
+
+namespace ZenbeVel.SPGen
+{
+
+	/// <summary>
+	/// Summary description for GenerateCodeORA.
+	/// </summary>
+	internal class OracleCodeGenerator : GeneratorBase
+	{
+
+		public OracleCodeGenerator()
+		{
+		}
+
+		internal override void Generate( Table tbl , string schema , ArrayList procList , string xmlPath , string outPath , 
+			bool createFileEachSP , bool saveXML , bool createClass )
+		{
+			// create oracle sql script
+			bool combine=false;
+			// create xml for each table, rename file to tablename.xml
+			XmlDocument xmlDoc = BuildXmlDocument(tbl,schema);
+
+			if(saveXML)
+			{		
+				// Paths are joined by plain concatenation, so outPath and xmlPath must end with a
+				// backslash.
+				if(!Directory.Exists( outPath + @"Metadata\Oracle\" ) )
+					Directory.CreateDirectory( outPath + @"Metadata\Oracle\" );
+
+				xmlDoc.Save(outPath + @"Metadata\Oracle\" + tbl.TableName + ".xml");
+			}
+
+			// create sp for each table
+			string file = "";
+			// When true, every table writes into one shared file named schema_packages.sql with
+			// combine set. When false, each table gets its own file, and that file is added to
+			// procList.
+			if(createFileEachSP)
+			{
+				combine = true;
+				file = schema+"_packages.sql";
+				// The shared name is added only while procList is empty, so later tables in the
+				// same run do not list it again.
+				if(procList.Count < 1)
+					procList.Add(file);
+			}
+			else
+			{
+				file = tbl.TableName + "_package.sql";
+				procList.Add(file);
+			}					
+			// The parameter named tableName receives the script file name here.
+			GenerateStoredProcedures( xmlDoc , outPath , xmlPath, file , combine );
+			
+			if(createClass)
+			{
+				// create class|dataobject for each table inside (HOST)
+				GenerateCSharpClass( xmlDoc , tbl.TableName , outPath , xmlPath );
+				GenerateVBNetClass( xmlDoc , tbl.TableName , outPath , xmlPath );
+
+				// create mapping for each table
+				GenerateMapping( xmlDoc , tbl.TableName , outPath , xmlPath );
+			}
+		}
+
+		private void GenerateMapping( XmlDocument xmlDoc , string tableName , string outPath , string xmlPath )
+		{
+			/// mapping
+			string templateMapping = GetTemplatePath( "MAPPING" );
+			string mapFile =  tableName + ".config";
+			// An empty xmlPath sends output under outPath in an Oracle-specific folder. Otherwise
+			// the folder under xmlPath has no Oracle level.
+			if(xmlPath.Length == 0)
+				xmlPath = outPath + @"Map\Oracle\";
+			else
+				xmlPath = xmlPath + @"Map\";
+
+			if(!Directory.Exists( xmlPath ) )
+				Directory.CreateDirectory( xmlPath );
+
+			Transform(xmlDoc.OuterXml , templateMapping , xmlPath + mapFile , false);
+			return;
+		}
+
+		private void GenerateStoredProcedures( XmlDocument xmlDoc , string outPath , string xmlPath , string tableName , bool combine )
+		{
+
+			/// storedproc
+			string templateSP = GetTemplatePath( "SP" );
+			if(xmlPath.Length == 0)
+				xmlPath = outPath + @"SQLScript\Oracle\";
+			else
+				xmlPath = xmlPath + @"SQLScript\";
+
+			if(!Directory.Exists( xmlPath ) )
+				Directory.CreateDirectory( xmlPath );
+
+			Transform(xmlDoc.OuterXml, templateSP , xmlPath + tableName , combine);
+			return;
+		}
+
+		private void GenerateVBNetClass( XmlDocument xmlDoc , string tableName , string outPath , string xmlPath )
+		{
+			/// vbnet
+			string templateVBNet = GetTemplatePath( "VBNET" );
+			string vbFile =  tableName + ".vb";
+			if(xmlPath.Length == 0)
+				xmlPath = outPath + @"Classes\Oracle\VBNET\";
+			else
+				xmlPath = xmlPath + @"Classes\VBNET\";
+
+			if(!Directory.Exists( xmlPath ) )
+				Directory.CreateDirectory( xmlPath );
+
+			Transform(xmlDoc.OuterXml , templateVBNet , xmlPath + vbFile , false);
+			return;
+		}
+
+		private void GenerateCSharpClass( XmlDocument xmlDoc , string tableName , string outPath , string xmlPath )
+		{
+			/// csharp
+			string templateCSharp = GetTemplatePath( "CSHARP" );
+			string csFile =  tableName + ".cs";
+			if(xmlPath.Length == 0)
+				xmlPath = outPath + @"Classes\Oracle\CSharp\";
+			else
+				xmlPath = xmlPath + @"Classes\CSharp\";
+				
+			if(!Directory.Exists( xmlPath ) )
+				Directory.CreateDirectory( xmlPath );
+
+			Transform(xmlDoc.OuterXml , templateCSharp , xmlPath + csFile , false);
+			return;
+		}
+
+		internal override XmlDocument BuildXmlDocument(Table tbl, string schema)
+		{
+			XmlDocument xmlDoc = new XmlDocument();
+			xmlDoc.AppendChild(xmlDoc.CreateProcessingInstruction("xml", "version='1.0'")); 
+			XmlNode root = xmlDoc.CreateNode(XmlNodeType.Element, "zenbevel",null);
+			
+			CreateXmlNode(xmlDoc,root,"Table",tbl.TableName);
+			// The schema is always written in upper case.
+			CreateXmlNode(xmlDoc,root,"Schema",schema.ToUpper());
+			xmlDoc.AppendChild(root);
+
+			SortedList list = tbl.StoredProcedures;
+			// Procedures appear in guid order because StoredProcedures is a SortedList.
+			foreach( string guid in list.Keys )
+			{
+				// root storedproc
+				StoredProcedure p = (StoredProcedure)list[guid];
+
+				XmlNode storedprocs = CreateXmlNode(xmlDoc,root,"procedure");				
+				CreateXmlNode(xmlDoc,storedprocs,"name",p.ProcName);
+				CreateXmlNode(xmlDoc,storedprocs,"type",p.ProcType);
+
+				XmlNode parameters = CreateXmlNode(xmlDoc,storedprocs,"parameters");
+				foreach( Column c in p.Columns )
+				{
+					if(!c.Excluded)
+					{
+
+						bool addParameter =  true;
+						// Primary-key and identity columns are left out of the parameter list of
+						// UPDATE procedures only. The comparison ignores case.
+						if(c.PrimaryKey || c.Identity)
+						{
+							if(p.ProcType.ToUpper() == "UPDATE")
+							{
+								addParameter =  false;
+							}
+						}
+
+						if(addParameter)
+						{
+							XmlNode parameter = CreateXmlNode(xmlDoc,parameters,"parameter");
+							CreateXmlNode(xmlDoc,parameter,"name",c.Name);
+							CreateXmlNode(xmlDoc,parameter,"type",c.DataType);
+							CreateXmlNode(xmlDoc,parameter,"length",c.Length);
+							CreateXmlNode(xmlDoc,parameter,"precision",c.Precision);
+							CreateXmlNode(xmlDoc,parameter,"scale",c.Scale);
+
+							// for insert sp only
+							if(p.ProcType=="INSERT" && c.Identity)
+							{
+								// isIdentity holds the column's PrimaryKey flag as "TRUE" or
+								// "FALSE".
+								CreateXmlNode(xmlDoc,parameter,"isIdentity",c.PrimaryKey.ToString().ToUpper());
+								// SequenceName must not be null for an identity column in an
+								// INSERT procedure.
+								CreateXmlNode(xmlDoc,parameter,"SequenceName",c.SequenceName.ToString().ToUpper());
+							}
+						}
+					}
+
+					// for foreignkey sp only
+					if((c.ForeignKey) && p.ProcType=="READALLFK")
+					{
+						XmlNode fk = CreateXmlNode(xmlDoc,storedprocs,"foreignkey");		
+						CreateXmlNode(xmlDoc,fk,"name",c.Name);
+					}
+				}
+			}
+
+			// create primary keys, for class only
+			foreach( Column c in tbl.PrimaryKeys)		
+			{
+				XmlNode pk = CreateXmlNode(xmlDoc,root,"primarykey");		
+				CreateXmlNode(xmlDoc,pk,"name",c.Name);
+			}
+
+			return xmlDoc;
+		}
+
+		internal override string GetTemplatePath( string strType )
+		{
+			string strPathXSLT = "";
+			// An unknown type yields an empty path.
+			switch(strType)
+			{
+				case "SP":
+					strPathXSLT = strExePath + @"Template\Oracle\ORAMain.xsl";
+					break;
+				case "MAPPING":
+					strPathXSLT = strExePath + @"Template\Oracle\Mapping.xsl";
+					break;
+				case "CSHARP":
+					strPathXSLT = strExePath + @"Template\Oracle\CSharp.xsl";
+					break;
+				case "VBNET":
+					strPathXSLT = strExePath + @"Template\Oracle\VBNET.xsl";
+					break;
+			}
+			return strPathXSLT;
+		}
+	}
+}
