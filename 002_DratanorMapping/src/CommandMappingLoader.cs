@@ -71,7 +71,7 @@ namespace Dratanor.Mapping
         // commandMappings is still null if the handler never ran.
         if (commandMappings == null)
         {
-          DratanorLogging.Instance.Log("getCommandMapping Error: No CommandMapping config data found.", DratanorLogging.LoggingType.Error);
+          DratanorLogging.Instance.Log("getCommandMapping Error: No CommandMapping config data found.", DratanorLogging.LoggingType.ERROR);
           throw new MappingException("No command mapping config data found.");
         }
       }
@@ -80,7 +80,7 @@ namespace Dratanor.Mapping
 
       if (mapping == null)
       {
-        DratanorLogging.Instance.Log("commandMapping with name '" + commandName + "' not found.", DratanorLogging.LoggingType.Error);
+        DratanorLogging.Instance.Log("commandMapping with name '" + commandName + "' not found.", DratanorLogging.LoggingType.ERROR);
         throw new MappingException("CommandMapping with name '" + commandName + "' not found.");
       }
 

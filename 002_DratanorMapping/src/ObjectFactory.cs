@@ -236,7 +236,7 @@ namespace Dratanor.Mapping
               }
               else
               {
-                DratanorLogging.Instance.Log("ObjectFactory::buildObject error: Property " + propertyName + " not found", DratanorLogging.LoggingType.Error);
+                DratanorLogging.Instance.Log("ObjectFactory::buildObject error: Property " + propertyName + " not found", DratanorLogging.LoggingType.ERROR);
               }
             }
           }
@@ -344,7 +344,7 @@ namespace Dratanor.Mapping
             }
             else
             {
-              DratanorLogging.Instance.Log("ObjectFactory::buildObject error: Property " + propertyName + " not found", DratanorLogging.LoggingType.Error);
+              DratanorLogging.Instance.Log("ObjectFactory::buildObject error: Property " + propertyName + " not found", DratanorLogging.LoggingType.ERROR);
             }
           }
         }
@@ -353,7 +353,7 @@ namespace Dratanor.Mapping
       {
         // Every error is logged and swallowed. The caller gets whatever was set before the
         // failure, or null if creation failed.
-        DratanorLogging.Instance.Log("ObjectFactory::buildObject error: " + ex.Message, DratanorLogging.LoggingType.Error);
+        DratanorLogging.Instance.Log("ObjectFactory::buildObject error: " + ex.Message, DratanorLogging.LoggingType.ERROR);
       }
 
       return loadObject;
@@ -628,7 +628,7 @@ namespace Dratanor.Mapping
         catch (Exception ex)
         {
           //This means it couldn't find the property name; most likely a spelling, or a type mismatch
-          DratanorLogging.Instance.Log(" ObjectFactory::getCollections::ERROR:: " + ex.Message, DratanorLogging.LoggingType.Error);
+          DratanorLogging.Instance.Log(" ObjectFactory::getCollections::ERROR:: " + ex.Message, DratanorLogging.LoggingType.ERROR);
           throw new MappingException(" ObjectFactory::getCollections::ERROR:: " + ex.Message);
         }
 
