@@ -451,5 +451,13 @@ namespace ZenbeVel.SPGen
 			set { this.useWindowsAuth = value; } 
 		}
 
+		/// <summary>
+		/// The port typed in textBox1; the literal PORT means none.
+		/// </summary>
+		public String Port
+		{
+			get { return this.textBox1.Text.Trim(); }
+		}
+
 	}
 }

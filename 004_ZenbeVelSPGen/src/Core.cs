@@ -13,16 +13,16 @@ namespace ZenbeVel.SPGen
 /// <summary>
 /// Creates the generator and the schema reader for a data provider
 /// </summary>
-internal abstract class ConnectionSettings
+internal abstract class ProviderFactoryBase
 {
   /// <summary>
   /// Each subclass pairs a script generator with the schema reader for one data provider.
   /// </summary>
-  public abstract ScriptGeneratorBase CreateGenerator();
+  public abstract ScriptGeneratorBase CreateScriptGenerator();
 
-  public abstract SchemaProviderBase CreateSchemaReader();
+  public abstract SchemaProviderBase CreateSchemaProvider();
 
-  public ConnectionSettings()
+  public ProviderFactoryBase()
   {
   }
 }
@@ -106,6 +106,16 @@ internal abstract class ScriptGeneratorBase
     XmlNode someNode = doc.CreateNode(XmlNodeType.Element, name, null);
     
     parentNode.AppendChild(someNode);
+    return someNode;
+  }
+
+  /// <summary>
+  /// Creates a child element that holds the given text
+  /// </summary>
+  internal XmlNode AddElement(XmlDocument doc, XmlNode parentNode, string name, string text)
+  {
+    XmlNode someNode = AddElement(doc, parentNode, name);
+    someNode.InnerText = text;
     return someNode;
   }
 
@@ -395,94 +405,5 @@ internal class Db2Generator : ScriptGeneratorBase
     Transform(stuff.OuterXml, pc_XslPath, templatePath + pc_FilePath, false);
   }
 }// End: class Db2Generator : ScriptGeneratorBase
-
-/// <summary>
-/// Base class for reading the schema of a database
-/// </summary>
-internal abstract class SchemaProviderBase
-{
-  private string connectionString;
-  private string owner;
-  private string database;
-  private string password;
-  private bool useIntegratedSecurity;
-
-  /// <summary>
-  /// Kind of schema object to query
-  /// </summary>
-  public enum SchemaObjectType { None, Table, View, Column }
-
-  public SchemaProviderBase()
-  {
-  }
-
-  /// <summary>
-  /// Connection string
-  /// </summary>
-  public string ConnectionString
-  {
-    get { return connectionString; }
-    set { connectionString = value; }
-  }
-  
-  /// <summary>
-  /// Schema owner
-  /// </summary>
-  public string Owner
-  {
-    get { return owner; }
-    set { owner = value; }
-  }
-
-  /// <summary>
-  /// Database name
-  /// </summary>
-  public string Database
-  {
-    get { return database; }
-    set { database = value; }
-  }
-
-  public string Password
-  {
-    get { return password; }
-    set { password = value; }
-  }
-
-  public bool UseIntegratedSecurity
-  {
-    get { return useIntegratedSecurity; }
-    set { useIntegratedSecurity = value;}
-  }
-
-  internal abstract string GetCatalogName();
-
-  internal abstract string BuildRestriction(SchemaObjectType Type, string SchemaName, string CriteriaColumn);
-
-  internal abstract DataTable GetSchemaCollections();
-
-  internal abstract DataTable GetSchemaTable(string catalog, string schemaRestrictions);
-
-  public DataTable GetTables()
-  {
-    string catalog = GetCatalogName();
-    // Tables and views are restricted by Owner with no criteria column. GetColumns takes the
-    // schema name from its caller instead.
-    string restrictions = BuildRestriction(SchemaObjectType.Table, Owner, null);
-    return GetSchemaTable(catalog, restrictions);
-  }
-  public DataTable GetViews()
-  {
-    string catalog = GetCatalogName();
-    string restrictions = BuildRestriction(SchemaObjectType.View, Owner, null);
-    return GetSchemaTable(catalog, restrictions);
-  }
-  public DataTable GetColumns(string SchemaName, string CriteriaColumn)
-  {
-    string catalog = GetCatalogName();
-    string restrictions = BuildRestriction(SchemaObjectType.Column, SchemaName, CriteriaColumn);
-    return GetSchemaTable(catalog, restrictions);
-  }
-}
 
 }

@@ -1,5 +1,8 @@
 namespace ZenbeVel.SPGen
 {
+	/// <summary>
+	/// Creates the schema reader and the script generator of a database type.
+	/// </summary>
 	internal class DatabaseTypes
 	{
 		public DatabaseTypes()
@@ -12,11 +15,48 @@ namespace ZenbeVel.SPGen
 		/// </summary>
 		public enum DatabaseType
 		{
-			Option0 = 0,
-			Option1 = 1,
-			Option2 = 2,
-			Option3 = 3,
-			Option4 = 4
+			SqlServer = 0,
+			Oracle = 1,
+			Db2 = 2,
+			PostgreSql = 3,
+			MySql = 4
+		}
+
+		private ProviderFactoryBase GetFactory(DatabaseType type)
+		{
+			switch (type)
+			{
+				case DatabaseType.SqlServer:
+					return new ModernFactory();
+				case DatabaseType.Oracle:
+					return new ExtendedFactory();
+				case DatabaseType.Db2:
+					return new DefaultFactory();
+				case DatabaseType.PostgreSql:
+					return new LegacyFactory();
+				default:
+					return new KeyedFactory();
+			}
+		}
+
+		public SchemaProviderBase GetDatabaseFactory(DatabaseType type)
+		{
+			return GetFactory(type).CreateSchemaProvider();
+		}
+
+		public SchemaProviderBase GetProvider(DatabaseType type)
+		{
+			return GetDatabaseFactory(type);
+		}
+
+		public ScriptGeneratorBase Create(DatabaseType type)
+		{
+			return GetFactory(type).CreateScriptGenerator();
+		}
+
+		public ScriptGeneratorBase GetGenerator(DatabaseType type)
+		{
+			return Create(type);
 		}
 	}
 }

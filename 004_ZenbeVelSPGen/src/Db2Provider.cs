@@ -24,7 +24,7 @@ namespace ZenbeVel.SPGen
 		/// <param name="ConnString">ConnectionString used to connect to Database</param>
 		/// <param name="strCommand">Query used for listing columns in a table</param>
 		/// <returns>DataTable of Columns for the table</returns>
-		internal override DataTable GetDataTable(string ConnString, string strCommand)
+		internal override DataTable ExecuteQuery(string ConnString, string strCommand)
 		{			
 			// The query goes through OleDbHelper with no parameters, so any table name must
 			// already be quoted inside strCommand.
@@ -51,9 +51,9 @@ namespace ZenbeVel.SPGen
 			// The IBM OLE DB provider is used, so the resulting string is only valid for OLE DB,
 			// not for the ODBC classes.
 			ls_NewConnectionString = @"Provider=IBMDADB2.1"; 
-			ls_NewConnectionString = ls_NewConnectionString + ";User Id=" + mUid;
+			ls_NewConnectionString = ls_NewConnectionString + ";User Id=" + UserId;
 			ls_NewConnectionString = ls_NewConnectionString + ";Password=" + Password; 
-			ls_NewConnectionString = ls_NewConnectionString + ";Data Source=" + mHost; 
+			ls_NewConnectionString = ls_NewConnectionString + ";Data Source=" + ServerName; 
 
 			return ls_NewConnectionString;			
 		}
@@ -65,7 +65,7 @@ namespace ZenbeVel.SPGen
 		/// <param name="databaseName">database on which the query will be executed</param>
 		/// <param name="resultFromListTable">Other value need on query, in this case for getting the result from listing tables</param>
 		/// <returns>Query of correesponding type</returns>
-		internal override string GetMetadataQuery(SchemaObjectType type, string databaseName, string resultFromListTable)
+		internal override string BuildQuery(SchemaObjectType type, string databaseName, string resultFromListTable, string tableSchema)
 		{
 			string strCommand = null;
 

@@ -14,14 +14,14 @@ namespace ZenbeVel.SPGen
 	/// Wizard step that lists the chosen tables and views, builds the standard procedure set for
 	/// each one, and keeps the output options for later steps.
 	/// </summary>
-	internal class ExtractMetaDataStep : BaseStep
+	internal class MetaDataExtractionStep : BaseStep
 	{
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.ListView lvTable;
 		private System.Windows.Forms.ColumnHeader columnHeader1;
 		private System.Windows.Forms.Splitter splitter1;
 		private string _SQLOutPath;
-		private DatabaseTypes _databaseTypes;
+		private DatabaseTypes _databaseTypes = new DatabaseTypes();
 		private Database _tableDatabase;
 		private SchemaProviderBase _ds;
 		private System.Windows.Forms.ColumnHeader columnHeader2;
@@ -52,7 +52,7 @@ namespace ZenbeVel.SPGen
 
 		private ConnectionStep _step2 = null;
 		private string _prefix = null;
-		public ExtractMetaDataStep(Hashtable dbList)
+		public MetaDataExtractionStep(Hashtable dbList)
 		{
 			InitializeComponent();
 			this.Logo = new Bitmap(typeof(TableSelectionStep),"customLogo.jpg");
@@ -353,7 +353,7 @@ namespace ZenbeVel.SPGen
 				// constructor.
 				if (this._step2.IsSqlServer)
 				{
-					this._ds = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.SQLServer);
+					this._ds = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.SqlServer);
 					this._spDatabase = this._dbList["SQL Server"] as Database;
 				}
 				else if (this._step2.IsOracle)
@@ -363,32 +363,32 @@ namespace ZenbeVel.SPGen
 				}
 				else if (this._step2.IsDb2)
 				{
-					this._ds = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.DB2);
+					this._ds = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.Db2);
 					this._spDatabase = this._dbList["DB2"] as Database;
 				}
 				else if (this._step2.IsPostgres)
 				{
-					this._ds = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.PostgreSQL);
+					this._ds = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.PostgreSql);
 					this._spDatabase = this._dbList["PostgreSQL"] as Database;
 				}
 				else if (this._step2.IsMySql)
 				{
-					this._ds = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.MySQL);
+					this._ds = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.MySql);
 					this._spDatabase = this._dbList["MySQL"] as Database;
 				}
 
 				this.txtPrefix.Text = this._spDatabase.Prefix;
 
 				this._ds.ServerName = this._step2.ServerName;
-				this._ds.CatalogName = this._step2.CatalogName;
-				this._ds.UserName = this._step2.UserName;
+				this._ds.DatabaseName = this._step2.CatalogName;
+				this._ds.UserId = this._step2.UserName;
 				this._ds.Password = this._step2.Password;
 
 				// WindowsAuth is only ever set to true here. A false setting from step 2 leaves
 				// the provider value as it was.
 				if (this._step2.UseWindowsAuth)
 				{
-					this._ds.WindowsAuth = true;
+					this._ds.IntegratedSecurity = true;
 				}
 				
 				this.txtPrefix.Text = this._spDatabase.Prefix;
@@ -588,7 +588,7 @@ namespace ZenbeVel.SPGen
 				
 				// One schema row per column. The same rows feed every procedure built for this
 				// table.
-				System.Data.DataTable dt = this._ds.GetTableSchema(this._tableDatabase.DatabaseName, item.Text.ToString());
+				System.Data.DataTable dt = this._ds.GetColumns(this._tableDatabase.DatabaseName, item.Text.ToString(), table.TableSchema);
 
 				string insertSPName = string.Empty;
 				string readAllSPName = string.Empty;

@@ -13,8 +13,8 @@ namespace ZenbeVel.SPGen
   /// <summary>
   /// Component that shows the shell folder browse dialog.
   /// </summary>
-  [ToolboxBitmap(typeof (ZenbeVel.SPGen.FolderBrowser))]
-  public sealed class FolderBrowser : System.ComponentModel.Component
+  [ToolboxBitmap(typeof (ZenbeVel.SPGen.ShellFolderBrowser))]
+  public sealed class ShellFolderBrowser : System.ComponentModel.Component
   {
 	#region Static Constants and Variables
 
@@ -83,7 +83,7 @@ namespace ZenbeVel.SPGen
 
 	#region Constructors and Destructors
 
-	public FolderBrowser()
+	public ShellFolderBrowser()
 	{
 	}
 
@@ -310,7 +310,7 @@ namespace ZenbeVel.SPGen
 		Win32API.Shell32.BROWSEINFO browse = new Win32API.Shell32.BROWSEINFO();
 		// The display name written into this buffer is never read; the path comes from
 		// SHGetPathFromIDList instead.
-		IntPtr pszPath = Marshal.AllocHGlobal(FolderBrowser.buflen);
+		IntPtr pszPath = Marshal.AllocHGlobal(ShellFolderBrowser.buflen);
 
 		// Set the folders at the root level.
 		browse.pidlRoot = rootLocation;
@@ -329,7 +329,7 @@ namespace ZenbeVel.SPGen
 		  return DialogResult.Cancel;
 		}
 
-		StringBuilder path = new StringBuilder(FolderBrowser.buflen);
+		StringBuilder path = new StringBuilder(ShellFolderBrowser.buflen);
 		// This returns 0 when the selection has no file system path, as with virtual folders such
 		// as Printers. DirectoryPath is then left unchanged.
 		if (Win32API.Shell32.SHGetPathFromIDList(selectedPidl, path) == 0)

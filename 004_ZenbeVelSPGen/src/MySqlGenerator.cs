@@ -22,7 +22,7 @@ namespace ZenbeVel.SPGen
 		/// </summary>
 		/// <param name="table">Table</param>
 		/// <param name="db">Database</param>
-		internal override void GenerateFiles(Table table, string db, ArrayList spList, string namespaces, string userpath, bool isOneFile, bool saveMetadata, bool createClassFromTemplate)
+		internal override void Generate(Table table, string db, ArrayList spList, string namespaces, string userpath, bool isOneFile, bool saveMetadata, bool createClassFromTemplate)
 		{
 			// Only set in one-file mode, where the template must treat the output as a shared file
 			// for all tables.
@@ -191,8 +191,8 @@ namespace ZenbeVel.SPGen
 
 			XmlNode root = doc.CreateNode(XmlNodeType.Element, "zenbevel", null);
 
-			this.AppendNodeText(doc, root, "Table", table.TableName);
-			this.AppendNodeText(doc, root, "Database", database);	
+			this.AddElement(doc, root, "Table", table.TableName);
+			this.AddElement(doc, root, "Database", database);	
 			doc.AppendChild(root);
 
 			SortedList storedProcs	= table.StoredProcedures;
@@ -207,10 +207,10 @@ namespace ZenbeVel.SPGen
 				sp = (StoredProcedure)storedProcs[s];
 				
 				// Create Stored Procedure tags
-				node = this.AppendNodeText(doc, root, "procedure");
-				this.AppendNodeText(doc, node, "name", sp.ProcName);
-				this.AppendNodeText(doc, node, "type", sp.ProcType);
-				XmlNode proc = this.AppendNodeText(doc, node, "parameters");
+				node = this.AddElement(doc, root, "procedure");
+				this.AddElement(doc, node, "name", sp.ProcName);
+				this.AddElement(doc, node, "type", sp.ProcType);
+				XmlNode proc = this.AddElement(doc, node, "parameters");
 				XmlNode arg;
 				bool includeParam;
 				foreach(Column col in sp.Columns)
@@ -228,25 +228,25 @@ namespace ZenbeVel.SPGen
 						}
 						if(includeParam)
 						{
-							arg = this.AppendNodeText(doc, proc, "parameter");
-							this.AppendNodeText(doc, arg, "name", col.Name);
-							this.AppendNodeText(doc, arg, "type", col.DataType);
-							this.AppendNodeText(doc, arg, "length", col.Length);
-							this.AppendNodeText(doc, arg, "precision", col.Precision);
-							this.AppendNodeText(doc, arg, "scale", col.Scale);
-							this.AppendNodeText(doc, arg, "IsIdentity", col.Identity.ToString());
+							arg = this.AddElement(doc, proc, "parameter");
+							this.AddElement(doc, arg, "name", col.Name);
+							this.AddElement(doc, arg, "type", col.DataType);
+							this.AddElement(doc, arg, "length", col.Length);
+							this.AddElement(doc, arg, "precision", col.Precision);
+							this.AddElement(doc, arg, "scale", col.Scale);
+							this.AddElement(doc, arg, "IsIdentity", col.Identity.ToString());
 						}
 					}
 					// Foreign keys are listed even for excluded columns, and the type test is
 					// case-sensitive, so only exactly "READALLFK" matches.
 					if(col.ForeignKey && (sp.ProcType == "READALLFK"))
 					{
-						XmlNode foreignkeyNode = this.AppendNodeText(doc, node, "foreignkey");
-						this.AppendNodeText(doc, foreignkeyNode, "name", col.Name);
-						this.AppendNodeText(doc, foreignkeyNode, "type", col.DataType);
-						this.AppendNodeText(doc, foreignkeyNode, "length", col.Length);
-						this.AppendNodeText(doc, foreignkeyNode, "precision", col.Precision);
-						this.AppendNodeText(doc, foreignkeyNode, "scale", col.Scale);
+						XmlNode foreignkeyNode = this.AddElement(doc, node, "foreignkey");
+						this.AddElement(doc, foreignkeyNode, "name", col.Name);
+						this.AddElement(doc, foreignkeyNode, "type", col.DataType);
+						this.AddElement(doc, foreignkeyNode, "length", col.Length);
+						this.AddElement(doc, foreignkeyNode, "precision", col.Precision);
+						this.AddElement(doc, foreignkeyNode, "scale", col.Scale);
 					}
 				}
 			}
@@ -254,12 +254,12 @@ namespace ZenbeVel.SPGen
 			// Primary keys are written after all procedures, as direct children of the root.
 			foreach(Column col in table.PrimaryKeys)
 			{
-				XmlNode primaryKeyNode = this.AppendNodeText(doc, root,"primarykey");
-				this.AppendNodeText(doc, primaryKeyNode, "name", col.Name);
-				this.AppendNodeText(doc, primaryKeyNode, "type", col.DataType);
-				this.AppendNodeText(doc, primaryKeyNode, "length", col.Length);
-				this.AppendNodeText(doc, primaryKeyNode, "precision", col.Precision);
-				this.AppendNodeText(doc, primaryKeyNode, "scale", col.Scale);
+				XmlNode primaryKeyNode = this.AddElement(doc, root,"primarykey");
+				this.AddElement(doc, primaryKeyNode, "name", col.Name);
+				this.AddElement(doc, primaryKeyNode, "type", col.DataType);
+				this.AddElement(doc, primaryKeyNode, "length", col.Length);
+				this.AddElement(doc, primaryKeyNode, "precision", col.Precision);
+				this.AddElement(doc, primaryKeyNode, "scale", col.Scale);
 			}
 
 			return doc;
@@ -276,13 +276,13 @@ namespace ZenbeVel.SPGen
 			switch(type)
 			{
 				case "SP":
-					path = this.xslpath + @"Template\MySQL\MySQLMain.xsl";
+					path = this.TemplateRoot + @"Template\MySQL\MySQLMain.xsl";
 					break;
 				case "CSHARP":
-					path = this.xslpath + @"Template\MySQL\CSharp.xsl";
+					path = this.TemplateRoot + @"Template\MySQL\CSharp.xsl";
 					break;
 				case "VBNET":
-					path = this.xslpath + @"Template\MySQL\VBNET.xsl";
+					path = this.TemplateRoot + @"Template\MySQL\VBNET.xsl";
 					break;
 			}
 

@@ -22,7 +22,7 @@ namespace ZenbeVel.SPGen
 		/// </summary>
 		/// <param name="table">Table</param>
 		/// <param name="sh">Database</param>
-		internal override void GenerateFiles(Table table, string sh, ArrayList spList, string namespaces, string userpath, bool isOneFile, bool saveMetadata, bool createClassFromTemplate)
+		internal override void Generate(Table table, string sh, ArrayList spList, string namespaces, string userpath, bool isOneFile, bool saveMetadata, bool createClassFromTemplate)
 		{			
 			// Set only in one-file mode, telling the SP template that many tables share one output
 			// file.
@@ -185,9 +185,9 @@ namespace ZenbeVel.SPGen
 
 			XmlNode root = doc.CreateNode(XmlNodeType.Element, "zenbevel", null);
 
-			this.AppendNodeText(doc, root, "Table", table.TableName);
+			this.AddElement(doc, root, "Table", table.TableName);
 			// The schema is upper-cased to match how Oracle stores unquoted owner names.
-			this.AppendNodeText(doc, root, "Schema", schema.ToUpper());
+			this.AddElement(doc, root, "Schema", schema.ToUpper());
 			
 			doc.AppendChild(root);
 
@@ -197,11 +197,11 @@ namespace ZenbeVel.SPGen
 			foreach(string s in storedProcs.Keys)
 			{
 				sp = (StoredProcedure)storedProcs[s];
-				XmlNode node = this.AppendNodeText(doc, root, "procedure");
-				this.AppendNodeText(doc, node, "name", sp.ProcName);
-				this.AppendNodeText(doc, node, "type", sp.ProcType);
+				XmlNode node = this.AddElement(doc, root, "procedure");
+				this.AddElement(doc, node, "name", sp.ProcName);
+				this.AddElement(doc, node, "type", sp.ProcType);
 
-				XmlNode proc = this.AppendNodeText(doc, node, "parameters");
+				XmlNode proc = this.AddElement(doc, node, "parameters");
 				XmlNode arg;
 
 				bool includeParam;
@@ -220,12 +220,12 @@ namespace ZenbeVel.SPGen
 						}
 						if(includeParam)
 						{
-							arg = this.AppendNodeText(doc, proc, "parameter");
-							this.AppendNodeText(doc, arg, "name", col.Name);
-							this.AppendNodeText(doc, arg, "type", col.DataType);
-							this.AppendNodeText(doc, arg, "length", col.Length);
-							this.AppendNodeText(doc, arg, "precision", col.Precision);
-							this.AppendNodeText(doc, arg, "scale", col.Scale);
+							arg = this.AddElement(doc, proc, "parameter");
+							this.AddElement(doc, arg, "name", col.Name);
+							this.AddElement(doc, arg, "type", col.DataType);
+							this.AddElement(doc, arg, "length", col.Length);
+							this.AddElement(doc, arg, "precision", col.Precision);
+							this.AddElement(doc, arg, "scale", col.Scale);
 
 							// Only INSERT procedures carry identity details, since the template
 							// needs the sequence name to fill the key.
@@ -233,10 +233,10 @@ namespace ZenbeVel.SPGen
 								if(col.Identity) {
 									// isIdentity holds the column's PrimaryKey flag, upper-cased,
 									// e.g. "TRUE" or "FALSE", not its Identity flag.
-									this.AppendNodeText(doc, arg, "isIdentity", col.PrimaryKey.ToString().ToUpper());
+									this.AddElement(doc, arg, "isIdentity", col.PrimaryKey.ToString().ToUpper());
 									// A null SequenceName throws here whenever an identity column
 									// reaches an INSERT.
-									this.AppendNodeText(doc, arg, "SequenceName", col.SequenceName.ToString().ToUpper());
+									this.AddElement(doc, arg, "SequenceName", col.SequenceName.ToString().ToUpper());
 								}
 							}
 							
@@ -246,15 +246,15 @@ namespace ZenbeVel.SPGen
 					// output.
 					if(col.ForeignKey && (sp.ProcType == "READALLFK"))
 					{
-						XmlNode foreignkeyNode = this.AppendNodeText(doc, node, "foreignkey");
-						this.AppendNodeText(doc, foreignkeyNode, "name", col.Name);
+						XmlNode foreignkeyNode = this.AddElement(doc, node, "foreignkey");
+						this.AddElement(doc, foreignkeyNode, "name", col.Name);
 					}
 				}
 			}
 			foreach(Column col in table.PrimaryKeys)
 			{
-				XmlNode primaryKeyNode = this.AppendNodeText(doc, root,"primarykey");
-				this.AppendNodeText(doc, primaryKeyNode, "name", col.Name);
+				XmlNode primaryKeyNode = this.AddElement(doc, root,"primarykey");
+				this.AddElement(doc, primaryKeyNode, "name", col.Name);
 			}
 
 			return doc;
@@ -270,18 +270,18 @@ namespace ZenbeVel.SPGen
 			switch(type)
 			{
 				case "SP":
-					path = this.xslpath + @"Template\Oracle\ORAMain.xsl";
+					path = this.TemplateRoot + @"Template\Oracle\ORAMain.xsl";
 					break;
 				case "CSHARP":
-					path = this.xslpath + @"Template\Oracle\CSharp.xsl";
+					path = this.TemplateRoot + @"Template\Oracle\CSharp.xsl";
 					break;
 				case "VBNET":
-					path = this.xslpath + @"Template\Oracle\VBNET.xsl";
+					path = this.TemplateRoot + @"Template\Oracle\VBNET.xsl";
 					break;
 				// Only Oracle defines a MAPPING template; other types not listed give an empty
 				// path.
 				case "MAPPING":
-					path = this.xslpath + @"Template\Oracle\Mapping.xsl";
+					path = this.TemplateRoot + @"Template\Oracle\Mapping.xsl";
 					break;				
 			}
 

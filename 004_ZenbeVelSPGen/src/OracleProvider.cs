@@ -20,7 +20,7 @@ namespace ZenbeVel.SPGen
 		/// <param name="ConnString">Connection String to Connect to Database</param>
 		/// <param name="strCommand">Query used for listing the columns in a table</param>
 		/// <returns>Datable of columns onto a table</returns>
-		internal override DataTable GetDataTable(string ConnString, string strCommand)
+		internal override DataTable ExecuteQuery(string ConnString, string strCommand)
 		{
 			return OleDbHelper.ExecuteDataTable(ConnString, CommandType.Text, strCommand, null);
 		}
@@ -34,7 +34,7 @@ namespace ZenbeVel.SPGen
 			// Owner names are stored upper case in Oracle, so the schema is upper-cased and quotes
 			// doubled before being embedded.
 			string sql = "select sequence_name as name from all_sequences where sequence_owner ='"
-						+ this.Database.ToUpper().Replace("'", "''") + "'";
+						+ this.DatabaseName.ToUpper().Replace("'", "''") + "'";
 			string conn;
 			DataTable ret = null;
 			// get listseq connection
@@ -52,8 +52,8 @@ namespace ZenbeVel.SPGen
 
 			// Uses the msdaora OLE DB provider, so the string is for OleDbHelper only.
 			ls_NewConnectionString = "Provider=msdaora;"; 
-			ls_NewConnectionString = ls_NewConnectionString + "Data Source=" + mHost;
-			ls_NewConnectionString = ls_NewConnectionString + ";User Id=" + mUid;
+			ls_NewConnectionString = ls_NewConnectionString + "Data Source=" + ServerName;
+			ls_NewConnectionString = ls_NewConnectionString + ";User Id=" + UserId;
 			ls_NewConnectionString = ls_NewConnectionString + ";Password=" + Password; 
 
 			return ls_NewConnectionString;					
@@ -66,7 +66,7 @@ namespace ZenbeVel.SPGen
 		/// <param name="databaseName">Database On which the query will be executed</param>
 		/// <param name="resultFromListTable">Required value of the Query</param>
 		/// <returns>Oracle Query</returns>
-		internal override string GetMetadataQuery(SchemaObjectType type, string databaseName, string resultFromListTable)
+		internal override string BuildQuery(SchemaObjectType type, string databaseName, string resultFromListTable, string tableSchema)
 		{
 			string strCommand = null;
 

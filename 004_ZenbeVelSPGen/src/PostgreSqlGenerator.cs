@@ -10,9 +10,9 @@ namespace ZenbeVel.SPGen
   /// Writes PostgreSQL stored-procedure scripts and C#/VB.NET classes for one table from XSL
   /// templates; unlike the SQL Server generator it emits no mapping config.
   /// </summary>
-  internal class PostgreSqlGenerator : ScriptGeneratorBase
+  internal class PostgreSqlTemplateGenerator : ScriptGeneratorBase
   {
-	public PostgreSqlGenerator()
+	public PostgreSqlTemplateGenerator()
 		: base()
 	{
 	}
@@ -148,8 +148,8 @@ namespace ZenbeVel.SPGen
 		xmlDoc.AppendChild(xmlDoc.CreateProcessingInstruction("xml", "version='1.0'"));
 		XmlNode node =  xmlDoc.CreateNode(XmlNodeType.Element, "zenbevel", null); 
 	
-		CreateElement(xmlDoc, node, "Table", table.TableName); 
-		CreateElement(xmlDoc, node, "Database", databaseName); 
+		AddElement(xmlDoc, node, "Table", table.TableName); 
+		AddElement(xmlDoc, node, "Database", databaseName); 
 		
 		xmlDoc.AppendChild(node); 
 		
@@ -160,11 +160,11 @@ namespace ZenbeVel.SPGen
 			StoredProcedure sp = new StoredProcedure("", "", "", "");
 			sp = (StoredProcedure) storedProcedures[key] ;
 
-			XmlNode proceduresNode  = CreateElement(xmlDoc, node, "procedure");
-			CreateElement(xmlDoc, proceduresNode, "name", sp.ProcName); 
-			CreateElement(xmlDoc, proceduresNode, "type", sp.ProcType); 
+			XmlNode proceduresNode  = AddElement(xmlDoc, node, "procedure");
+			AddElement(xmlDoc, proceduresNode, "name", sp.ProcName); 
+			AddElement(xmlDoc, proceduresNode, "type", sp.ProcType); 
 
-			XmlNode parametersNode = CreateElement(xmlDoc, proceduresNode, "parameters"); 
+			XmlNode parametersNode = AddElement(xmlDoc, proceduresNode, "parameters"); 
 
 			foreach (Column c in sp.Columns) 
 			{ 
@@ -184,13 +184,13 @@ namespace ZenbeVel.SPGen
 
 					if (isVisible)
 					{
-						XmlNode columnNode = CreateElement(xmlDoc, parametersNode, "parameter"); 
-						CreateElement(xmlDoc, columnNode, "name", c.Name); 
-						CreateElement(xmlDoc, columnNode, "type", c.DataType); 
-						CreateElement(xmlDoc, columnNode, "length",c.Length); 
-						CreateElement(xmlDoc, columnNode, "precision",c.Precision); 
-						CreateElement(xmlDoc, columnNode, "scale",c.Scale);
-						CreateElement(xmlDoc, columnNode, "isIdentity", c.Identity.ToString());
+						XmlNode columnNode = AddElement(xmlDoc, parametersNode, "parameter"); 
+						AddElement(xmlDoc, columnNode, "name", c.Name); 
+						AddElement(xmlDoc, columnNode, "type", c.DataType); 
+						AddElement(xmlDoc, columnNode, "length",c.Length); 
+						AddElement(xmlDoc, columnNode, "precision",c.Precision); 
+						AddElement(xmlDoc, columnNode, "scale",c.Scale);
+						AddElement(xmlDoc, columnNode, "isIdentity", c.Identity.ToString());
 
             // For an identity column in INSERT, a second "isIdentity" element carrying the
             // PrimaryKey flag is added after the first, so templates that select the first match
@@ -199,8 +199,8 @@ namespace ZenbeVel.SPGen
             {
               if(c.Identity)
               {
-                CreateElement(xmlDoc, columnNode, "isIdentity", c.PrimaryKey.ToString());
-                CreateElement(xmlDoc, columnNode, "SequenceName", c.SequenceName.ToString());
+                AddElement(xmlDoc, columnNode, "isIdentity", c.PrimaryKey.ToString());
+                AddElement(xmlDoc, columnNode, "SequenceName", c.SequenceName.ToString());
               }
             }
 					}
@@ -213,13 +213,13 @@ namespace ZenbeVel.SPGen
 					if(sp.ProcType == "READALLFK") 
 					{ 
 
-						XmlNode foreignKeyNode = CreateElement(xmlDoc, proceduresNode, "foreignkey"); 
+						XmlNode foreignKeyNode = AddElement(xmlDoc, proceduresNode, "foreignkey"); 
 
-						CreateElement(xmlDoc, foreignKeyNode, "name", c.Name);
-						CreateElement(xmlDoc, foreignKeyNode, "type",c.DataType); 
-						CreateElement(xmlDoc, foreignKeyNode,"length", c.Length); 
-						CreateElement(xmlDoc, foreignKeyNode,"precision", c.Precision); 
-						CreateElement(xmlDoc, foreignKeyNode, "scale",c.Scale);
+						AddElement(xmlDoc, foreignKeyNode, "name", c.Name);
+						AddElement(xmlDoc, foreignKeyNode, "type",c.DataType); 
+						AddElement(xmlDoc, foreignKeyNode,"length", c.Length); 
+						AddElement(xmlDoc, foreignKeyNode,"precision", c.Precision); 
+						AddElement(xmlDoc, foreignKeyNode, "scale",c.Scale);
 					} 
 				}
 			} 
@@ -228,13 +228,13 @@ namespace ZenbeVel.SPGen
 		ArrayList primaryKeys = table.PrimaryKeys;
 		foreach (Column c in primaryKeys) 
 		{ 
-			XmlNode columnNode1 = CreateElement(xmlDoc, node, "primarykey"); 
+			XmlNode columnNode1 = AddElement(xmlDoc, node, "primarykey"); 
 			
-			CreateElement(xmlDoc, columnNode1, "name", c.Name); 
-			CreateElement(xmlDoc, columnNode1, "type",c.DataType); 
-			CreateElement(xmlDoc, columnNode1, "length",c.Length); 
-			CreateElement(xmlDoc, columnNode1, "precision",c.Precision); 
-			CreateElement(xmlDoc, columnNode1, "scale",c.Scale);
+			AddElement(xmlDoc, columnNode1, "name", c.Name); 
+			AddElement(xmlDoc, columnNode1, "type",c.DataType); 
+			AddElement(xmlDoc, columnNode1, "length",c.Length); 
+			AddElement(xmlDoc, columnNode1, "precision",c.Precision); 
+			AddElement(xmlDoc, columnNode1, "scale",c.Scale);
             
 		}
 		return xmlDoc;
@@ -248,9 +248,9 @@ namespace ZenbeVel.SPGen
 		string filename = "";
 		switch(type)
 		{			
-			case "SP": { filename = this.XslPath + @"Template\PostgreSQL\PostgreSQLMain.xsl"; break;}
-			case "CSHARP": { filename = this.XslPath + @"Template\PostgreSQL\CSharp.xsl"; break;}
-			case "VBNET": { filename = this.XslPath + @"Template\PostgreSQL\VBNET.xsl"; break;}
+			case "SP": { filename = this.TemplateRoot + @"Template\PostgreSQL\PostgreSQLMain.xsl"; break;}
+			case "CSHARP": { filename = this.TemplateRoot + @"Template\PostgreSQL\CSharp.xsl"; break;}
+			case "VBNET": { filename = this.TemplateRoot + @"Template\PostgreSQL\VBNET.xsl"; break;}
 		}
 		return filename;
 	}

@@ -21,13 +21,13 @@ namespace ZenbeVel.SPGen
 		strConnection = "Provider=PostgreSQL";
 		strConnection += ";Data Source=" + this.ServerName;
 		strConnection += ";Location=" + this.DatabaseName;
-		strConnection += ";User Id=" + this.Username;
+		strConnection += ";User Id=" + this.UserId;
 		strConnection += ";Password=" + Password;
 
 		return strConnection;
 	}
 
-	internal override DataTable QueryTable(string oleDBConnectionString, string commandText)
+	internal override DataTable ExecuteQuery(string oleDBConnectionString, string commandText)
 	{
 		return OleDbHelper.ExecuteDataTable(oleDBConnectionString, CommandType.Text, commandText);
 	}
@@ -37,7 +37,7 @@ namespace ZenbeVel.SPGen
 	/// Only the sequence names are returned, from pg_statio_user_sequences, which lists just the
 	/// sequences visible to the user.
 	/// </summary>
-	internal override DataTable GetSequenceNames()
+	internal override DataTable GetSequences()
 	{
 		string strSql = @"select relname as name from pg_statio_user_sequences;";
 		DataTable dt = null;
@@ -49,7 +49,7 @@ namespace ZenbeVel.SPGen
 	/// <summary>
 	/// Returns null for any object type not handled below.
 	/// </summary>
-	internal override string GetSchemaQuery(SchemaObjectType type, string strFilter, string strTablename)
+	internal override string BuildQuery(SchemaObjectType type, string strFilter, string strTablename, string tableSchema)
 	{
 		string text = null;
 

@@ -11,7 +11,7 @@ namespace ZenbeVel.SPGen
 
 		public override ScriptGeneratorBase CreateScriptGenerator()
 		{
-			return new DefaultScriptGenerator();
+			return new Db2Generator();
 		}
 
 		public override SchemaProviderBase CreateSchemaProvider()
@@ -21,7 +21,7 @@ namespace ZenbeVel.SPGen
 	}
 
 	/// <summary>
-	/// Pairs the MySQL generator with the MySQL ODBC schema provider.
+	/// Pairs the MySQL generator with the MySQL schema provider.
 	/// </summary>
 	internal class KeyedFactory : ProviderFactoryBase
 	{
@@ -36,7 +36,7 @@ namespace ZenbeVel.SPGen
 
 		public override SchemaProviderBase CreateSchemaProvider()
 		{
-			return new MySqlOdbcProvider();
+			return new MySqlDataProvider();
 		}
 	}
 
@@ -81,7 +81,7 @@ namespace ZenbeVel.SPGen
 	}
 
 	/// <summary>
-	/// Pairs the SQL Server generator with ModernDatabaseProvider.
+	/// Pairs the SQL Server generator with the SQL Server schema provider.
 	/// </summary>
 	internal class ModernFactory : ProviderFactoryBase
 	{
@@ -96,7 +96,7 @@ namespace ZenbeVel.SPGen
 
 		public override SchemaProviderBase CreateSchemaProvider()
 		{
-			return new ModernDatabaseProvider();
+			return new SqlServerSchemaProvider();
 		}
 	}
 }

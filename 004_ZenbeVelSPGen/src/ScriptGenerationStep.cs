@@ -130,7 +130,7 @@ namespace ZenbeVel.SPGen
 					// Pauses one second per table, so the wizard takes at least that many seconds
 					// to finish.
 					System.Threading.Thread.Sleep(1000);
-					sqlOperation.GenerateFiles(tbl,db.DatabaseName,fileName,path,appPath,Step2.GenerateOneFile,Step2.GenerateXmlMetaData,Step2.GenerateValueObjects);
+					sqlOperation.Generate(tbl,db.DatabaseName,fileName,path,appPath,Step2.OutputAsOneFile,Step2.GenerateMetaData,Step2.GenerateTransferObject);
 					StepPerformed();
 				}
 				// Not reached after an exception, so GeneratedScripts keeps its earlier value.

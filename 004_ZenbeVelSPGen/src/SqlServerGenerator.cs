@@ -164,8 +164,8 @@ namespace ZenbeVel.SPGen
 			xmlDoc.AppendChild(xmlDoc.CreateProcessingInstruction("xml", "version='1.0'"));
 			XmlNode node =  xmlDoc.CreateNode(XmlNodeType.Element, "zenbevel", null); 
 	
-			CreateElement(xmlDoc, node, "Table", table.TableName); 
-			CreateElement(xmlDoc, node, "Database", databaseName); 
+			AddElement(xmlDoc, node, "Table", table.TableName); 
+			AddElement(xmlDoc, node, "Database", databaseName); 
 		
 			xmlDoc.AppendChild(node); 
 		
@@ -175,11 +175,11 @@ namespace ZenbeVel.SPGen
 				StoredProcedure sp = new StoredProcedure("", "", "", "");
 				sp = (StoredProcedure) storedProcedures[key] ;
 
-				XmlNode proceduresNode  = CreateElement(xmlDoc, node, "procedure");
-				CreateElement(xmlDoc, proceduresNode, "name", sp.ProcName); 
-				CreateElement(xmlDoc, proceduresNode, "type", sp.ProcType); 
+				XmlNode proceduresNode  = AddElement(xmlDoc, node, "procedure");
+				AddElement(xmlDoc, proceduresNode, "name", sp.ProcName); 
+				AddElement(xmlDoc, proceduresNode, "type", sp.ProcType); 
 
-				XmlNode parametersNode = CreateElement(xmlDoc, proceduresNode, "parameters"); 
+				XmlNode parametersNode = AddElement(xmlDoc, proceduresNode, "parameters"); 
 
 				foreach (Column c in sp.Columns) 
 				{ 
@@ -198,13 +198,13 @@ namespace ZenbeVel.SPGen
 
 						if (isVisible)
 						{
-							XmlNode columnNode = CreateElement(xmlDoc, parametersNode, "parameter"); 
-							CreateElement(xmlDoc, columnNode, "name", c.Name); 
-							CreateElement(xmlDoc, columnNode, "type", c.DataType); 
-							CreateElement(xmlDoc, columnNode, "length",c.Length); 
-							CreateElement(xmlDoc, columnNode, "precision",c.Precision); 
-							CreateElement(xmlDoc, columnNode, "scale",c.Scale);
-							CreateElement(xmlDoc, columnNode, "IsIdentity", c.Identity.ToString());
+							XmlNode columnNode = AddElement(xmlDoc, parametersNode, "parameter"); 
+							AddElement(xmlDoc, columnNode, "name", c.Name); 
+							AddElement(xmlDoc, columnNode, "type", c.DataType); 
+							AddElement(xmlDoc, columnNode, "length",c.Length); 
+							AddElement(xmlDoc, columnNode, "precision",c.Precision); 
+							AddElement(xmlDoc, columnNode, "scale",c.Scale);
+							AddElement(xmlDoc, columnNode, "IsIdentity", c.Identity.ToString());
 						}
 					}
 
@@ -215,13 +215,13 @@ namespace ZenbeVel.SPGen
 						if(sp.ProcType == "READALLFK") 
 						{ 
 
-							XmlNode foreignKeyNode = CreateElement(xmlDoc, proceduresNode, "foreignkey"); 
+							XmlNode foreignKeyNode = AddElement(xmlDoc, proceduresNode, "foreignkey"); 
 
-							CreateElement(xmlDoc, foreignKeyNode, "name", c.Name);
-							CreateElement(xmlDoc, foreignKeyNode, "type",c.DataType); 
-							CreateElement(xmlDoc, foreignKeyNode,"length", c.Length); 
-							CreateElement(xmlDoc, foreignKeyNode,"precision", c.Precision); 
-							CreateElement(xmlDoc, foreignKeyNode, "scale",c.Scale);
+							AddElement(xmlDoc, foreignKeyNode, "name", c.Name);
+							AddElement(xmlDoc, foreignKeyNode, "type",c.DataType); 
+							AddElement(xmlDoc, foreignKeyNode,"length", c.Length); 
+							AddElement(xmlDoc, foreignKeyNode,"precision", c.Precision); 
+							AddElement(xmlDoc, foreignKeyNode, "scale",c.Scale);
 						} 
 					}
 				} 
@@ -230,13 +230,13 @@ namespace ZenbeVel.SPGen
 			ArrayList primaryKeys = table.PrimaryKeys;
 			foreach (Column c in primaryKeys) 
 			{ 
-				XmlNode primarykeyNode = CreateElement(xmlDoc, node, "primarykey"); 
+				XmlNode primarykeyNode = AddElement(xmlDoc, node, "primarykey"); 
 			
-				CreateElement(xmlDoc, primarykeyNode, "name", c.Name); 
-				CreateElement(xmlDoc, primarykeyNode, "type",c.DataType); 
-				CreateElement(xmlDoc, primarykeyNode, "length",c.Length); 
-				CreateElement(xmlDoc, primarykeyNode, "precision",c.Precision); 
-				CreateElement(xmlDoc, primarykeyNode, "scale",c.Scale);
+				AddElement(xmlDoc, primarykeyNode, "name", c.Name); 
+				AddElement(xmlDoc, primarykeyNode, "type",c.DataType); 
+				AddElement(xmlDoc, primarykeyNode, "length",c.Length); 
+				AddElement(xmlDoc, primarykeyNode, "precision",c.Precision); 
+				AddElement(xmlDoc, primarykeyNode, "scale",c.Scale);
 		            
 			}
 			return xmlDoc;
@@ -250,10 +250,10 @@ namespace ZenbeVel.SPGen
 			string filename = "";
 			switch(type)
 			{			
-				case "SP": { filename = this.XslPath + @"Template\SQLServer\MSSQLMain.xsl"; break;}
-				case "CSHARP": { filename = this.XslPath + @"Template\SQLServer\CSharp.xsl"; break;}
-				case "VBNET": { filename = this.XslPath + @"Template\SQLServer\VBNET.xsl"; break;}
-				case "MAPPING": { filename = this.XslPath + @"Template\SQLServer\Mapping.xsl"; break;}	
+				case "SP": { filename = this.TemplateRoot + @"Template\SQLServer\MSSQLMain.xsl"; break;}
+				case "CSHARP": { filename = this.TemplateRoot + @"Template\SQLServer\CSharp.xsl"; break;}
+				case "VBNET": { filename = this.TemplateRoot + @"Template\SQLServer\VBNET.xsl"; break;}
+				case "MAPPING": { filename = this.TemplateRoot + @"Template\SQLServer\Mapping.xsl"; break;}	
 			}
 			return filename;
 		}

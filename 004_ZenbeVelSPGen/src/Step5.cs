@@ -12,7 +12,7 @@ namespace ZenbeVel.SPGen
 	/// <summary>
 	/// Lets the user rename the generated stored procedures and choose the columns they use.
 	/// </summary>
-	public class Step5 : BaseStep
+	public class ProcedureEditStep : BaseStep
 	{
 		private TreeView tvTables;
 		private ImageList imgTree;
@@ -44,7 +44,7 @@ namespace ZenbeVel.SPGen
 		/// <summary>
 		/// Creates the step.
 		/// </summary>
-		public Step5()
+		public ProcedureEditStep()
 		{
 			InitializeComponent();
 		}
@@ -419,7 +419,7 @@ namespace ZenbeVel.SPGen
 				sp=(StoredProcedure)table.StoredProcedures[procGuid];
 				if(sp!=null)
 				{
-					Step5.procGuid=procGuid;
+					ProcedureEditStep.procGuid=procGuid;
 					break;
 				}
 			}
@@ -458,8 +458,8 @@ namespace ZenbeVel.SPGen
 		{
 			// The procedure is removed and then added back under the same guid, since adding while
 			// the key is still present would fail.
-			StoredProcedure sp=GetStoredProcedure(Step5.procGuid);
-			RemoveStoredProcedure(Step5.procGuid);
+			StoredProcedure sp=GetStoredProcedure(ProcedureEditStep.procGuid);
+			RemoveStoredProcedure(ProcedureEditStep.procGuid);
 			sp.ProcName=txtProcName.Text.ToString();
 			// A copy of the columns is iterated so that Columns can be cleared and refilled
 			// through AddColumn.
@@ -505,7 +505,7 @@ namespace ZenbeVel.SPGen
 				
 				sp.AddColumn(col);
 			}
-			SaveStoredProcedure(Step5.procGuid,sp);
+			SaveStoredProcedure(ProcedureEditStep.procGuid,sp);
 			btnSave.Enabled=false;
 			btnSave.Enabled=true;
 		}
@@ -564,9 +564,9 @@ namespace ZenbeVel.SPGen
 			{
 				sqlo=new PostgreSqlSchemaProvider();
 			}
-			sqlo.Server=sp2.ServerName;
-			sqlo.Database=sp2.CatalogName;
-			sqlo.Username=sp2.UserName;
+			sqlo.ServerName=sp2.ServerName;
+			sqlo.DatabaseName=sp2.CatalogName;
+			sqlo.UserId=sp2.UserName;
 			sqlo.Password=sp2.Password;
 			DataTable dt=sqlo.GetSequences();
 			for(int i=0;i<dt.Rows.Count;i++)

@@ -15,7 +15,7 @@ namespace ZenbeVel.SPGen
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.ColumnHeader columnHeader2;
 		private System.Windows.Forms.ListView lvView;
-		private DatabaseTypes GenSetObj;
+		private DatabaseTypes GenSetObj = new DatabaseTypes();
 		private Database Db;
 		private SchemaProviderBase objData;
 		private System.Windows.Forms.CheckBox chkView;
@@ -265,15 +265,16 @@ namespace ZenbeVel.SPGen
 				// Pass the connection details provided to the provider
 				objData.ServerName = objStep2.ServerName;
 				objData.DatabaseName = objStep2.CatalogName;
-				objData.UserID = objStep2.UserName;
+				objData.UserId = objStep2.UserName;
 				objData.Password=objStep2.Password;
+				objData.AdditionalOptions = objStep2.Port;
 
 				#region Io modifications
 				// With Windows authentication the provider is told to use default credentials. The
 				// user name and password are still copied above.
 				if (objStep2.UseWindowsAuth == true)
 				{
-					objData.useDefault = true;
+					objData.IntegratedSecurity = true;
 				}
 				#endregion Io modifications
 

@@ -25,7 +25,7 @@ namespace ZenbeVel.SPGen
 	/// through the PostgreSQL XSLT templates to produce stored-procedure scripts and C# and VB.NET
 	/// classes.
 	/// </summary>
-	internal class PostgreSqlGenerator: GeneratorBase
+	internal class PostgreSqlGenerator: ScriptGeneratorBase
 	{
 		public PostgreSqlGenerator()
 		{
@@ -37,7 +37,7 @@ namespace ZenbeVel.SPGen
 		/// collects script file names across calls, so the caller passes the same list for every
 		/// table.
 		/// </summary>
-		override internal void GenerateScripts(Table table,
+		override internal void Generate(Table table,
 										string databaseName,
 										ArrayList splist,
 										string appPath,
@@ -49,7 +49,7 @@ namespace ZenbeVel.SPGen
 			bool oneScriptFile = false;
 			XmlDocument tableDoc;
 
-			tableDoc = BuildTableXml(table, databaseName);
+			tableDoc = BuildXmlDocument(table, databaseName);
 
 			if(subClass)
 			{
@@ -189,7 +189,7 @@ namespace ZenbeVel.SPGen
 		/// Database, then one procedure element per stored procedure, then one primarykey element
 		/// per key column.
 		/// </summary>
-		override internal XmlDocument BuildTableXml(Table table, string databaseName)
+		override internal XmlDocument BuildXmlDocument(Table table, string databaseName)
 		{
 			XmlDocument doc		  = new XmlDocument();
 			// Gives the saved document an XML declaration with version 1.0.
@@ -197,9 +197,9 @@ namespace ZenbeVel.SPGen
 															"version='1.0'"));
 
 			XmlNode zenbevel = doc.CreateNode(XmlNodeType.Element, "zenbevel", null);
-			AppendChildNode(doc, zenbevel, "Table", table.TableName);
-			AppendChildNode(doc, zenbevel, "TableSchema", table.TableSchema);
-			AppendChildNode(doc, zenbevel, "Database", databaseName);
+			AddElement(doc, zenbevel, "Table", table.TableName);
+			AddElement(doc, zenbevel, "TableSchema", table.TableSchema);
+			AddElement(doc, zenbevel, "Database", databaseName);
 			doc.AppendChild(zenbevel);
 
 			//generate sp xml segment
@@ -213,12 +213,12 @@ namespace ZenbeVel.SPGen
 
 				spElem = (StoredProcedure)storedProcs[key];
 
-				XmlNode procedure = AppendChildNode(doc, zenbevel, "procedure");
+				XmlNode procedure = AddElement(doc, zenbevel, "procedure");
 
-				AppendChildNode(doc, procedure, "name", spElem.ProcName);
-				AppendChildNode(doc, procedure, "type", spElem.ProcType);
+				AddElement(doc, procedure, "name", spElem.ProcName);
+				AddElement(doc, procedure, "type", spElem.ProcType);
 
-				XmlNode parameters = AppendChildNode(doc, procedure, "parameters");
+				XmlNode parameters = AddElement(doc, procedure, "parameters");
 
 				foreach (Column column in spElem.Columns)
 				{
@@ -238,22 +238,22 @@ namespace ZenbeVel.SPGen
 
 						if (isValidPara)
 						{
-						XmlNode parameter = AppendChildNode(doc, parameters, "parameter");
+						XmlNode parameter = AddElement(doc, parameters, "parameter");
 
-						AppendChildNode(doc, parameter, "name", column.Name);
-						AppendChildNode(doc, parameter, "type", column.DataType);
-						AppendChildNode(doc, parameter, "length", column.Length);
-						AppendChildNode(doc, parameter, "precision", column.Precision);
-						AppendChildNode(doc, parameter, "scale", column.Scale);
-						AppendChildNode(doc, parameter, "isIdentity", column.Identity.ToString());
+						AddElement(doc, parameter, "name", column.Name);
+						AddElement(doc, parameter, "type", column.DataType);
+						AddElement(doc, parameter, "length", column.Length);
+						AddElement(doc, parameter, "precision", column.Precision);
+						AddElement(doc, parameter, "scale", column.Scale);
+						AddElement(doc, parameter, "isIdentity", column.Identity.ToString());
 
 						// Only INSERT procedures carry a sequence name, and only for identity
 						// columns. SequenceName must not be null here, since ToString is called on
 						// it.
 						if (spElem.ProcType == "INSERT" && column.Identity)
 						{
-							AppendChildNode(doc, parameter, "isIdentity", column.PrimaryKey.ToString());
-							AppendChildNode(doc, parameter, "SequenceName", column.SequenceName.ToString());
+							AddElement(doc, parameter, "isIdentity", column.PrimaryKey.ToString());
+							AddElement(doc, parameter, "SequenceName", column.SequenceName.ToString());
 						}
 						}
 					}
@@ -262,13 +262,13 @@ namespace ZenbeVel.SPGen
 					// still yields a foreignkey element in READALLFK procedures.
 					if (column.ForeignKey && spElem.ProcType == "READALLFK")
 					{
-						XmlNode foreignkey = AppendChildNode(doc, procedure, "foreignkey");
+						XmlNode foreignkey = AddElement(doc, procedure, "foreignkey");
 
-						AppendChildNode(doc, foreignkey, "name", column.Name);
-						AppendChildNode(doc, foreignkey, "type", column.DataType);
-						AppendChildNode(doc, foreignkey, "length", column.Length);
-						AppendChildNode(doc, foreignkey, "precision", column.Precision);
-						AppendChildNode(doc, foreignkey, "scale", column.Scale);
+						AddElement(doc, foreignkey, "name", column.Name);
+						AddElement(doc, foreignkey, "type", column.DataType);
+						AddElement(doc, foreignkey, "length", column.Length);
+						AddElement(doc, foreignkey, "precision", column.Precision);
+						AddElement(doc, foreignkey, "scale", column.Scale);
 					}
 				}
 			}
@@ -277,13 +277,13 @@ namespace ZenbeVel.SPGen
 			// procedure uses them.
 			foreach(Column pkElem in table.PrimaryKeys)
 			{
-				XmlNode primarykey = AppendChildNode(doc, zenbevel, "primarykey");
+				XmlNode primarykey = AddElement(doc, zenbevel, "primarykey");
 
-				AppendChildNode(doc, primarykey, "name", pkElem.Name);
-				AppendChildNode(doc, primarykey, "type", pkElem.DataType);
-				AppendChildNode(doc, primarykey, "length", pkElem.Length);
-				AppendChildNode(doc, primarykey, "precision", pkElem.Precision);
-				AppendChildNode(doc, primarykey, "scale", pkElem.Scale);
+				AddElement(doc, primarykey, "name", pkElem.Name);
+				AddElement(doc, primarykey, "type", pkElem.DataType);
+				AddElement(doc, primarykey, "length", pkElem.Length);
+				AddElement(doc, primarykey, "precision", pkElem.Precision);
+				AddElement(doc, primarykey, "scale", pkElem.Scale);
 			}
 
 			return doc;
@@ -299,13 +299,13 @@ namespace ZenbeVel.SPGen
 			switch (key)
 			{
 				case "SP":
-					xslFile = this.spGenTemplatePath + @"Template\PostgreSQL\PostgreSQLMain.xsl";
+					xslFile = this.TemplateRoot + @"Template\PostgreSQL\PostgreSQLMain.xsl";
 					break;
 				case "CSHARP":
-					xslFile = this.spGenTemplatePath + @"Template\PostgreSQL\CSharp.xsl";
+					xslFile = this.TemplateRoot + @"Template\PostgreSQL\CSharp.xsl";
 					break;
 				case "VBNET":
-					xslFile = this.spGenTemplatePath + @"Template\PostgreSQL\VBNET.xsl";
+					xslFile = this.TemplateRoot + @"Template\PostgreSQL\VBNET.xsl";
 					break;
 				default :
 					break;
@@ -328,7 +328,7 @@ namespace ZenbeVel.SPGen
 
 		override internal DataTable ExecuteQuery(string strConnection, string strSQL)
 		{
-			return DataAccess.GetDataTable(
+			return OleDbHelper.ExecuteDataTable(
 											strConnection,
 											CommandType.Text,
 											strSQL,
@@ -512,10 +512,10 @@ namespace ZenbeVel.SPGen
 		private System.Windows.Forms.Label preparing;
 		private System.Windows.Forms.ProgressBar progress;
 		private System.ComponentModel.IContainer components;
-		private GeneratorBase generator;
+		private ScriptGeneratorBase generator;
 		private ArrayList spList;
 		private Database database = new Database();
-		private ConnectionFactory connectionFactory = new ConnectionFactory();
+		private DatabaseTypes connectionFactory = new DatabaseTypes();
 		private string sqlOutPath = "";
 
 		public GenerationProgressStep()
@@ -608,7 +608,7 @@ namespace ZenbeVel.SPGen
 				}
 				sqlOutPath = outPath;
 
-				SelectDatabaseStep step2 = Wizard.GetStep("Step2") as SelectDatabaseStep;
+				ConnectionStep step2 = Wizard.GetStep("Step2") as ConnectionStep;
 				if(step2 == null)
 				{
 					throw new ApplicationException("Step2 of the wizard wasn't really step2");
@@ -616,23 +616,23 @@ namespace ZenbeVel.SPGen
 
 				if(step2.IsSqlServer)
 				{
-					generator = connectionFactory.GetGenerator(ConnectionFactory.DatabaseType.SqlServer);
+					generator = connectionFactory.GetGenerator(DatabaseTypes.DatabaseType.SqlServer);
 				}
 				else if(step2.IsOracle)
 				{
-					generator = connectionFactory.GetGenerator(ConnectionFactory.DatabaseType.Oracle);
+					generator = connectionFactory.GetGenerator(DatabaseTypes.DatabaseType.Oracle);
 				}
 				else if(step2.IsDb2)
 				{
-					generator = connectionFactory.GetGenerator(ConnectionFactory.DatabaseType.Db2);
+					generator = connectionFactory.GetGenerator(DatabaseTypes.DatabaseType.Db2);
 				}
 				else if(step2.IsPostgres)
 				{
-					generator = connectionFactory.GetGenerator(ConnectionFactory.DatabaseType.PostgreSql);
+					generator = connectionFactory.GetGenerator(DatabaseTypes.DatabaseType.PostgreSql);
 				}
 				else if(step2.IsMySql)
 				{
-					generator = connectionFactory.GetGenerator(ConnectionFactory.DatabaseType.MySql);
+					generator = connectionFactory.GetGenerator(DatabaseTypes.DatabaseType.MySql);
 				}
 
 				database = step5.GetDatabase;
@@ -649,7 +649,7 @@ namespace ZenbeVel.SPGen
 					// Arguments are positional. The wizard's output folder goes to the appPath
 					// parameter and the application base directory to outPath, so an empty output
 					// folder makes the generator use its own folders under the base directory.
-					generator.GenerateScripts(table,
+					generator.Generate(table,
 											database.DatabaseName,
 											files,
 											outPath,
@@ -778,7 +778,7 @@ namespace ZenbeVel.SPGen
 
 		override internal DataTable ExecuteQuery(string strConnection, string strSQL)
 		{
-			return DataAccess.GetDataTable(
+			return OleDbHelper.ExecuteDataTable(
 											strConnection,
 											CommandType.Text,
 											strSQL,

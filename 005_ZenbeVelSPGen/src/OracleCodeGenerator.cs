@@ -9,7 +9,7 @@ namespace ZenbeVel.SPGen
 	/// <summary>
 	/// Summary description for GenerateCodeORA.
 	/// </summary>
-	internal class OracleCodeGenerator : GeneratorBase
+	internal class OracleCodeGenerator : ScriptGeneratorBase
 	{
 
 		public OracleCodeGenerator()
@@ -143,9 +143,9 @@ namespace ZenbeVel.SPGen
 			xmlDoc.AppendChild(xmlDoc.CreateProcessingInstruction("xml", "version='1.0'")); 
 			XmlNode root = xmlDoc.CreateNode(XmlNodeType.Element, "zenbevel",null);
 			
-			CreateXmlNode(xmlDoc,root,"Table",tbl.TableName);
+			AddElement(xmlDoc,root,"Table",tbl.TableName);
 			// The schema is always written in upper case.
-			CreateXmlNode(xmlDoc,root,"Schema",schema.ToUpper());
+			AddElement(xmlDoc,root,"Schema",schema.ToUpper());
 			xmlDoc.AppendChild(root);
 
 			SortedList list = tbl.StoredProcedures;
@@ -155,11 +155,11 @@ namespace ZenbeVel.SPGen
 				// root storedproc
 				StoredProcedure p = (StoredProcedure)list[guid];
 
-				XmlNode storedprocs = CreateXmlNode(xmlDoc,root,"procedure");				
-				CreateXmlNode(xmlDoc,storedprocs,"name",p.ProcName);
-				CreateXmlNode(xmlDoc,storedprocs,"type",p.ProcType);
+				XmlNode storedprocs = AddElement(xmlDoc,root,"procedure");				
+				AddElement(xmlDoc,storedprocs,"name",p.ProcName);
+				AddElement(xmlDoc,storedprocs,"type",p.ProcType);
 
-				XmlNode parameters = CreateXmlNode(xmlDoc,storedprocs,"parameters");
+				XmlNode parameters = AddElement(xmlDoc,storedprocs,"parameters");
 				foreach( Column c in p.Columns )
 				{
 					if(!c.Excluded)
@@ -178,22 +178,22 @@ namespace ZenbeVel.SPGen
 
 						if(addParameter)
 						{
-							XmlNode parameter = CreateXmlNode(xmlDoc,parameters,"parameter");
-							CreateXmlNode(xmlDoc,parameter,"name",c.Name);
-							CreateXmlNode(xmlDoc,parameter,"type",c.DataType);
-							CreateXmlNode(xmlDoc,parameter,"length",c.Length);
-							CreateXmlNode(xmlDoc,parameter,"precision",c.Precision);
-							CreateXmlNode(xmlDoc,parameter,"scale",c.Scale);
+							XmlNode parameter = AddElement(xmlDoc,parameters,"parameter");
+							AddElement(xmlDoc,parameter,"name",c.Name);
+							AddElement(xmlDoc,parameter,"type",c.DataType);
+							AddElement(xmlDoc,parameter,"length",c.Length);
+							AddElement(xmlDoc,parameter,"precision",c.Precision);
+							AddElement(xmlDoc,parameter,"scale",c.Scale);
 
 							// for insert sp only
 							if(p.ProcType=="INSERT" && c.Identity)
 							{
 								// isIdentity holds the column's PrimaryKey flag as "TRUE" or
 								// "FALSE".
-								CreateXmlNode(xmlDoc,parameter,"isIdentity",c.PrimaryKey.ToString().ToUpper());
+								AddElement(xmlDoc,parameter,"isIdentity",c.PrimaryKey.ToString().ToUpper());
 								// SequenceName must not be null for an identity column in an
 								// INSERT procedure.
-								CreateXmlNode(xmlDoc,parameter,"SequenceName",c.SequenceName.ToString().ToUpper());
+								AddElement(xmlDoc,parameter,"SequenceName",c.SequenceName.ToString().ToUpper());
 							}
 						}
 					}
@@ -201,8 +201,8 @@ namespace ZenbeVel.SPGen
 					// for foreignkey sp only
 					if((c.ForeignKey) && p.ProcType=="READALLFK")
 					{
-						XmlNode fk = CreateXmlNode(xmlDoc,storedprocs,"foreignkey");		
-						CreateXmlNode(xmlDoc,fk,"name",c.Name);
+						XmlNode fk = AddElement(xmlDoc,storedprocs,"foreignkey");		
+						AddElement(xmlDoc,fk,"name",c.Name);
 					}
 				}
 			}
@@ -210,8 +210,8 @@ namespace ZenbeVel.SPGen
 			// create primary keys, for class only
 			foreach( Column c in tbl.PrimaryKeys)		
 			{
-				XmlNode pk = CreateXmlNode(xmlDoc,root,"primarykey");		
-				CreateXmlNode(xmlDoc,pk,"name",c.Name);
+				XmlNode pk = AddElement(xmlDoc,root,"primarykey");		
+				AddElement(xmlDoc,pk,"name",c.Name);
 			}
 
 			return xmlDoc;
@@ -224,16 +224,16 @@ namespace ZenbeVel.SPGen
 			switch(strType)
 			{
 				case "SP":
-					strPathXSLT = strExePath + @"Template\Oracle\ORAMain.xsl";
+					strPathXSLT = TemplateRoot + @"Template\Oracle\ORAMain.xsl";
 					break;
 				case "MAPPING":
-					strPathXSLT = strExePath + @"Template\Oracle\Mapping.xsl";
+					strPathXSLT = TemplateRoot + @"Template\Oracle\Mapping.xsl";
 					break;
 				case "CSHARP":
-					strPathXSLT = strExePath + @"Template\Oracle\CSharp.xsl";
+					strPathXSLT = TemplateRoot + @"Template\Oracle\CSharp.xsl";
 					break;
 				case "VBNET":
-					strPathXSLT = strExePath + @"Template\Oracle\VBNET.xsl";
+					strPathXSLT = TemplateRoot + @"Template\Oracle\VBNET.xsl";
 					break;
 			}
 			return strPathXSLT;

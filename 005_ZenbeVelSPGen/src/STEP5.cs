@@ -53,7 +53,7 @@ namespace ZenbeVel.SPGen
 		private System.ComponentModel.IContainer components;
 		static string storedProcGuid;
 		private System.Windows.Forms.TreeView tvTables;
-		private SelectDatabaseStep step2;
+		private ConnectionStep step2;
 		private System.Windows.Forms.ImageList imgTree;
 		private System.Windows.Forms.Splitter splitter2;
 		private Database dBase; 
@@ -318,7 +318,7 @@ namespace ZenbeVel.SPGen
 			// Metadata comes from the step registered as "Step4", and connection settings come
 			// from "Step2"; the tree is rebuilt each time this step is shown.
 			ExtractMetaDataStep oStep1 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
-			step2 = Wizard.GetStep("Step2") as SelectDatabaseStep;
+			step2 = Wizard.GetStep("Step2") as ConnectionStep;
 
 			if(oStep1 == null) 
 			{
@@ -406,23 +406,23 @@ namespace ZenbeVel.SPGen
 		{		
 			// Only Oracle and Postgres are handled here, matching the only cases in which the
 			// sequence box is shown.
-			DatabaseConnection dbs = null;
+			SchemaProviderBase dbs = null;
 
 			if(step2.IsOracle)
 			{			
-				dbs = new SqlConnection();
+				dbs = new OracleProvider();
 			}
 			else if(step2.IsPostgres)
 			{
-				dbs = new OleDbConnection();
+				dbs = new PostgreSqlSchemaProvider();
 			}
 
-			dbs.Server = step2.ServerName;
-			dbs.Database = step2.CatalogName;
-			dbs.Username = step2.LoginName;
+			dbs.ServerName = step2.ServerName;
+			dbs.DatabaseName = step2.CatalogName;
+			dbs.UserId = step2.UserName;
 			dbs.Password = step2.Password;
 
-			DataTable dt = dbs.GetAllSequences();
+			DataTable dt = dbs.GetSequences();
 			
 			for(int i=0; i<dt.Rows.Count; i++)
 			{

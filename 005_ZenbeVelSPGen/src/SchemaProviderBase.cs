@@ -228,7 +228,18 @@ namespace ZenbeVel.SPGen
 		/// <summary>
 		/// Both the DB2 and SQL Server providers return null here, so callers must handle null.
 		/// </summary>
-		internal abstract DataTable GetDatabaseTable();
+		internal virtual DataTable GetDatabaseTable()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// Gets the names of the database's sequences in a "name" column; null where the database has none.
+		/// </summary>
+		internal virtual DataTable GetSequences()
+		{
+			return null;
+		}
 
 		/// <summary>
 		/// Reads Data from the database

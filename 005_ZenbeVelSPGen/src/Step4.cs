@@ -22,14 +22,14 @@ namespace ZenbeVel.SPGen{
 		private System.Windows.Forms.ListView lvTable;
 		private System.Windows.Forms.ColumnHeader chTableName;
 		private System.Windows.Forms.Splitter splitter1;
-		private DatabaseConnection _connection;
+		private SchemaProviderBase _connection;
 		private System.Windows.Forms.ColumnHeader chType;
 		private System.Windows.Forms.GroupBox groupBox1;
 		private System.Windows.Forms.Button btnBrowser;
 		private System.Windows.Forms.TextBox txtSQLOutputPath;
 		private FolderBrowser sqlOutPutFolderBrowser;
 		private String _sqlOutPutPath = "";
-		private ConnectionFactory _connectionFactory = new ConnectionFactory();
+		private DatabaseTypes _connectionFactory = new DatabaseTypes();
 		private System.Windows.Forms.Button btnExtract;
 		private System.Windows.Forms.Label lblMessage;
 		private Database _database = new Database();
@@ -51,7 +51,7 @@ namespace ZenbeVel.SPGen{
 		private System.Windows.Forms.CheckBox chkValueObject;
 		private bool _valueObject = true;
 		private Hashtable _hash;
-		private SelectDatabaseStep _Step2;
+		private ConnectionStep _Step2;
 		#endregion
 				
 		private string configFile = "Configuration.xml";
@@ -390,9 +390,9 @@ namespace ZenbeVel.SPGen{
 			{
 				this.Cursor = Cursors.WaitCursor;
 				TableSelectionStep step3 = Wizard.GetStep("Step3") as TableSelectionStep;
-				ConnectionStep step1 = Wizard.GetStep("Step1") as ConnectionStep;
-				_Step2 = Wizard.GetStep("Step2") as SelectDatabaseStep;
-				if(step1.UseConnectionString)
+				LicenseStep step1 = Wizard.GetStep("Step1") as LicenseStep;
+				_Step2 = Wizard.GetStep("Step2") as ConnectionStep;
+				if(step1.IsRestricted)
 				{
 					chkMetaData.Enabled = false;
 				}
@@ -404,7 +404,7 @@ namespace ZenbeVel.SPGen{
 				{
 					throw new System.ApplicationException("Step3 of the wizard wasn't really step3");
 				}
-				_database = step3.SelectedDatabase;
+				_database = step3.ResultDatabase;
 				ShowTables();
 				if(_Step2 == null)
 				{
@@ -412,30 +412,30 @@ namespace ZenbeVel.SPGen{
 				}
 				if(_Step2.IsSqlServer)
 				{
-					_connection = _connectionFactory.Create(ConnectionFactory.DatabaseType.SQLServer);
+					_connection = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.SqlServer);
 					_databaseFormat   = _hash["SQL Server"] as Database;
 				}
 				else if(_Step2.IsOracle)
 				{
-					_connection = _connectionFactory.Create(ConnectionFactory.DatabaseType.Oracle);
+					_connection = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.Oracle);
 					_databaseFormat   = _hash["Oracle"] as Database;
 
 				}
 				else if(_Step2.IsDb2)
 				{
-					_connection = _connectionFactory.Create(ConnectionFactory.DatabaseType.DB2);
+					_connection = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.Db2);
 					_databaseFormat   = _hash["DB2"] as Database;
 
 				}
 				else if(_Step2.IsPostgres)
 				{
-					_connection = _connectionFactory.Create(ConnectionFactory.DatabaseType.PostgreSQL);
+					_connection = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.PostgreSql);
 					_databaseFormat   = _hash["PostgreSQL"] as Database;
 
 				}
 				else if(_Step2.IsMySql)
 				{
-					_connection = _connectionFactory.Create(ConnectionFactory.DatabaseType.MySQL);
+					_connection = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.MySql);
 					_databaseFormat   = _hash["MySQL"] as Database;
 
 				}
@@ -444,14 +444,14 @@ namespace ZenbeVel.SPGen{
 				// below.
 				txtPrefix.Text = _databaseFormat.Prefix;
 				
-				_connection.Server = _Step2.ServerName;
+				_connection.ServerName = _Step2.ServerName;
 				_connection.DatabaseName = _Step2.CatalogName;
-				_connection.Account = _Step2.LoginName;
+				_connection.UserId = _Step2.UserName;
 				_connection.Password = _Step2.Password;
-				_connection.Port = _Step2.Port;
+				_connection.AdditionalOptions = _Step2.Port;
 				if(_Step2.UseWindowsAuth)
 				{
-					_connection.WindowsAuthentication = true;
+					_connection.IntegratedSecurity = true;
 				}
 				
 				txtPrefix.Text = _databaseFormat.Prefix;
@@ -663,7 +663,7 @@ namespace ZenbeVel.SPGen{
 				readfks = new ArrayList();
 
 				//get table's meta data
- 				DataTable dt = _connection.GetMetaData(_database.DatabaseName, 
+ 				DataTable dt = _connection.GetColumns(_database.DatabaseName, 
 					t.TableName, t.TableSchema);
 
 				String insertProc = String.Empty, viewProc = String.Empty, deleteProc = String.Empty, 
@@ -958,7 +958,7 @@ namespace ZenbeVel.SPGen{
 	
 		}
 		#region Properties
-		public bool MovedBack
+		public bool IsGoingBack
 		{
 			get{return _back;}
 			set{_back = value;}
