@@ -1,4 +1,4 @@
--- Sample database for the DataMapper tests (MariaDB / MySQL). Run: mysql < sample.sql
+-- Sample database for the DataMapper tests (MariaDB / MySQL), loaded by test.sh.
 DROP DATABASE IF EXISTS dratanor_sample;
 CREATE DATABASE dratanor_sample;
 USE dratanor_sample;
@@ -74,8 +74,3 @@ BEGIN
   SET OrderID = LAST_INSERT_ID();
 END //
 DELIMITER ;
-
-CREATE USER IF NOT EXISTS 'dratanor'@'127.0.0.1' IDENTIFIED BY 'dratanor';
-CREATE USER IF NOT EXISTS 'dratanor'@'localhost' IDENTIFIED BY 'dratanor';
-GRANT ALL PRIVILEGES ON *.* TO 'dratanor'@'127.0.0.1';
-GRANT ALL PRIVILEGES ON *.* TO 'dratanor'@'localhost';

@@ -12,3 +12,4 @@ using System.Reflection;
 [assembly: AssemblyKeyFile ("")]
 [assembly: AssemblyKeyName ("")]
 [assembly: AssemblyVersion ("2.0.2290.37715")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo ("ZenbeVel.SPGen.UnitTest")]
