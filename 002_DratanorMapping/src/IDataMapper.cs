@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using Dratanor.Common;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Dratanor.DataMapper.UnitTest")]
+
 namespace Dratanor.Mapping
 {
   /// <summary>
