@@ -100,7 +100,6 @@ namespace Dratanor.Mapping
       // A null resolver means no external DTDs or entities are fetched while reading.
       reader.XmlResolver = null;
       reader.WhitespaceHandling = WhitespaceHandling.None;
-      reader.MoveToContent();
 
       Hashtable command_mappings = new Hashtable();
 

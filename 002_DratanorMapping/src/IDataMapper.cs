@@ -4,6 +4,7 @@ using System.Data;
 using Dratanor.Common;
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Dratanor.DataMapper.UnitTest")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ZenbeVel.SPGen.UnitTest")]
 
 namespace Dratanor.Mapping
 {
