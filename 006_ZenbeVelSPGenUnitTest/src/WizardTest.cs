@@ -50,6 +50,8 @@ namespace ZenbeVel.SPGen.UnitTest
 				form.Dispose();
 				form = null;
 			}
+			Environment.CurrentDirectory = TestContext.CurrentContext.TestDirectory;
+			Directory.Delete(work, true);
 		}
 
 		private void CloseDialogs()
@@ -117,7 +119,7 @@ namespace ZenbeVel.SPGen.UnitTest
 		}
 
 		[Test]
-		public void Step2ToStep3ListsThreeTablesInEvaluation()
+		public void Step2ToStep3AndBackListsThreeTablesInEvaluation()
 		{
 			OpenAtStep2();
 			Next();
@@ -128,6 +130,10 @@ namespace ZenbeVel.SPGen.UnitTest
 			Assert.AreEqual("category", tables.Items[0].Text);
 			Assert.AreEqual("product", tables.Items[2].Text);
 			Assert.AreEqual("product_list", Field<ListView>(step3, "lvView").Items[0].Text);
+
+			Field<Button>(form, "back").PerformClick();
+			Assert.IsTrue(form.GetStep("Step2").Visible);
+			Assert.IsFalse(step3.Visible);
 		}
 
 		[Test]
