@@ -16,7 +16,7 @@ namespace ZenbeVel.SPGen
 			this.label8.Text = "Welcome to SPGen, the stored procedure generator.";
 			this.label8.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Bold);
 			this.label8.Location = new System.Drawing.Point(176, 8);
-			this.label8.Size = new System.Drawing.Size(350, 20);
+			this.label8.Size = new System.Drawing.Size(350, 30);
 			this.label1.Text = "Licensed to:";
 			this.label1.Location = new System.Drawing.Point(8, 18);
 			this.label1.Size = new System.Drawing.Size(100, 16);
@@ -25,7 +25,7 @@ namespace ZenbeVel.SPGen
 			this.textBoxLicense.Location = new System.Drawing.Point(8, 36);
 			this.textBoxLicense.Size = new System.Drawing.Size(330, 56);
 			this.groupBox1.Text = "License";
-			this.groupBox1.Location = new System.Drawing.Point(176, 36);
+			this.groupBox1.Location = new System.Drawing.Point(176, 40);
 			this.groupBox1.Size = new System.Drawing.Size(350, 100);
 			this.groupBox1.Controls.AddRange(new System.Windows.Forms.Control[] { this.label1, this.textBoxLicense });
 			this.checkBoxLicense.Text = "I agree to the license terms";
