@@ -36,25 +36,21 @@ INSERT INTO `order details` VALUES (10643, 28, 45.60, 15), (10643, 39, 18.00, 21
   (10692, 39, 18.00, 20), (10308, 46, 12.00, 1);
 
 DELIMITER //
--- A customer with its orders, their lines and products: one row per line, ordered for grouping.
-CREATE PROCEDURE Customers_GetAll()
-BEGIN
+-- A customer with its orders, their lines and products: one row per line.
+CREATE VIEW customer_orders AS
   SELECT c.CustomerID, c.CompanyName, o.OrderID, o.EmployeeID, o.OrderDate,
          d.ProductID, d.Quantity, p.ProductName, p.UnitPrice
   FROM customers c
   LEFT JOIN (orders o JOIN `order details` d ON d.OrderID = o.OrderID JOIN products p ON p.ProductID = d.ProductID)
-    ON o.CustomerID = c.CustomerID
-  ORDER BY c.CustomerID, o.OrderID, d.ProductID;
+    ON o.CustomerID = c.CustomerID //
+-- Ordered for grouping by customer and order.
+CREATE PROCEDURE Customers_GetAll()
+BEGIN
+  SELECT * FROM customer_orders ORDER BY CustomerID, OrderID, ProductID;
 END //
 CREATE PROCEDURE Customers_GetSingle(IN CustomerID CHAR(5))
 BEGIN
-  SELECT c.CustomerID, c.CompanyName, o.OrderID, o.EmployeeID, o.OrderDate,
-         d.ProductID, d.Quantity, p.ProductName, p.UnitPrice
-  FROM customers c
-  LEFT JOIN (orders o JOIN `order details` d ON d.OrderID = o.OrderID JOIN products p ON p.ProductID = d.ProductID)
-    ON o.CustomerID = c.CustomerID
-  WHERE c.CustomerID = CustomerID
-  ORDER BY o.OrderID, d.ProductID;
+  SELECT * FROM customer_orders v WHERE v.CustomerID = CustomerID ORDER BY v.OrderID, v.ProductID;
 END //
 CREATE PROCEDURE Customers_Insert(IN CustomerID CHAR(5), IN CompanyName VARCHAR(40))
 BEGIN

@@ -50,6 +50,14 @@ namespace Dratanor.Mapping
       return CommandMappingLoader.GetCommandMapping(commandName, ApplicationName, SectionName);
     }
 
+    /// <summary>
+    /// The mapping's type attribute (StoredProcedure, Text) as a CommandType.
+    /// </summary>
+    private static CommandType TypeOf(CommandDefinition mapping)
+    {
+      return (CommandType)Enum.Parse(typeof(CommandType), mapping.CommandType, true);
+    }
+
     private IDbConnection OpenConnection()
     {
       IDbConnection conn = factory.CreateConnection();
@@ -81,7 +89,7 @@ namespace Dratanor.Mapping
       {
         CommandDefinition mapping = GetMapping(criteria.CommandName);
         cmd.CommandText = mapping.CommandText.Trim();
-        cmd.CommandType = (CommandType)Enum.Parse(typeof(CommandType), mapping.CommandType, true);
+        cmd.CommandType = TypeOf(mapping);
       }
       else
       {
@@ -191,7 +199,7 @@ namespace Dratanor.Mapping
       CommandDefinition mapping = GetMapping(criteria.CommandName);
       Criteria mapped = new Criteria();
       mapped.CommandName = mapping.CommandText.Trim();
-      mapped.CommandType = (CommandType)Enum.Parse(typeof(CommandType), mapping.CommandType, true);
+      mapped.CommandType = TypeOf(mapping);
       foreach (Parameter param in criteria.Parameters)
       {
         mapped.AddParameter(param);
@@ -260,7 +268,7 @@ namespace Dratanor.Mapping
             IDbCommand cmd = conn.CreateCommand();
             cmd.Transaction = transaction;
             cmd.CommandText = mapping.CommandText.Trim();
-            cmd.CommandType = (CommandType)Enum.Parse(typeof(CommandType), mapping.CommandType, true);
+            cmd.CommandType = TypeOf(mapping);
             if (timeout > TimeSpan.Zero)
             {
               cmd.CommandTimeout = (int)timeout.TotalSeconds;
