@@ -355,6 +355,8 @@ namespace ZenbeVel.SPGen
 
 			// Unlike Oracle and DB2, the catalog field and its label stay visible for PostgreSQL
 			// and MySQL.
+			this.label12.Visible			= true;
+			this.textBoxCatalog.Visible	= true;
 			this.radioButtonSystem.Visible	= false;
 			this.radioButtonSpecify.Visible	= false;
 
@@ -377,6 +379,8 @@ namespace ZenbeVel.SPGen
 			this.radioButtonSpecify.Select();
 			this.labelServiceDataSource.Text = "Data Source: ";
 
+			this.label12.Visible			= true;
+			this.textBoxCatalog.Visible	= true;
 			this.radioButtonSystem.Visible	= false;
 			this.radioButtonSpecify.Visible	= false;
 

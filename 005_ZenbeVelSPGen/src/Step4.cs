@@ -868,6 +868,7 @@ namespace ZenbeVel.SPGen{
 		{
 			
 			SQLOutPath = txtSQLOutputPath.Text;
+			ReadXMLFile();
 			lblMessage.Text = "Extract meta data, wait...";
 			this.Refresh();
 			this.Cursor = Cursors.WaitCursor;

@@ -121,7 +121,14 @@ namespace ZenbeVel.SPGen.UnitTest
 		[Test]
 		public void Step2ToStep3AndBackListsThreeTablesInEvaluation()
 		{
-			OpenAtStep2();
+			ConnectionStep step2 = OpenAtStep2();
+			// Oracle hides the catalog; MySQL filters tables by it, so it comes back
+			Field<RadioButton>(step2, "radioButtonOracle").Checked = true;
+			Assert.IsFalse(Field<TextBox>(step2, "textBoxCatalog").Visible);
+			Field<RadioButton>(step2, "radioButtonMySQL").Checked = true;
+			Field<TextBox>(step2, "textBox1").Text = "3306";
+			Assert.IsTrue(Field<TextBox>(step2, "textBoxCatalog").Visible);
+			Assert.IsTrue(Field<Label>(step2, "label12").Visible);
 			Next();
 			TableSelectionStep step3 = (TableSelectionStep)form.GetStep("Step3");
 			Assert.IsTrue(step3.Visible);
@@ -176,13 +183,17 @@ namespace ZenbeVel.SPGen.UnitTest
 			ExtractMetaDataStep step4 = (ExtractMetaDataStep)form.GetStep("Step4");
 			Assert.IsTrue(step4.Visible);
 			Field<TextBox>(step4, "txtSQLOutputPath").Text = output;
+			Field<TextBox>(step4, "txtPrefix").Text = "sp_";
 			Field<Button>(step4, "btnExtract").PerformClick();
+			XmlDocument config = new XmlDocument();
+			config.Load(Path.Combine(work, "Configuration.xml"));
+			Assert.AreEqual("sp_", config.SelectSingleNode("/databases/database[@type='MySQL']/Prefix").InnerText);
 
 			// Step5: rename product's INSERT and leave its "added" column out
 			Step5 step5 = (Step5)form.GetStep("Step5");
 			Assert.IsTrue(step5.Visible);
 			TreeView tree = Field<TreeView>(step5, "tvTables");
-			TreeNode insert = FindNode(tree, "product_Insert");
+			TreeNode insert = FindNode(tree, "sp_product_Insert");
 			Assert.IsNotNull(insert);
 			Assert.IsNotNull(FindNode(tree, "product_GetBycategory_id"));
 			tree.SelectedNode = insert;
@@ -208,15 +219,15 @@ namespace ZenbeVel.SPGen.UnitTest
 				MySqlCommand add = Procedure(conn, "product_Add", "p_id", null, "p_category_id", 1, "p_name", "Tea", "p_price", 4.5m);
 				long id = Convert.ToInt64(add.ExecuteScalar());
 
-				Procedure(conn, "product_Update", "p_id", id, "p_category_id", 2, "p_name", "Green tea", "p_price", 5m, "p_added", null).ExecuteNonQuery();
-				using (IDataReader row = Procedure(conn, "product_GetSingle", "p_id", id).ExecuteReader())
+				Procedure(conn, "sp_product_Update", "p_id", id, "p_category_id", 2, "p_name", "Green tea", "p_price", 5m, "p_added", null).ExecuteNonQuery();
+				using (IDataReader row = Procedure(conn, "sp_product_GetSingle", "p_id", id).ExecuteReader())
 				{
 					Assert.IsTrue(row.Read());
 					Assert.AreEqual("Green tea", row["name"]);
 				}
 				Assert.AreEqual(1, Count(Procedure(conn, "product_GetBycategory_id", "p_category_id", 2)));
-				Procedure(conn, "product_Delete", "p_id", id).ExecuteNonQuery();
-				Assert.AreEqual(0, Count(Procedure(conn, "product_GetAll")));
+				Procedure(conn, "sp_product_Delete", "p_id", id).ExecuteNonQuery();
+				Assert.AreEqual(0, Count(Procedure(conn, "sp_product_GetAll")));
 			}
 
 			CompilerResults compiled = CodeDomProvider.CreateProvider("CSharp").CompileAssemblyFromFile(
