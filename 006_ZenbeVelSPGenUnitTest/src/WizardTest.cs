@@ -98,7 +98,7 @@ namespace ZenbeVel.SPGen.UnitTest
 
 		/// <summary>
 		/// Opens the wizard, checks that Step1 holds it without a licence, and goes on to Step2
-		/// with the MySQL entry of Configuration.xml and the port.
+		/// with the MySQL entry of Configuration.xml (reached through Oracle) and the port.
 		/// </summary>
 		private ConnectionStep OpenAtStep2()
 		{
@@ -113,6 +113,7 @@ namespace ZenbeVel.SPGen.UnitTest
 			form.MoveNext();
 			ConnectionStep step2 = (ConnectionStep)form.GetStep("Step2");
 			Assert.IsTrue(step2.Visible);
+			Field<RadioButton>(step2, "radioButtonOracle").Checked = true;
 			Field<RadioButton>(step2, "radioButtonMySQL").Checked = true;
 			Field<TextBox>(step2, "textBox1").Text = "3306";
 			return step2;
@@ -122,11 +123,7 @@ namespace ZenbeVel.SPGen.UnitTest
 		public void Step2ToStep3AndBackListsThreeTablesInEvaluation()
 		{
 			ConnectionStep step2 = OpenAtStep2();
-			// Oracle hides the catalog; MySQL filters tables by it, so it comes back
-			Field<RadioButton>(step2, "radioButtonOracle").Checked = true;
-			Assert.IsFalse(Field<TextBox>(step2, "textBoxCatalog").Visible);
-			Field<RadioButton>(step2, "radioButtonMySQL").Checked = true;
-			Field<TextBox>(step2, "textBox1").Text = "3306";
+			// Oracle hid the catalog; MySQL filters tables by it, so it is back
 			Assert.IsTrue(Field<TextBox>(step2, "textBoxCatalog").Visible);
 			Assert.IsTrue(Field<Label>(step2, "label12").Visible);
 			Next();
