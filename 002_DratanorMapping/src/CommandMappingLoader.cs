@@ -17,8 +17,9 @@ namespace Dratanor.Mapping
   {
     /// <summary>
     /// These are static, shared by all callers, and overwritten by each call. buildMapping reads
-    /// them while parsing.
+    /// them while parsing, so one call at a time runs under syncRoot.
     /// </summary>
+    static readonly object syncRoot = new object();
     static string sm_ContainerName = "";
     static string sm_ConfigSectionName = "";
 
@@ -46,45 +47,48 @@ namespace Dratanor.Mapping
     /// <returns>The command mapping</returns>
     static internal CommandDefinition GetCommandMapping(string commandName, string applicationName, string sectionName)
     {
-      // The names are stored before loading because buildMapping builds its cache key from them.
-      sm_ContainerName = applicationName;
-      sm_ConfigSectionName = sectionName;
-
-      if (commandMapData != null)
+      lock (syncRoot)
       {
-        // The cache key is the application name and section name joined, for example "App" and
-        // "Sec" give "AppSec".
-        commandMappings = (Hashtable)commandMapData[sm_ContainerName + sm_ConfigSectionName];
-      }
-      else
-      {
-        commandMapData = new Hashtable();
-      }
+        // The names are stored before loading because buildMapping builds its cache key from them.
+        sm_ContainerName = applicationName;
+        sm_ConfigSectionName = sectionName;
 
-      CommandDefinition mapping = null;
+        if (commandMapData != null)
+        {
+          // The cache key is the application name and section name joined, for example "App" and
+          // "Sec" give "AppSec".
+          commandMappings = (Hashtable)commandMapData[sm_ContainerName + sm_ConfigSectionName];
+        }
+        else
+        {
+          commandMapData = new Hashtable();
+        }
 
-      if (commandMappings == null)
-      {
-        // Load the delegate
-        Dratanor.Configuration.ConfigurationLoader.loadConfiguration(sm_ConfigSectionName, sm_ContainerName, ms_CommandsSectionName, new LoadXMLHandler(buildMapping));
+        CommandDefinition mapping = null;
 
-        // commandMappings is still null if the handler never ran.
         if (commandMappings == null)
         {
-          DratanorLogging.Instance.Log("getCommandMapping Error: No CommandMapping config data found.", DratanorLogging.LoggingType.ERROR);
-          throw new MappingException("No command mapping config data found.");
+          // Load the delegate
+          Dratanor.Configuration.ConfigurationLoader.loadConfiguration(sm_ConfigSectionName, sm_ContainerName, ms_CommandsSectionName, new LoadXMLHandler(buildMapping));
+
+          // commandMappings is still null if the handler never ran.
+          if (commandMappings == null)
+          {
+            DratanorLogging.Instance.Log("getCommandMapping Error: No CommandMapping config data found.", DratanorLogging.LoggingType.ERROR);
+            throw new MappingException("No command mapping config data found.");
+          }
         }
+
+        mapping = commandMappings[commandName] as CommandDefinition;
+
+        if (mapping == null)
+        {
+          DratanorLogging.Instance.Log("commandMapping with name '" + commandName + "' not found.", DratanorLogging.LoggingType.ERROR);
+          throw new MappingException("CommandMapping with name '" + commandName + "' not found.");
+        }
+
+        return mapping;
       }
-
-      mapping = commandMappings[commandName] as CommandDefinition;
-
-      if (mapping == null)
-      {
-        DratanorLogging.Instance.Log("commandMapping with name '" + commandName + "' not found.", DratanorLogging.LoggingType.ERROR);
-        throw new MappingException("CommandMapping with name '" + commandName + "' not found.");
-      }
-
-      return mapping;
     }
 
     /// <summary>

@@ -136,15 +136,16 @@ namespace Dratanor.Mapping
             string foreignKey = fieldMap.ForeignKey;
             string relationship = fieldMap.Relationship;
 
-            // A many-to-many subclass is loaded only once per type.
+            // A many-to-many subclass is not loaded again inside its own load, which would recurse
+            // without end.
             if (relationship.ToUpper() == "MANY-TO-MANY")
             {
               // The key is the loaded type's full name plus the subclass name. It stays in the
-              // table until ClearCache, so later builds of the same type skip this subclass.
+              // table while this subclass loads, so nested builds of the same type skip it.
               if (ManyToMany.ContainsKey(loadObject.GetType().FullName + Subclass))
               {
-                // This break leaves the whole field loop for this object, not just this field.
-                break;
+                // Only this field is skipped; the object's later fields are still set.
+                continue;
               }
               else
               {
@@ -239,6 +240,8 @@ namespace Dratanor.Mapping
                 DratanorLogging.Instance.Log("ObjectFactory::buildObject error: Property " + propertyName + " not found", DratanorLogging.LoggingType.ERROR);
               }
             }
+            // Loaded: the next object of this type gets its own many-to-many list.
+            ManyToMany.Remove(loadObject.GetType().FullName + Subclass);
           }
           else
           {
@@ -303,8 +306,8 @@ namespace Dratanor.Mapping
                     pi.SetValue(loadObject, sqlDateTimeVar, null);
                     break;
                   default:
-                    // An unknown FieldType throws here. The catch below logs it and returns the
-                    // object partly filled.
+                    // An unknown FieldType throws here. The catch below logs it and raises a
+                    // MappingException.
                     throw new Exception("Invalid SqlDateType specified: " + nullableType);
                 }
                 continue;
@@ -351,9 +354,9 @@ namespace Dratanor.Mapping
       }
       catch (Exception ex)
       {
-        // Every error is logged and swallowed. The caller gets whatever was set before the
-        // failure, or null if creation failed.
+        // Every error is logged and raised, so no partly filled object reaches the results.
         DratanorLogging.Instance.Log("ObjectFactory::buildObject error: " + ex.Message, DratanorLogging.LoggingType.ERROR);
+        throw new MappingException("ObjectFactory::buildObject error: " + ex.Message);
       }
 
       return loadObject;
@@ -686,7 +689,7 @@ namespace Dratanor.Mapping
     // Tear down the structure so it can be rebuilt
     internal void ClearCache()
     {
-      // Without this, a many-to-many subclass loaded once is skipped on every later build.
+      // Without this, a many-to-many subclass whose load failed is skipped on every later build.
       ManyToMany.Clear();
     }
 

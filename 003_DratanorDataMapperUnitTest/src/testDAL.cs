@@ -32,17 +32,18 @@ namespace Dratanor.DataMapper.UnitTest
             crit.CommandType = CommandType.StoredProcedure;
             crit.AddParameter("@CustomerID", "ALFKI");
 
-            // The reader is never closed here, so its connection stays open until the mapper or
-            // the collector releases it.
-            IDataReader result = mapper.ExecuteReader(crit);
-            
-            while (result.Read())
+            // Disposing the reader closes it and, through CommandBehavior.CloseConnection, its
+            // connection, also when reading a column throws.
+            using (IDataReader result = mapper.ExecuteReader(crit))
             {
-                Console.Write("\tCustomer ID: " + result["CustomerId"]);
-                // The procedure must return an OrderID column alongside the customer columns, or
-                // the indexer throws.
-                Console.Write("\tOrderID: " + result["OrderID"]);
-                Console.Write(Environment.NewLine);
+                while (result.Read())
+                {
+                    Console.Write("\tCustomer ID: " + result["CustomerId"]);
+                    // The procedure must return an OrderID column alongside the customer columns, or
+                    // the indexer throws.
+                    Console.Write("\tOrderID: " + result["OrderID"]);
+                    Console.Write(Environment.NewLine);
+                }
             }
         }
 

@@ -56,7 +56,8 @@ namespace Dratanor.DataMapper.UnitTest
 
         /// <summary>
         /// Rows are grouped into parents by contiguous runs of the class key; a subclass with a key
-        /// takes one row per change of that key, and a lazy root subclass is not loaded.
+        /// takes one row per change of that key, a lazy root subclass is not loaded, and a
+        /// many-to-many subclass is loaded for each parent.
         /// </summary>
         [Test]
         public void testGroupingAndLazyLoad()
@@ -92,6 +93,14 @@ namespace Dratanor.DataMapper.UnitTest
             customer.AddClassField(new PropertyMapping("Orders", null, "", order.ClassName, "OrderID", "", "ONE-TO-MANY", true, "ROOT"));
             customers = ObjectFactory.Instance.BuildGroupedCollections<Customer>(rows, customer);
             Assert.AreEqual(0, customers[0].Orders.Count);
+
+            // every parent gets its many-to-many list, and the fields after that list are still set
+            customer.ClassFields.Clear();
+            customer.AddClassField(new PropertyMapping("Orders", null, "", order.ClassName, "OrderID", "", "MANY-TO-MANY", false, "ROOT"));
+            customer.AddClassField(new PropertyMapping("CustomerID", "CustomerID", "", "", "", "", "", false, "ROOT"));
+            customers = ObjectFactory.Instance.BuildGroupedCollections<Customer>(rows, customer);
+            Assert.AreEqual("B", customers[1].CustomerID);
+            Assert.AreEqual(3, ((Order)customers[1].Orders[0]).OrderID);
         }
     }
 }
