@@ -15,3 +15,7 @@ CREATE TABLE product (
 CREATE TABLE supplier (id INT NOT NULL AUTO_INCREMENT PRIMARY KEY, name VARCHAR(40) NOT NULL);
 CREATE VIEW product_list AS SELECT p.name, c.title FROM product p JOIN category c ON c.id = p.category_id;
 INSERT INTO category (title) VALUES ('Beverages'), ('Condiments');
+-- A same-named table in another database; Step4 reads none of its columns or keys.
+DROP DATABASE IF EXISTS spgen_other;
+CREATE DATABASE spgen_other;
+CREATE TABLE spgen_other.product (name VARCHAR(40) NOT NULL PRIMARY KEY, note VARCHAR(40) NOT NULL);

@@ -97,14 +97,18 @@ namespace ZenbeVel.SPGen
 		}
 
 		/// <summary>
-		/// Validation errors are shown in a dialog and swallowed, so saving and moving on to the
-		/// next step still happen after a failed check.
+		/// Validation errors are shown in a dialog; after a failed check nothing is saved and the
+		/// step stays.
 		/// </summary>
 		protected override void OnNext()
 		{
 			this.Cursor = Cursors.WaitCursor;
 
-			this.ValidateInput();
+			if (!this.ValidateInput())
+			{
+				this.Cursor = Cursors.Default;
+				return;
+			}
 			this.SaveConfiguration();
 
 			this.Cursor = Cursors.Default;
@@ -170,9 +174,9 @@ namespace ZenbeVel.SPGen
 
 		/// <summary>
 		/// Sets the type flags only to true, never to false, so a flag set earlier is still on
-		/// after the selection changes.
+		/// after the selection changes. Returns false after showing a failed check.
 		/// </summary>
-		public void ValidateInput()
+		public bool ValidateInput()
 		{           
 			try 
 			{
@@ -182,6 +186,7 @@ namespace ZenbeVel.SPGen
 				this.catalogName = textBoxCatalog.Text.Trim();
 				this.userName = textBoxLogin.Text;
 				this.password = textBoxPassword.Text;
+				this.UseWindowsAuth = false;
 
 				if (radioButtonSQL.Checked)
 				{
@@ -240,11 +245,13 @@ namespace ZenbeVel.SPGen
 					if (this.UserName.Length <= 0)
 						throw new Exception("User ID is empty. Cannot connect.");				
 				}
+				return true;
 			}
 			catch(Exception ex)
 			{
 				frmException formEx = new frmException(ex);
 				formEx.ShowDialog();
+				return false;
 			}
 		}
 

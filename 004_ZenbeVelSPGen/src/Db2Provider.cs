@@ -83,9 +83,7 @@ namespace ZenbeVel.SPGen
 						" ORDER BY TABLE_NAME ASC" ;
 					break;
 				case SchemaObjectType.View:
-					// The schema column is aliased TABEL_SCHEMA here, unlike the table query, so
-					// readers looking for TABLE_SCHEMA will not find it in view results.
-					strCommand = @"SELECT TABNAME AS TABLE_NAME, TABSCHEMA as TABEL_SCHEMA FROM SYSCAT.TABLES WHERE TYPE = 'V' AND DEFINER != 'SYSIBM' " +
+					strCommand = @"SELECT TABNAME AS TABLE_NAME, TABSCHEMA as TABLE_SCHEMA FROM SYSCAT.TABLES WHERE TYPE = 'V' AND DEFINER != 'SYSIBM' " +
 						" ORDER BY TABLE_NAME ASC" ;					
 					break;
 				case SchemaObjectType.Column:

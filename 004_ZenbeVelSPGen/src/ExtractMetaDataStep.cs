@@ -443,7 +443,7 @@ namespace ZenbeVel.SPGen
 				{
 					sb.Append(input.Substring(0, (int)arrPlace[0]));
 				}
-				for(int i = 0; i < arrPlace.Count; i = i + 2)
+				for(int i = 0; i + 1 < arrPlace.Count; i = i + 2)
 				{
 					// Distance between an opening and a closing marker. The token is one character
 					// shorter because it starts after the opening '%'.
@@ -554,7 +554,7 @@ namespace ZenbeVel.SPGen
 				// data_length.
 				if(column.DataType.ToLower() == "nvarchar" || column.DataType.ToLower() == "nchar")
 				{
-					if(dt.Rows[j]["length"] != null)
+					if(dt.Rows[j]["length"] != System.DBNull.Value)
 					{
 						column.Length = dt.Rows[j]["length"].ToString();
 					}

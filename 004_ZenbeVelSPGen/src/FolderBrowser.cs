@@ -183,9 +183,10 @@ namespace ZenbeVel.SPGen
 	{
 	  get
 	  {
-		// Reading the path demands PathDiscovery for it, so a caller without that permission gets
-		// a SecurityException instead of the path.
-		new FileIOPermission(FileIOPermissionAccess.PathDiscovery, this._directoryPath).Demand();
+		// Reading a picked path demands PathDiscovery for it, so a caller without that permission
+		// gets a SecurityException instead of the path. Before any pick the path is empty.
+		if (this._directoryPath.Length > 0)
+			new FileIOPermission(FileIOPermissionAccess.PathDiscovery, this._directoryPath).Demand();
 		return this._directoryPath;
 	  }
 	}

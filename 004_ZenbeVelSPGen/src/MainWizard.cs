@@ -74,139 +74,146 @@ namespace ZenbeVel.SPGen
 			// With the resolver cleared, external DTDs and entities are not fetched while reading
 			// the settings file.
 			reader.XmlResolver = null;
-			while (reader.Read())
+			try
 			{
-				switch (reader.NodeType)
+				while (reader.Read())
 				{
-					case XmlNodeType.Element:
-						switch (reader.LocalName.ToUpper())
-						{
-							case "DATABASE":
-								// A setting element that appears before any database element would
-								// dereference a null currentDatabase and throw.
-								currentDatabase = new Database();
-								currentDatabase.DatabaseType = reader.GetAttribute("type");
-								break;
-							case "DATABASENAME":
-								currentItem = "DATABASENAME";
-								break;
-							case "SERVICENAME":
-								currentItem = "SERVICENAME";
-								break;
-							case "LOGINNAME":
-								currentItem = "LOGINNAME";
-								break;
-							case "PASSWORD":
-								currentItem = "PASSWORD";
-								break;
-							case "PREFIX":
-								currentItem = "PREFIX";
-								break;
-							case "SUFFIX":
-								currentItem = "SUFFIX";
-								break;
-							case "PROCEDURE":
-								String currentType = reader.GetAttribute("type");
-								// A procedure element without a type attribute makes GetAttribute
-								// return null, so ToUpper throws here; an unknown type is ignored.
-								switch (currentType.ToUpper())
-								{
-									case "INSERT":
-										currentItem = "INSERT";
-										break;
-									case "UPDATE":
-										currentItem = "UPDATE";
-										break;
-									case "DELETE":
-										currentItem = "DELETE";
-										break;
-									case "READ":
-										currentItem = "READ";
-										break;
-									case "READALL":
-										currentItem = "READALL";
-										break;
-									case "READALLBYFK":
-										currentItem = "READALLBYFK";
-										break;
-									case "VIEW":
-										currentItem = "VIEW";
-										break;
-								}
-								break;
-						}
-						break;
-					case XmlNodeType.Text:
-						switch (currentItem)
-						{
-							case "DATABASENAME":
-								currentDatabase.DatabaseName = reader.Value;
-								currentItem = String.Empty;
-								break;
-							case "SERVICENAME":
-								currentDatabase.ServiceName = reader.Value;
-								currentItem = String.Empty;
-								break;
-							case "LOGINNAME":
-								currentDatabase.LoginName = reader.Value;
-								currentItem = String.Empty;
-								break;
-							case "PASSWORD":
-								currentDatabase.Password = reader.Value;
-								currentItem = String.Empty;
-								break;
-							case "PREFIX":
-								currentDatabase.Prefix = reader.Value;
-								currentItem = String.Empty;
-								break;
-							case "SUFFIX":
-								currentDatabase.Suffix = reader.Value;
-								currentItem = String.Empty;
-								break;
-							case "INSERT":
-								currentDatabase.InsertProc = reader.Value;
-								currentItem = String.Empty;
-								break;
-							case "UPDATE":
-								currentDatabase.UpdateProc = reader.Value;
-								currentItem = String.Empty;
-								break;
-							case "DELETE":
-								currentDatabase.DeleteProc = reader.Value;
-								currentItem = String.Empty;
-								break;
-							case "READ":
-								currentDatabase.ReadProc = reader.Value;
-								currentItem = String.Empty;
-								break;
-							case "READALL":
-								currentDatabase.ReadAllProc = reader.Value;
-								currentItem = String.Empty;
-								break;
-							case "READALLBYFK":
-								currentDatabase.ReadByFKProc = reader.Value;
-								currentItem = String.Empty;
-								break;
-							case "VIEW":
-								currentDatabase.ViewProc = reader.Value;
-								currentItem = String.Empty;
-								break;
-						}
-						break;
-					case XmlNodeType.EndElement:
-						switch (reader.Name.ToUpper())
-						{
-							case "DATABASE":
-								// Hashtable.Add throws on a duplicate key, so two database
-								// elements with the same type abort loading, as does a missing
-								// type attribute (null key).
-								databases.Add(currentDatabase.DatabaseType, currentDatabase);
-								break;
-						}
-						break;
+					switch (reader.NodeType)
+					{
+						case XmlNodeType.Element:
+							switch (reader.LocalName.ToUpper())
+							{
+								case "DATABASE":
+									// A setting element that appears before any database element would
+									// dereference a null currentDatabase and throw.
+									currentDatabase = new Database();
+									currentDatabase.DatabaseType = reader.GetAttribute("type");
+									break;
+								case "DATABASENAME":
+									currentItem = "DATABASENAME";
+									break;
+								case "SERVICENAME":
+									currentItem = "SERVICENAME";
+									break;
+								case "LOGINNAME":
+									currentItem = "LOGINNAME";
+									break;
+								case "PASSWORD":
+									currentItem = "PASSWORD";
+									break;
+								case "PREFIX":
+									currentItem = "PREFIX";
+									break;
+								case "SUFFIX":
+									currentItem = "SUFFIX";
+									break;
+								case "PROCEDURE":
+									String currentType = reader.GetAttribute("type");
+									// A procedure element without a type attribute makes GetAttribute
+									// return null, so ToUpper throws here; an unknown type is ignored.
+									switch (currentType.ToUpper())
+									{
+										case "INSERT":
+											currentItem = "INSERT";
+											break;
+										case "UPDATE":
+											currentItem = "UPDATE";
+											break;
+										case "DELETE":
+											currentItem = "DELETE";
+											break;
+										case "READ":
+											currentItem = "READ";
+											break;
+										case "READALL":
+											currentItem = "READALL";
+											break;
+										case "READALLBYFK":
+											currentItem = "READALLBYFK";
+											break;
+										case "VIEW":
+											currentItem = "VIEW";
+											break;
+									}
+									break;
+							}
+							break;
+						case XmlNodeType.Text:
+							switch (currentItem)
+							{
+								case "DATABASENAME":
+									currentDatabase.DatabaseName = reader.Value;
+									currentItem = String.Empty;
+									break;
+								case "SERVICENAME":
+									currentDatabase.ServiceName = reader.Value;
+									currentItem = String.Empty;
+									break;
+								case "LOGINNAME":
+									currentDatabase.LoginName = reader.Value;
+									currentItem = String.Empty;
+									break;
+								case "PASSWORD":
+									currentDatabase.Password = reader.Value;
+									currentItem = String.Empty;
+									break;
+								case "PREFIX":
+									currentDatabase.Prefix = reader.Value;
+									currentItem = String.Empty;
+									break;
+								case "SUFFIX":
+									currentDatabase.Suffix = reader.Value;
+									currentItem = String.Empty;
+									break;
+								case "INSERT":
+									currentDatabase.InsertProc = reader.Value;
+									currentItem = String.Empty;
+									break;
+								case "UPDATE":
+									currentDatabase.UpdateProc = reader.Value;
+									currentItem = String.Empty;
+									break;
+								case "DELETE":
+									currentDatabase.DeleteProc = reader.Value;
+									currentItem = String.Empty;
+									break;
+								case "READ":
+									currentDatabase.ReadProc = reader.Value;
+									currentItem = String.Empty;
+									break;
+								case "READALL":
+									currentDatabase.ReadAllProc = reader.Value;
+									currentItem = String.Empty;
+									break;
+								case "READALLBYFK":
+									currentDatabase.ReadByFKProc = reader.Value;
+									currentItem = String.Empty;
+									break;
+								case "VIEW":
+									currentDatabase.ViewProc = reader.Value;
+									currentItem = String.Empty;
+									break;
+							}
+							break;
+						case XmlNodeType.EndElement:
+							switch (reader.Name.ToUpper())
+							{
+								case "DATABASE":
+									// Hashtable.Add throws on a duplicate key, so two database
+									// elements with the same type abort loading, as does a missing
+									// type attribute (null key).
+									databases.Add(currentDatabase.DatabaseType, currentDatabase);
+									break;
+							}
+							break;
+					}
 				}
 			}
-			reader.Close();
+			finally
+			{
+				// Closed also when a malformed or duplicate entry stops the loading.
+				reader.Close();
+			}
 		}
 
 		/// <summary>

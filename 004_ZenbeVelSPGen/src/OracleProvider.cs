@@ -122,7 +122,8 @@ namespace ZenbeVel.SPGen
 							"and rownum = 1), "+
 						"'U', 1, 0) as HasUniqueConstraint, "+
 						"DECODE((select sequence_name from all_sequences where sequence_owner = '" + databaseName.ToUpper() + "' and rownum = 1), null, 0, 0) as IsIdentity "+
-						"FROM all_tab_columns WHERE all_tab_columns.table_name = '" + resultFromListTable.ToUpper() + "'";					
+						"FROM all_tab_columns WHERE all_tab_columns.table_name = '" + resultFromListTable.ToUpper() + "' " +
+						"AND all_tab_columns.owner = '" + databaseName.ToUpper() + "'";					
 					break;
 				default:
 					strCommand = null;

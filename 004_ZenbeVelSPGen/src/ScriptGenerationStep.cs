@@ -138,10 +138,9 @@ namespace ZenbeVel.SPGen
 			}
 			catch(Exception sp_exp)
 			{
-				// The dialog is shown from the worker thread; afterwards the wizard still moves on
-				// to Step7.
-				frmException fe=new frmException(sp_exp);
-				fe.ShowDialog();
+				// The dialog is shown on the UI thread, owned by the wizard; afterwards the wizard
+				// still moves on to Step7.
+				this.Invoke(new MethodInvoker(delegate { new frmException(sp_exp).ShowDialog(Wizard); }));
 			}
 		}
 

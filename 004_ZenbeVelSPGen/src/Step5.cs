@@ -358,6 +358,8 @@ namespace ZenbeVel.SPGen
 			// "Table" are shorter.
 			if(tvTables.SelectedNode.Tag.ToString().Length==36)
 			{
+				// Unticked as well as hidden, so Save gives no other procedure this one's sequence.
+				chkSequence.Checked=false;
 				chkSequence.Visible=false;
 				cmbSequence.Visible=false;
 				btnSave.Enabled=true;
@@ -456,6 +458,12 @@ namespace ZenbeVel.SPGen
 		}
 		private void btnSave_Click(object sender, System.EventArgs e)
 		{
+			// A ticked sequence box needs a sequence; the procedure stays as it is until one is picked.
+			if((sp2.IsOracle || sp2.IsPostgres) && chkSequence.Checked && cmbSequence.SelectedItem==null)
+			{
+				MessageBox.Show(this, "Select the sequence that fills the key column.", "Sequence", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return;
+			}
 			// The procedure is removed and then added back under the same guid, since adding while
 			// the key is still present would fail.
 			StoredProcedure sp=GetStoredProcedure(ProcedureEditStep.procGuid);

@@ -63,8 +63,7 @@ namespace ZenbeVel.SPGen
 			{
 				throw new System.ApplicationException("Step5 of the wizard wasn't really step5");
 			}
-			// Null when Step6 failed before any scripts were recorded, in which case the loop
-			// below throws.
+			// Null when Step6 failed before any scripts were recorded; the list is then empty.
 			fileName=Step5.GeneratedScripts;
 			StringBuilder sb=new StringBuilder();
 			sb.Append("SQL script files were created in following directory:\r\n");
@@ -72,7 +71,7 @@ namespace ZenbeVel.SPGen
 			sb.Append(Step5.SQLOutPath);
 			sb.Append("\r\n\r\n");
 			sb.Append("-The following SQL scripts were generated:\r\n\r\n");
-			for(int i=0;i<fileName.Count;i++)
+			for(int i=0;fileName!=null && i<fileName.Count;i++)
 			{
 				sb.Append(fileName[i] + "\r\n");	
 			}			

@@ -310,10 +310,22 @@ namespace ZenbeVel.SPGen
 		/// <param name="e"></param>
 		private void step3_ValidateStep(object sender, CancelEventArgs e)
 		{
+			// Without a provider, loading failed before one was made: there is nothing to pick from.
+			if (objData == null)
+			{
+				e.Cancel = true;
+				return;
+			}
 			this.Cursor = Cursors.WaitCursor;
-			// Populate the User's Selections into the Database Object
-			GetDatabase();
-			this.Cursor = Cursors.Default;
+			try
+			{
+				// Populate the User's Selections into the Database Object
+				GetDatabase();
+			}
+			finally
+			{
+				this.Cursor = Cursors.Default;
+			}
 		}
 		/// <summary>
 		/// This function populates table in two grids of the step depending on the option selected

@@ -184,9 +184,10 @@ namespace ZenbeVel.SPGen
 		{
 			get
 			{
-				// Every read demands path discovery for the stored path. A caller without it gets
-				// a SecurityException instead of the path.
-				new FileIOPermission( FileIOPermissionAccess.PathDiscovery , m_directoryPath ).Demand();
+				// Every read of a picked path demands path discovery for it. A caller without it
+				// gets a SecurityException instead of the path. Before any pick the path is empty.
+				if( m_directoryPath.Length > 0 )
+					new FileIOPermission( FileIOPermissionAccess.PathDiscovery , m_directoryPath ).Demand();
 				return m_directoryPath;
 			}
 		}

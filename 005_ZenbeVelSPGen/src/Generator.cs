@@ -666,9 +666,9 @@ namespace ZenbeVel.SPGen
 			}
 			catch(Exception ex)
 			{
-				// The wizard still moves to Step7 after this dialog closes.
-				frmException exceptionForm = new frmException(ex);
-				exceptionForm.ShowDialog();
+				// Shown on the UI thread, owned by the wizard. The wizard still moves to Step7 after
+				// this dialog closes.
+				this.Invoke(new MethodInvoker(delegate { new frmException(ex).ShowDialog(Wizard); }));
 			}
 		}
 

@@ -85,153 +85,158 @@ namespace ZenbeVel.SPGen
 			XmlTextReader reader = new XmlTextReader("Configuration.xml");		
 			// With no resolver, external DTDs and entities are never fetched.
 			reader.XmlResolver = null;
-			while (reader.Read())
+			try
 			{
-				string strAttr;
-
-				// Get the node type.
-				XmlNodeType nType = reader.NodeType;
-
-				// If the node has value
-				switch (nType)
+				while (reader.Read())
 				{
-					case XmlNodeType.Element:
-						// Element names match regardless of case.
-						switch(reader.LocalName.ToUpper())
-						{
-							case "DATABASE":
-								// Each DATABASE element starts a new Database. The child elements
-								// that follow fill in whichever Database was created last.
-								db = new Database();
-								db.DatabaseType = reader.GetAttribute("type");
-								break;
-							case "DATABASENAME":
-								strElementType = "DATABASENAME";
-								break;
-							case "SERVICENAME":
-								strElementType = "SERVICENAME";
-								break;
-							case "LOGINNAME":
-								strElementType = "LOGINNAME";
-								break;
-							case "PASSWORD":
-								strElementType = "PASSWORD";
-								break;
-							case "PREFIX":
-								strElementType = "PREFIX";
-								break;
-							case "SUFFIX":
-								strElementType = "SUFFIX";
-								break;
-							case "PROCEDURE":
-								// A PROCEDURE element must carry a type attribute. Types not
-								// listed below leave strElementType unchanged.
-								strAttr = reader.GetAttribute("type");
-								switch(strAttr.ToUpper())
-								{
-									case "INSERT":
-										strElementType = "INSERT";
-										break;
-									case "UPDATE":
-										strElementType = "UPDATE";
-										break;
-									case "DELETE":
-										strElementType = "DELETE";
-										break;
-									case "READ":
-										strElementType = "READ";
-										break;
-									case "READALL":
-										strElementType = "READALL";
-										break;
-									case "READALLBYFK":
-										strElementType = "READALLBYFK";
-										break;
-									case "VIEW":
-										strElementType = "VIEW";
-										break;
-								};
-								break;
-						};					
-						break;
-					case XmlNodeType.Text:
-						// Text goes to the field named by the last recognized element, and the
-						// marker is then cleared so that later text is not misassigned. An empty
-						// element produces no Text node, so its field keeps its default.
-						switch(strElementType)
-						{
-							case "DATABASENAME":
-								db.DatabaseName = reader.Value;
-								strElementType=string.Empty;
-								break;
-							case "SERVICENAME":
-								db.ServiceName = reader.Value;
-								strElementType=string.Empty;
-								break;
-							case "LOGINNAME":
-								db.LoginName = reader.Value;
-								strElementType=string.Empty;
-								break;
-							case "PASSWORD":
-								db.Password = reader.Value;
-								strElementType=string.Empty;
-								break;
-							case "PREFIX":
-								db.Prefix = reader.Value;
-								strElementType=string.Empty;
-								break;
-							case "SUFFIX":
-								db.Suffix = reader.Value;
-								strElementType=string.Empty;
-								break;
-							case "INSERT":
-								db.InsertProc = reader.Value;
-								strElementType=string.Empty;
-								break;
-							case "UPDATE":
-								db.UpdateProc = reader.Value;
-								strElementType=string.Empty;
-								break;
-							case "DELETE":
-								db.DeleteProc = reader.Value;
-								strElementType=string.Empty;
-								break;
-							case "READ":
-								db.ReadProc = reader.Value;
-								strElementType=string.Empty;
-								break;
-							case "READALL":
-								db.ReadAllProc = reader.Value;
-								strElementType=string.Empty;
-								break;
-							case "READALLBYFK":
-								db.ReadByFKProc = reader.Value;
-								strElementType=string.Empty;
-								break;
-							case "VIEW":
-								db.ViewProc = reader.Value;
-								strElementType=string.Empty;
-								break;
-						}
-						break;
-					case XmlNodeType.EndElement:
-						string strEndTag = reader.Name.ToUpper();
-						switch(strEndTag)
-						{
-							case "DATABASE":
-								// The database is keyed by its type attribute. A duplicate type
-								// throws, and a missing one throws ArgumentNullException.
-								htDatabase.Add(db.DatabaseType,db);
-								break;
-						}
-						break;
-					case XmlNodeType.Attribute:						  
-						break;
+					string strAttr;
+
+					// Get the node type.
+					XmlNodeType nType = reader.NodeType;
+
+					// If the node has value
+					switch (nType)
+					{
+						case XmlNodeType.Element:
+							// Element names match regardless of case.
+							switch(reader.LocalName.ToUpper())
+							{
+								case "DATABASE":
+									// Each DATABASE element starts a new Database. The child elements
+									// that follow fill in whichever Database was created last.
+									db = new Database();
+									db.DatabaseType = reader.GetAttribute("type");
+									break;
+								case "DATABASENAME":
+									strElementType = "DATABASENAME";
+									break;
+								case "SERVICENAME":
+									strElementType = "SERVICENAME";
+									break;
+								case "LOGINNAME":
+									strElementType = "LOGINNAME";
+									break;
+								case "PASSWORD":
+									strElementType = "PASSWORD";
+									break;
+								case "PREFIX":
+									strElementType = "PREFIX";
+									break;
+								case "SUFFIX":
+									strElementType = "SUFFIX";
+									break;
+								case "PROCEDURE":
+									// A PROCEDURE element must carry a type attribute. Types not
+									// listed below leave strElementType unchanged.
+									strAttr = reader.GetAttribute("type");
+									switch(strAttr.ToUpper())
+									{
+										case "INSERT":
+											strElementType = "INSERT";
+											break;
+										case "UPDATE":
+											strElementType = "UPDATE";
+											break;
+										case "DELETE":
+											strElementType = "DELETE";
+											break;
+										case "READ":
+											strElementType = "READ";
+											break;
+										case "READALL":
+											strElementType = "READALL";
+											break;
+										case "READALLBYFK":
+											strElementType = "READALLBYFK";
+											break;
+										case "VIEW":
+											strElementType = "VIEW";
+											break;
+									};
+									break;
+							};					
+							break;
+						case XmlNodeType.Text:
+							// Text goes to the field named by the last recognized element, and the
+							// marker is then cleared so that later text is not misassigned. An empty
+							// element produces no Text node, so its field keeps its default.
+							switch(strElementType)
+							{
+								case "DATABASENAME":
+									db.DatabaseName = reader.Value;
+									strElementType=string.Empty;
+									break;
+								case "SERVICENAME":
+									db.ServiceName = reader.Value;
+									strElementType=string.Empty;
+									break;
+								case "LOGINNAME":
+									db.LoginName = reader.Value;
+									strElementType=string.Empty;
+									break;
+								case "PASSWORD":
+									db.Password = reader.Value;
+									strElementType=string.Empty;
+									break;
+								case "PREFIX":
+									db.Prefix = reader.Value;
+									strElementType=string.Empty;
+									break;
+								case "SUFFIX":
+									db.Suffix = reader.Value;
+									strElementType=string.Empty;
+									break;
+								case "INSERT":
+									db.InsertProc = reader.Value;
+									strElementType=string.Empty;
+									break;
+								case "UPDATE":
+									db.UpdateProc = reader.Value;
+									strElementType=string.Empty;
+									break;
+								case "DELETE":
+									db.DeleteProc = reader.Value;
+									strElementType=string.Empty;
+									break;
+								case "READ":
+									db.ReadProc = reader.Value;
+									strElementType=string.Empty;
+									break;
+								case "READALL":
+									db.ReadAllProc = reader.Value;
+									strElementType=string.Empty;
+									break;
+								case "READALLBYFK":
+									db.ReadByFKProc = reader.Value;
+									strElementType=string.Empty;
+									break;
+								case "VIEW":
+									db.ViewProc = reader.Value;
+									strElementType=string.Empty;
+									break;
+							}
+							break;
+						case XmlNodeType.EndElement:
+							string strEndTag = reader.Name.ToUpper();
+							switch(strEndTag)
+							{
+								case "DATABASE":
+									// The database is keyed by its type attribute. A duplicate type
+									// throws, and a missing one throws ArgumentNullException.
+									htDatabase.Add(db.DatabaseType,db);
+									break;
+							}
+							break;
+						case XmlNodeType.Attribute:						  
+							break;
+					}
 				}
 			}
-			
-			// Close and clean up the XmlTextReader
-			reader.Close();
+			finally
+			{
+				// Close and clean up the XmlTextReader, also when parsing throws
+				reader.Close();
+			}
 		}
 		
 		/// <summary>

@@ -52,6 +52,8 @@ namespace ZenbeVel.SPGen
 		private Database db = new Database();
 		private System.ComponentModel.IContainer components;
 		static string storedProcGuid;
+		// the table that Save took the procedure out of, and puts it back into
+		private Table storedProcTable;
 		private System.Windows.Forms.TreeView tvTables;
 		private ConnectionStep step2;
 		private System.Windows.Forms.ImageList imgTree;
@@ -475,6 +477,8 @@ namespace ZenbeVel.SPGen
 			// change nothing.
 			if(tvTables.SelectedNode.Tag.ToString().Length == 36)
 			{
+				// Unticked as well as hidden, so Save gives no other procedure this one's sequence.
+				chkSequence.Checked = false;
 				chkSequence.Visible = false;
 				cmbSequence.Visible = false;
 				btnSave.Enabled = true;
@@ -557,6 +561,7 @@ namespace ZenbeVel.SPGen
 				strProc = (StoredProcedure)table.StoredProcedures[procGuid];
 				if(strProc != null)
 				{
+					storedProcTable = table;
 					table.StoredProcedures.Remove(procGuid);
 					break;
 				}
@@ -568,9 +573,8 @@ namespace ZenbeVel.SPGen
 		{
 			foreach(Table table in db.Tables)
 			{
-				// Matching is by table name only, without schema, so two schemas with the same
-				// table name both go to the first match.
-				if(table.TableName == storedProc.TableName)
+				// The table it was taken out of, so a same-named table of another schema keeps its own.
+				if(table == storedProcTable)
 				{
 					table.StoredProcedures.Add(procGuid, storedProc);
 					break;
@@ -581,6 +585,12 @@ namespace ZenbeVel.SPGen
 		// update stored procedure on databse structure
 		private void btnSave_Click(object sender, System.EventArgs e)
 		{
+			// A ticked sequence box needs a sequence; the procedure stays as it is until one is picked.
+			if((step2.IsOracle || step2.IsPostgres) && chkSequence.Checked && cmbSequence.SelectedItem == null)
+			{
+				MessageBox.Show(this, "Select the sequence that fills the key column.", "Sequence", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return;
+			}
 			StoredProcedure oStoredProc = getStoredProc(storedProcGuid);
 
 			// The procedure is taken out of its table's list and added back after editing, keyed

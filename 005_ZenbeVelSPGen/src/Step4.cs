@@ -502,9 +502,8 @@ namespace ZenbeVel.SPGen{
 			{   
 				if((int)percentPos[0] != 0) spName.Append(rule.Substring(0, (int)percentPos[0]));
 
-				// Steps two % positions at a time, so an odd number of % signs makes
-				// percentPos[i+1] go past the end of the list on the last pair.
-				for(int i=0; i<percentPos.Count; i+=2)
+				// Steps two % positions at a time; a last % without a partner encloses no token.
+				for(int i=0; i+1<percentPos.Count; i+=2)
 				{
 					int k = (int)percentPos[i+1]-(int)percentPos[i];
 					string str = rule.Substring((int)percentPos[i] + 1, k - 1);
@@ -610,16 +609,15 @@ namespace ZenbeVel.SPGen{
 					if( (c.DataType.ToLower() == "nvarchar") || (c.DataType.ToLower() == "nchar")
 						|| (c.DataType.ToLower() == "varchar") || (c.DataType.ToLower() == "char"))
 					{
-						if(dt.Rows[i]["length"] != null)
+						if(dt.Rows[i]["length"] != System.DBNull.Value)
 						{
 							c.Length = dt.Rows[i]["length"].ToString();
 						}
 					}
 					if( (c.DataType.ToLower() == "varbinary") || (c.DataType.ToLower() == "nvarchar"))
 					{
-						// A length of -1 marks a max-sized type. Here it applies to varbinary and
-						// nvarchar. The later copies of this check in GetDatabase test only
-						// varbinary.
+						// A length of -1 marks a max-sized type. It applies to varbinary and
+						// nvarchar, here and in the copies of this check in GetDatabase.
 						if(dt.Rows[i]["length"].ToString() == "-1")
 						{
 							c.Length = "max";
@@ -746,12 +744,12 @@ namespace ZenbeVel.SPGen{
 						if( (c.DataType.ToLower() == "nvarchar") || (c.DataType.ToLower() == "nchar")
 							|| (c.DataType.ToLower() == "varchar") || (c.DataType.ToLower() == "char"))
 						{
-							if(dt.Rows[i]["length"] != null)
+							if(dt.Rows[i]["length"] != System.DBNull.Value)
 							{
 								c.Length = dt.Rows[i]["length"].ToString();
 							}
 						}
-						if( (c.DataType.ToLower() == "varbinary") && dt.Rows[i]["length"].ToString() == "-1")
+						if( (c.DataType.ToLower() == "varbinary" || c.DataType.ToLower() == "nvarchar") && dt.Rows[i]["length"].ToString() == "-1")
 						{
 							c.Length = "max";
 						}
@@ -778,11 +776,9 @@ namespace ZenbeVel.SPGen{
 				    
                         string readbyFKProc = String.Empty;
 
-                        // The read-by-FK name uses the configured _databaseFormat.Prefix, not
-                        // txtPrefix.Text, so the prefix the user edits does not apply to these
-                        // names.
+                        // The read-by-FK name takes the prefix the user edits, like the other names.
                         readbyFKProc = GetSPName(ReplaceSPName(_databaseFormat.ReadByFKProc,
-                            item.Text.ToString(),ckey.Name), _databaseFormat.Prefix, _databaseFormat.Suffix);
+                            item.Text.ToString(),ckey.Name), txtPrefix.Text, _databaseFormat.Suffix);
  
                         StoredProcedure spSelectByFK = new StoredProcedure(readbyFKProc, 
                             "READALLFK", item.Text.ToString(), GetGUID());
@@ -805,12 +801,12 @@ namespace ZenbeVel.SPGen{
                                 if( (c.DataType.ToLower() == "nvarchar") || (c.DataType.ToLower() == "nchar")
                                     || (c.DataType.ToLower() == "varchar") || (c.DataType.ToLower() == "char"))
                                 {
-                                    if(dt.Rows[k]["length"] != null)
+                                    if(dt.Rows[k]["length"] != System.DBNull.Value)
                                     {
                                         c.Length = dt.Rows[k]["length"].ToString();
                                     }
                                 }
-                                if( (c.DataType.ToLower() == "varbinary") && dt.Rows[k]["length"].ToString() == "-1")
+                                if( (c.DataType.ToLower() == "varbinary" || c.DataType.ToLower() == "nvarchar") && dt.Rows[k]["length"].ToString() == "-1")
                                 {
                                     c.Length = "max";
                                 }

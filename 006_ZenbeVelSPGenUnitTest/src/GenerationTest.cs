@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Threading;
 using Dratanor.Mapping;
 using Npgsql;
 using NUnit.Framework;
@@ -117,6 +118,24 @@ namespace ZenbeVel.SPGen.UnitTest
 			Assert.AreEqual(4, load.ClassMapping.ClassFields.Count);
 			CommandDefinition byCategory = CommandMappingLoader.GetCommandMapping("product_READALLFK", "GenerationTest", "generatedMapping");
 			Assert.AreEqual("@category_id", ((ParameterMapping)byCategory.Parameters[0]).name);
+
+			// two requests that load one application's mapping at the same time both get it
+			for (int i = 0; i < 20; i++)
+			{
+				string application = "Concurrent" + i;
+				Exception failed = null;
+				ThreadStart request = delegate
+				{
+					try { CommandMappingLoader.GetCommandMapping("product.Load", application, "generatedMapping"); }
+					catch (Exception ex) { failed = ex; }
+				};
+				Thread first = new Thread(request), second = new Thread(request);
+				first.Start();
+				second.Start();
+				first.Join();
+				second.Join();
+				Assert.IsNull(failed, application);
+			}
 		}
 
 		/// <summary>

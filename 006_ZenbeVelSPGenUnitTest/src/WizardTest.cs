@@ -140,22 +140,60 @@ namespace ZenbeVel.SPGen.UnitTest
 			Assert.IsFalse(step3.Visible);
 		}
 
+		/// <summary>
+		/// Windows authentication holds only while its button is checked; an empty server shows the
+		/// error and keeps Step2 and the saved settings; once it is valid, Next saves the fields.
+		/// </summary>
 		[Test]
-		public void EmptyServerShowsErrorAndFieldsAreSaved()
+		public void EmptyServerStaysAtStep2AndValidFieldsAreSaved()
 		{
 			ConnectionStep step2 = OpenAtStep2();
+			Field<RadioButton>(step2, "radioButtonSQL").Checked = true;
+			Field<RadioButton>(step2, "radioButtonSystem").Checked = true;
+			Assert.IsTrue(step2.ValidateInput());
+			Assert.IsTrue(step2.UseWindowsAuth);
+			Field<RadioButton>(step2, "radioButtonSpecify").Checked = true;
+			Assert.IsTrue(step2.ValidateInput());
+			Assert.IsFalse(step2.UseWindowsAuth);
+
+			Field<RadioButton>(step2, "radioButtonMySQL").Checked = true;
 			Field<TextBox>(step2, "textBoxServer").Text = "";
 			Field<TextBox>(step2, "textBoxCatalog").Text = "othercatalog";
 			closedDialogs.Clear();
 			Next();
 			Until(() => closedDialogs.Contains("frmException"), 5);
 			Assert.Contains("frmException", closedDialogs);
-
+			Assert.IsTrue(step2.Visible);
 			XmlDocument config = new XmlDocument();
 			config.Load(Path.Combine(work, "Configuration.xml"));
-			XmlNode mysql = config.SelectSingleNode("/databases/database[@type='MySQL']");
-			Assert.AreEqual("", mysql["ServiceName"].InnerText);
-			Assert.AreEqual("othercatalog", mysql["DatabaseName"].InnerText);
+			Assert.AreEqual("127.0.0.1", config.SelectSingleNode("/databases/database[@type='MySQL']/ServiceName").InnerText);
+
+			Field<TextBox>(step2, "textBoxServer").Text = "127.0.0.1";
+			Next();
+			Assert.IsTrue(form.GetStep("Step3").Visible);
+			config.Load(Path.Combine(work, "Configuration.xml"));
+			Assert.AreEqual("othercatalog", config.SelectSingleNode("/databases/database[@type='MySQL']/DatabaseName").InnerText);
+		}
+
+		/// <summary>
+		/// Step6 fails on an output folder that is a file: the error is shown, and Step7 still shows
+		/// its summary, with no scripts. No folder is picked yet, and the browser's path is empty.
+		/// </summary>
+		[Test]
+		public void FailedGenerationStillShowsSummary()
+		{
+			Assert.AreEqual("", new FolderBrowser().DirectoryPath);
+			Assert.AreEqual("", new ShellFolderBrowser().DirectoryPath);
+			OpenAtStep2();
+			Next();
+			Next();
+			Field<TextBox>(form.GetStep("Step4"), "txtSQLOutputPath").Text = Path.Combine(work, "Configuration.xml");
+			Field<Button>(form.GetStep("Step4"), "btnExtract").PerformClick();
+			closedDialogs.Clear();
+			Next();
+			Until(() => form.GetStep("Step7").Visible, 30);
+			Assert.Contains("frmException", closedDialogs);
+			StringAssert.EndsWith("generated:\r\n\r\n", Field<TextBox>(form.GetStep("Step7"), "txtSP").Text);
 		}
 
 		[Test]
@@ -192,7 +230,7 @@ namespace ZenbeVel.SPGen.UnitTest
 			TreeView tree = Field<TreeView>(step5, "tvTables");
 			TreeNode insert = FindNode(tree, "sp_product_Insert");
 			Assert.IsNotNull(insert);
-			Assert.IsNotNull(FindNode(tree, "product_GetBycategory_id"));
+			Assert.IsNotNull(FindNode(tree, "sp_product_GetBycategory_id"));
 			tree.SelectedNode = insert;
 			Field<TextBox>(step5, "txtProcName").Text = "product_Add";
 			foreach (ListViewItem column in Field<ListView>(step5, "lvColumn").Items)
@@ -222,7 +260,7 @@ namespace ZenbeVel.SPGen.UnitTest
 					Assert.IsTrue(row.Read());
 					Assert.AreEqual("Green tea", row["name"]);
 				}
-				Assert.AreEqual(1, Count(Procedure(conn, "product_GetBycategory_id", "p_category_id", 2)));
+				Assert.AreEqual(1, Count(Procedure(conn, "sp_product_GetBycategory_id", "p_category_id", 2)));
 				Procedure(conn, "sp_product_Delete", "p_id", id).ExecuteNonQuery();
 				Assert.AreEqual(0, Count(Procedure(conn, "sp_product_GetAll")));
 			}
@@ -231,6 +269,19 @@ namespace ZenbeVel.SPGen.UnitTest
 				new CompilerParameters { GenerateInMemory = true }, Path.Combine(output, "Classes", "CSharp", "product.cs"));
 			Assert.AreEqual(0, compiled.Errors.Count);
 			Assert.IsNotNull(compiled.CompiledAssembly.GetType("product").GetProperty("price"));
+		}
+
+		/// <summary>
+		/// The ODBC reader's column query, run on MariaDB, reads spgen_sample's product alone, not
+		/// the product table of spgen_other.
+		/// </summary>
+		[Test]
+		public void OdbcColumnQueryReadsOneTable()
+		{
+			string sql = new MySqlOdbcProvider().BuildQuery(SchemaProviderBase.SchemaObjectType.Column, "spgen_sample", "product", null);
+			DataTable columns = new MySqlDataProvider().ExecuteQuery(Connection, sql);
+			Assert.AreEqual(5, columns.Rows.Count);
+			Assert.AreEqual(1, columns.Select("IsPrimaryKey = 1").Length);
 		}
 
 		private static TreeNode FindNode(TreeView tree, string text)
