@@ -134,17 +134,14 @@ namespace Dratanor.Mapping
 
                 if (reader.GetAttribute("cache") != null)
                 {
-                  string[] set = new string[2];
-    
                   // Cache is formatted as true,15,D
-                  string tempCache = reader.GetAttribute("cache").ToString();
                   // "true,15,D" gives IsCache true, TimeSpan 15 and TimeType D. "true" alone gives
                   // TimeSpan -1 and TimeType H. Any first value other than FALSE turns caching on.
-                  set = tempCache.Split(new char[] { ',' });
+                  string[] set = reader.GetAttribute("cache").Split(new char[] { ',' });
 
                   commandMapping.IsCache = set[0].ToUpper() == "FALSE" ? false : true;
-                  commandMapping.TimeSpan = set.Length > 1 && set[1] != string.Empty ? int.Parse(set[1].ToString()) : -1;		// number of time units
-                  commandMapping.TimeType = set.Length > 2 && set[2] != string.Empty ? set[2].ToString().ToUpper() : "H";		// (S | M | H | D)
+                  commandMapping.TimeSpan = set.Length > 1 && set[1] != string.Empty ? int.Parse(set[1]) : -1;		// number of time units
+                  commandMapping.TimeType = set.Length > 2 && set[2] != string.Empty ? set[2].ToUpper() : "H";		// (S | M | H | D)
                 }
 
                 if (reader.GetAttribute("cacheDependency") != null)
@@ -156,44 +153,44 @@ namespace Dratanor.Mapping
                 is_commandText = true;
                 break;
               case "parameter":
-                ParameterMapping paramenter = new ParameterMapping();
-                paramenter.name = paramPrefix + reader.GetAttribute("name");
-                paramenter.field = reader.GetAttribute("fieldName");
+                ParameterMapping parameter = new ParameterMapping();
+                parameter.name = paramPrefix + reader.GetAttribute("name");
+                parameter.field = reader.GetAttribute("fieldName");
                 
                 if (reader.GetAttribute("direction") != null)
                 {
-                  paramenter.direction = reader.GetAttribute("direction").Trim().ToUpper();
+                  parameter.direction = reader.GetAttribute("direction").Trim().ToUpper();
                 }
                 
                 if (reader.GetAttribute("dbType") != null)
                 {
-                  paramenter.dbType = reader.GetAttribute("dbType").Trim().ToUpper();
+                  parameter.dbType = reader.GetAttribute("dbType").Trim().ToUpper();
                 }
                 
                 if (reader.GetAttribute("size") != null)
                 {
                   // int.Parse throws FormatException if size is not numeric.
-                  paramenter.size = int.Parse(reader.GetAttribute("size"));
+                  parameter.size = int.Parse(reader.GetAttribute("size"));
                 }
                 
                 if (reader.GetAttribute("objectType") != null)
                 {
-                  paramenter.objType = reader.GetAttribute("objectType");
+                  parameter.objType = reader.GetAttribute("objectType");
                 }
                 
                 if (reader.GetAttribute("identity") != null)
                 {
                   if (reader.GetAttribute("identity").ToUpper() == "TRUE")
                   {
-                    paramenter.identify = true;
+                    parameter.identity = true;
                   }
                   else
                   {
-                    paramenter.identify = false;
+                    parameter.identity = false;
                   }
                 }
 
-                commandMapping.AddParameter(paramenter);
+                commandMapping.AddParameter(parameter);
 
                 break;
               case "class":

@@ -281,7 +281,7 @@ namespace Dratanor.Mapping
               {
                 value = type.GetProperty(param.field).GetValue(item[1], null);
               }
-              string direction = param.identify && operation == "Create" ? "OUTPUT" : param.direction;
+              string direction = param.identity && operation == "Create" ? "OUTPUT" : param.direction;
               AddParameter(cmd, param.name, value, direction);
               IDbDataParameter added = (IDbDataParameter)cmd.Parameters[cmd.Parameters.Count - 1];
               if (param.dbType != null)

@@ -39,7 +39,7 @@ namespace Dratanor.Mapping
     public string dbType;
     public int size;
     public string objType;
-    public bool identify;
+    public bool identity;
   }
 
   /// <summary>

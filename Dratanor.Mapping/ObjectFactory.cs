@@ -37,7 +37,7 @@ namespace Dratanor.Mapping
     }
 
     /// <summary>
-    ///   The singleton ObjectFacoty instance.
+    ///   The singleton ObjectFactory instance.
     /// </summary>
     /// <remarks>The thread-safe and exception-safe singleton property accessor.</remarks>
     internal static ObjectFactory Instance
@@ -94,7 +94,7 @@ namespace Dratanor.Mapping
     /// <param name="classMapping">The class map that build this object.</param>
     /// <param name="subclassMaps">The subclass maps containing all namespaces.</param>
     /// <param name="top">The top-level object loading these children.</param>
-    /// <param name="objectData">A hastable of data fields to load into this object.</param>
+    /// <param name="objectData">A hashtable of data fields to load into this object.</param>
     /// <returns>An initialized object</returns>
     internal object BuildObject(IList classMaps, ClassMapping classMapping, System.Collections.Hashtable subclassMaps, ref object top, System.Collections.Hashtable objectData)
     {
@@ -264,7 +264,7 @@ namespace Dratanor.Mapping
               // Pick based type off of the string in the mapping value
               string strPropType = pi.PropertyType.ToString();
 
-              // Nullables and other types requied special handling
+              // Nullables and other types required special handling
               string nullableType = fieldMap.FieldType;
               // When FieldType is set, the row value must already be that boxed Sql type.
               // Otherwise the cast throws and the outer catch logs it.
@@ -340,7 +340,7 @@ namespace Dratanor.Mapping
                 default:
                   //The type didn't match any of the predefined types, so we're assuming the user
                   //created their own type. We will silently attempt to use the native type, or
-                  //it will throw an expception if it's a type mismatch.
+                  //it will throw an exception if it's a type mismatch.
                   pi.SetValue(loadObject, objectData[fieldMap.Name], null);
                   break;
               }
@@ -400,7 +400,7 @@ namespace Dratanor.Mapping
     }
 
     /// <summary>
-    ///   Retreives a subset of rows from a resultset whose value in the datafield differs from the previous row's.
+    ///   Retrieves a subset of rows from a resultset whose value in the datafield differs from the previous row's.
     /// </summary>
     /// <param name="readData">The resultset to filter.</param>
     /// <param name="dataField">The datafield to filter on.</param>
@@ -481,7 +481,7 @@ namespace Dratanor.Mapping
               // Add list of IList rows to IList
               filterTransportData.Add(arrayList);
 
-              // Clear the IList result containter for the next row
+              // Clear the IList result container for the next row
               filterResultData.Clear();
 
               // Set the first value to the new group's value
@@ -552,10 +552,10 @@ namespace Dratanor.Mapping
               // throws, and the catch rethrows it as MappingException.
               pi = t.GetProperty(propertyName);
 
-              // Pick based off o f the string in the mapping value
+              // Pick based off of the string in the mapping value
               string strPropType = pi.PropertyType.ToString();
 
-              // Nullables and other types requied special handling
+              // Nullables and other types required special handling
               string nullableType = fieldMap.FieldType;
               if (nullableType != string.Empty)
               {
