@@ -115,7 +115,7 @@ namespace ZenbeVel.SPGen.UnitTest
 			Assert.IsTrue(step2.Visible);
 			Field<RadioButton>(step2, "radioButtonOracle").Checked = true;
 			Field<RadioButton>(step2, "radioButtonMySQL").Checked = true;
-			Field<TextBox>(step2, "textBox1").Text = "3306";
+			Field<TextBox>(step2, "textBoxPort").Text = "3306";
 			return step2;
 		}
 
@@ -125,7 +125,7 @@ namespace ZenbeVel.SPGen.UnitTest
 			ConnectionStep step2 = OpenAtStep2();
 			// Oracle hid the catalog; MySQL filters tables by it, so it is back
 			Assert.IsTrue(Field<TextBox>(step2, "textBoxCatalog").Visible);
-			Assert.IsTrue(Field<Label>(step2, "label12").Visible);
+			Assert.IsTrue(Field<Label>(step2, "labelCatalog").Visible);
 			Next();
 			TableSelectionStep step3 = (TableSelectionStep)form.GetStep("Step3");
 			Assert.IsTrue(step3.Visible);

@@ -4,7 +4,7 @@ namespace ZenbeVel.SPGen
 	{
 		private void InitializeComponent()
 		{
-			this.groupBox2 = new System.Windows.Forms.GroupBox();
+			this.groupBoxDatabase = new System.Windows.Forms.GroupBox();
 			this.panel1 = new System.Windows.Forms.Panel();
 			this.radioButtonSQL = new System.Windows.Forms.RadioButton();
 			this.radioButtonOracle = new System.Windows.Forms.RadioButton();
@@ -13,14 +13,14 @@ namespace ZenbeVel.SPGen
 			this.radioButtonMySQL = new System.Windows.Forms.RadioButton();
 			this.labelServiceDataSource = new System.Windows.Forms.Label();
 			this.textBoxServer = new System.Windows.Forms.TextBox();
-			this.label12 = new System.Windows.Forms.Label();
+			this.labelCatalog = new System.Windows.Forms.Label();
 			this.textBoxCatalog = new System.Windows.Forms.TextBox();
-			this.label1 = new System.Windows.Forms.Label();
-			this.textBox1 = new System.Windows.Forms.TextBox();
+			this.labelPort = new System.Windows.Forms.Label();
+			this.textBoxPort = new System.Windows.Forms.TextBox();
 			this.groupBoxAuth = new System.Windows.Forms.GroupBox();
 			this.radioButtonSystem = new System.Windows.Forms.RadioButton();
 			this.radioButtonSpecify = new System.Windows.Forms.RadioButton();
-			this.label13 = new System.Windows.Forms.Label();
+			this.labelLogin = new System.Windows.Forms.Label();
 			this.textBoxLogin = new System.Windows.Forms.TextBox();
 			this.textBoxPassword = new System.Windows.Forms.TextBox();
 			this.SuspendLayout();
@@ -42,10 +42,10 @@ namespace ZenbeVel.SPGen
 			this.panel1.Size = new System.Drawing.Size(120, 124);
 			this.panel1.Controls.AddRange(new System.Windows.Forms.Control[] {
 						this.radioButtonSQL, this.radioButtonOracle, this.radioButtonDB2, this.radioButtonPostgreSQL, this.radioButtonMySQL});
-			this.groupBox2.Text = "Database";
-			this.groupBox2.Location = new System.Drawing.Point(8, 8);
-			this.groupBox2.Size = new System.Drawing.Size(136, 148);
-			this.groupBox2.Controls.Add(this.panel1);
+			this.groupBoxDatabase.Text = "Database";
+			this.groupBoxDatabase.Location = new System.Drawing.Point(8, 8);
+			this.groupBoxDatabase.Size = new System.Drawing.Size(136, 148);
+			this.groupBoxDatabase.Controls.Add(this.panel1);
 			// 
 			// server, catalog and port
 			// 
@@ -55,19 +55,19 @@ namespace ZenbeVel.SPGen
 			this.textBoxServer.Name = "textBoxServer";
 			this.textBoxServer.Location = new System.Drawing.Point(264, 10);
 			this.textBoxServer.Size = new System.Drawing.Size(200, 20);
-			this.label12.Text = "Catalog: ";
-			this.label12.Location = new System.Drawing.Point(160, 40);
-			this.label12.Size = new System.Drawing.Size(100, 20);
+			this.labelCatalog.Text = "Catalog: ";
+			this.labelCatalog.Location = new System.Drawing.Point(160, 40);
+			this.labelCatalog.Size = new System.Drawing.Size(100, 20);
 			this.textBoxCatalog.Name = "textBoxCatalog";
 			this.textBoxCatalog.Location = new System.Drawing.Point(264, 38);
 			this.textBoxCatalog.Size = new System.Drawing.Size(200, 20);
-			this.label1.Text = "Port: ";
-			this.label1.Location = new System.Drawing.Point(160, 68);
-			this.label1.Size = new System.Drawing.Size(100, 20);
-			this.textBox1.Name = "textBox1";
-			this.textBox1.Text = "PORT";
-			this.textBox1.Location = new System.Drawing.Point(264, 66);
-			this.textBox1.Size = new System.Drawing.Size(80, 20);
+			this.labelPort.Text = "Port: ";
+			this.labelPort.Location = new System.Drawing.Point(160, 68);
+			this.labelPort.Size = new System.Drawing.Size(100, 20);
+			this.textBoxPort.Name = "textBoxPort";
+			this.textBoxPort.Text = "PORT";
+			this.textBoxPort.Location = new System.Drawing.Point(264, 66);
+			this.textBoxPort.Size = new System.Drawing.Size(80, 20);
 			// 
 			// authentication
 			// 
@@ -78,9 +78,9 @@ namespace ZenbeVel.SPGen
 			this.radioButtonSpecify.Location = new System.Drawing.Point(8, 36);
 			this.radioButtonSpecify.Size = new System.Drawing.Size(180, 20);
 			this.radioButtonSpecify.Checked = true;
-			this.label13.Text = "Login / password:";
-			this.label13.Location = new System.Drawing.Point(8, 62);
-			this.label13.Size = new System.Drawing.Size(100, 20);
+			this.labelLogin.Text = "Login / password:";
+			this.labelLogin.Location = new System.Drawing.Point(8, 62);
+			this.labelLogin.Size = new System.Drawing.Size(100, 20);
 			this.textBoxLogin.Name = "textBoxLogin";
 			this.textBoxLogin.Location = new System.Drawing.Point(112, 60);
 			this.textBoxLogin.Size = new System.Drawing.Size(90, 20);
@@ -92,7 +92,7 @@ namespace ZenbeVel.SPGen
 			this.groupBoxAuth.Location = new System.Drawing.Point(160, 96);
 			this.groupBoxAuth.Size = new System.Drawing.Size(310, 90);
 			this.groupBoxAuth.Controls.AddRange(new System.Windows.Forms.Control[] {
-						this.radioButtonSystem, this.radioButtonSpecify, this.label13, this.textBoxLogin, this.textBoxPassword});
+						this.radioButtonSystem, this.radioButtonSpecify, this.labelLogin, this.textBoxLogin, this.textBoxPassword});
 			// 
 			// handlers, attached once the initial choices are made
 			// 
@@ -107,8 +107,8 @@ namespace ZenbeVel.SPGen
 			// Step2
 			// 
 			this.Controls.AddRange(new System.Windows.Forms.Control[] {
-						this.groupBox2, this.labelServiceDataSource, this.textBoxServer, this.label12, this.textBoxCatalog,
-						this.label1, this.textBox1, this.groupBoxAuth});
+						this.groupBoxDatabase, this.labelServiceDataSource, this.textBoxServer, this.labelCatalog, this.textBoxCatalog,
+						this.labelPort, this.textBoxPort, this.groupBoxAuth});
 			this.Name = "Step2";
 			this.NextStep = "Step3";
 			this.PreviousStep = "Step1";

@@ -12,7 +12,7 @@ namespace ZenbeVel.SPGen
 {
 	internal partial class ConnectionStep : BaseStep
 	{
-		private System.Windows.Forms.GroupBox groupBox2;
+		private System.Windows.Forms.GroupBox groupBoxDatabase;
 		private System.Windows.Forms.Label labelServiceDataSource;
 		private System.ComponentModel.IContainer components = null;
 		private System.Windows.Forms.TextBox textBoxServer;
@@ -20,10 +20,10 @@ namespace ZenbeVel.SPGen
 		private System.Windows.Forms.GroupBox groupBoxAuth;
 		private System.Windows.Forms.RadioButton radioButtonSQL;
 		private System.Windows.Forms.RadioButton radioButtonOracle;
-		private System.Windows.Forms.Label label12;
-		private System.Windows.Forms.Label label13;
-		private System.Windows.Forms.Label label1;
-		private System.Windows.Forms.TextBox textBox1;
+		private System.Windows.Forms.Label labelCatalog;
+		private System.Windows.Forms.Label labelLogin;
+		private System.Windows.Forms.Label labelPort;
+		private System.Windows.Forms.TextBox textBoxPort;
 		private System.Windows.Forms.TextBox textBoxPassword;
 		private System.Windows.Forms.TextBox textBoxLogin;
 		private System.Windows.Forms.Panel panel1;
@@ -50,11 +50,11 @@ namespace ZenbeVel.SPGen
 		/// Receives the table built by MainWizard, not a copy; SQL Server is loaded as the initial
 		/// selection.
 		/// </summary>
-		public ConnectionStep(Hashtable newHastable)
+		public ConnectionStep(Hashtable newHashtable)
 		{
 			configFile = "Configuration.xml";
 			this.InitializeComponent();
-            databases = newHastable;
+            databases = newHashtable;
 			// If no "SQL Server" entry exists, database remains null and LoadDatabaseSettings
 			// throws when it reads the fields.
 			this.LoadDatabaseSettings("SQL Server");
@@ -268,7 +268,7 @@ namespace ZenbeVel.SPGen
 			this.radioButtonSpecify.Select();
 			this.labelServiceDataSource.Text = "Service Name: ";
 
-			this.label12.Visible			= false;
+			this.labelCatalog.Visible			= false;
 			this.textBoxCatalog.Visible	= false;
 			this.radioButtonSystem.Visible	= false;
 			this.radioButtonSpecify.Visible	= false;
@@ -280,9 +280,9 @@ namespace ZenbeVel.SPGen
 			this.IsMySql				= false;
 
 			// Clearing IsGoingBack on step 4 after a type change; GetStep must return an
-			// ExtractMetaDataStep, or s4 is null and this throws.
-			ExtractMetaDataStep s4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
-			s4.IsGoingBack				= false;
+			// ExtractMetaDataStep, or step4 is null and this throws.
+			ExtractMetaDataStep step4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
+			step4.IsGoingBack				= false;
 		}
 		
 		private void ClearFields()
@@ -292,8 +292,8 @@ namespace ZenbeVel.SPGen
 			this.textBoxLogin.Text	 = "";
 			this.textBoxPassword.Text = "";
 
-			ExtractMetaDataStep s4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
-			s4.IsGoingBack = false;
+			ExtractMetaDataStep step4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
+			step4.IsGoingBack = false;
 		}
 		
 		private void radioButtonSQL_CheckedChanged(object sender, System.EventArgs e)
@@ -301,7 +301,7 @@ namespace ZenbeVel.SPGen
 			this.LoadDatabaseSettings("SQL Server");
 			this.labelServiceDataSource.Text = "Server Name: ";
 
-			this.label12.Visible			= true;
+			this.labelCatalog.Visible			= true;
 			this.textBoxCatalog.Visible	= true;
 			this.radioButtonSystem.Visible	= true;
 			this.radioButtonSpecify.Visible	= true;
@@ -312,8 +312,8 @@ namespace ZenbeVel.SPGen
 			this.IsPostgres = false;
 			this.IsMySql = false;
 
-			ExtractMetaDataStep s4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
-			s4.IsGoingBack		 = false;			
+			ExtractMetaDataStep step4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
+			step4.IsGoingBack		 = false;			
 		}
 
 		private void radioButtonDB2_CheckedChanged(object sender, System.EventArgs e)
@@ -324,7 +324,7 @@ namespace ZenbeVel.SPGen
 			this.radioButtonSpecify.Select();
 			this.labelServiceDataSource.Text = "Data Source: ";
 
-			this.label12.Visible			= false;
+			this.labelCatalog.Visible			= false;
 			this.textBoxCatalog.Visible	= false;
 			this.radioButtonSystem.Visible	= false;
 			this.radioButtonSpecify.Visible	= false;
@@ -335,8 +335,8 @@ namespace ZenbeVel.SPGen
 			this.IsPostgres				= false;
 			this.IsMySql				= false;
 
-			ExtractMetaDataStep s4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
-			s4.IsGoingBack		 = false;
+			ExtractMetaDataStep step4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
+			step4.IsGoingBack		 = false;
 		}
 
 		private void radioButtonSystem_CheckedChanged(object sender, System.EventArgs e)
@@ -362,7 +362,7 @@ namespace ZenbeVel.SPGen
 
 			// Unlike Oracle and DB2, the catalog field and its label stay visible for PostgreSQL
 			// and MySQL.
-			this.label12.Visible			= true;
+			this.labelCatalog.Visible			= true;
 			this.textBoxCatalog.Visible	= true;
 			this.radioButtonSystem.Visible	= false;
 			this.radioButtonSpecify.Visible	= false;
@@ -373,8 +373,8 @@ namespace ZenbeVel.SPGen
 			this.IsPostgres				= true;
 			this.IsMySql				= false;
 
-			ExtractMetaDataStep s4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
-			s4.IsGoingBack				= false;
+			ExtractMetaDataStep step4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
+			step4.IsGoingBack				= false;
 		}
 
 		private void radioButtonMySQL_CheckedChanged(object sender, System.EventArgs e)
@@ -386,7 +386,7 @@ namespace ZenbeVel.SPGen
 			this.radioButtonSpecify.Select();
 			this.labelServiceDataSource.Text = "Data Source: ";
 
-			this.label12.Visible			= true;
+			this.labelCatalog.Visible			= true;
 			this.textBoxCatalog.Visible	= true;
 			this.radioButtonSystem.Visible	= false;
 			this.radioButtonSpecify.Visible	= false;
@@ -397,8 +397,8 @@ namespace ZenbeVel.SPGen
 			this.IsPostgres				= false;
 			this.IsMySql				= true;
 
-			ExtractMetaDataStep s4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
-			s4.IsGoingBack				= false;
+			ExtractMetaDataStep step4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
+			step4.IsGoingBack				= false;
 		}
 
 
@@ -463,11 +463,11 @@ namespace ZenbeVel.SPGen
 		}
 
 		/// <summary>
-		/// The port typed in textBox1; the literal PORT means none.
+		/// The port typed in textBoxPort; the literal PORT means none.
 		/// </summary>
 		public String Port
 		{
-			get { return this.textBox1.Text.Trim(); }
+			get { return this.textBoxPort.Text.Trim(); }
 		}
 
 	}

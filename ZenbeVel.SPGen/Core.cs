@@ -196,15 +196,14 @@ internal class Db2Generator : ScriptGeneratorBase
     AddAttribute(doc, root, "Database", dbname);
     doc.AppendChild(root);
 
-    SortedList ok = table.StoredProcedures;
+    SortedList storedProcedures = table.StoredProcedures;
 
     // SortedList enumerates its keys in sorted order, so procedures appear in key order, not in
     // the order they were added.
-    foreach (string procName in ok.Keys)
+    foreach (string procName in storedProcedures.Keys)
     {
             
-      StoredProcedure sp = new StoredProcedure("","","","");
-      sp = (StoredProcedure)ok[procName];
+      StoredProcedure sp = (StoredProcedure)storedProcedures[procName];
 
       //Store Procedure Info
       XmlNode procNode = AddElement(doc, root, "procedure");
@@ -308,7 +307,7 @@ internal class Db2Generator : ScriptGeneratorBase
     
 
     // The document is built once and reused for the metadata, the script and both classes.
-    XmlDocument stuff = BuildXmlDocument(table, dbname);
+    XmlDocument doc = BuildXmlDocument(table, dbname);
 
     if (generateMetaData)
     {
@@ -317,7 +316,7 @@ internal class Db2Generator : ScriptGeneratorBase
         Directory.CreateDirectory(outputPath + "Metadata\\DB2\\");
 
       // There is one metadata file per table, overwritten on each run.
-      stuff.Save(outputPath + "Metadata\\DB2\\" + table.TableName + ".xml");
+      doc.Save(outputPath + "Metadata\\DB2\\" + table.TableName + ".xml");
     }
 
     string FileName = "";
@@ -342,18 +341,18 @@ internal class Db2Generator : ScriptGeneratorBase
       spFile.Add(FileName);
     }
 
-    CreateSprocScript(stuff, outputPath, templatePath, FileName, append);
+    CreateSprocScript(doc, outputPath, templatePath, FileName, append);
 
     if (generateCode)
     {
       //Generate Code
-      CreateCSharpClass(stuff, table.TableName, outputPath, templatePath);
+      CreateCSharpClass(doc, table.TableName, outputPath, templatePath);
     
-      CreateVBClass(stuff, table.TableName, outputPath, templatePath);
+      CreateVBClass(doc, table.TableName, outputPath, templatePath);
     }
   }
 
-  private void CreateSprocScript(XmlDocument stuff, string outputPath, string templatePath, string pc_FilePath, bool append)
+  private void CreateSprocScript(XmlDocument doc, string outputPath, string templatePath, string pc_FilePath, bool append)
   {
     
     string pc_XslPath = GetTemplatePath("SP");
@@ -369,10 +368,10 @@ internal class Db2Generator : ScriptGeneratorBase
       Directory.CreateDirectory(templatePath);
 
     // The document is passed as text and parsed again inside Transform.
-    Transform(stuff.OuterXml, pc_XslPath, templatePath + pc_FilePath, append);
+    Transform(doc.OuterXml, pc_XslPath, templatePath + pc_FilePath, append);
   }
 
-  private void CreateCSharpClass(XmlDocument stuff, string className, string outputPath, string templatePath)
+  private void CreateCSharpClass(XmlDocument doc, string className, string outputPath, string templatePath)
   {
     string pc_XslPath = GetTemplatePath("CSHARP");
     string pc_FilePath = className + ".cs";
@@ -385,10 +384,10 @@ internal class Db2Generator : ScriptGeneratorBase
     if (!Directory.Exists(templatePath))
       Directory.CreateDirectory(templatePath);
 
-    Transform(stuff.OuterXml, pc_XslPath, templatePath + pc_FilePath, false);
+    Transform(doc.OuterXml, pc_XslPath, templatePath + pc_FilePath, false);
   }
  
-  private void CreateVBClass(XmlDocument stuff, string className, string outputPath, string templatePath)
+  private void CreateVBClass(XmlDocument doc, string className, string outputPath, string templatePath)
   {
     string pc_XslPath = GetTemplatePath("VBNET");
     string pc_FilePath = className + ".vb";
@@ -402,7 +401,7 @@ internal class Db2Generator : ScriptGeneratorBase
     if (!Directory.Exists(templatePath))
       Directory.CreateDirectory(templatePath);
 
-    Transform(stuff.OuterXml, pc_XslPath, templatePath + pc_FilePath, false);
+    Transform(doc.OuterXml, pc_XslPath, templatePath + pc_FilePath, false);
   }
 }// End: class Db2Generator : ScriptGeneratorBase
 

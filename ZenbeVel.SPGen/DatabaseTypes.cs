@@ -27,15 +27,15 @@ namespace ZenbeVel.SPGen
 			switch (type)
 			{
 				case DatabaseType.SqlServer:
-					return new ModernFactory();
+					return new SqlServerFactory();
 				case DatabaseType.Oracle:
-					return new ExtendedFactory();
+					return new OracleFactory();
 				case DatabaseType.Db2:
-					return new DefaultFactory();
+					return new Db2Factory();
 				case DatabaseType.PostgreSql:
-					return new LegacyFactory();
+					return new PostgreSqlFactory();
 				default:
-					return new KeyedFactory();
+					return new MySqlFactory();
 			}
 		}
 

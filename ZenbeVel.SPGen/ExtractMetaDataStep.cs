@@ -320,7 +320,7 @@ namespace ZenbeVel.SPGen{
 			this.Size = new System.Drawing.Size(550, 236);
 			this.StepDescription = "Extract meta data based on table(s) or view(s) selected.";
 			this.StepTitle = "Extract meta data";
-			this.ShowStep += new ZenbeVel.SPGen.ShowStepEventHandler(this.Step1_ShowStep);
+			this.ShowStep += new ZenbeVel.SPGen.ShowStepEventHandler(this.Step4_ShowStep);
 			this.Controls.SetChildIndex(this.splitter1, 0);
 			this.Controls.SetChildIndex(this.panel1, 0);
 			this.Controls.SetChildIndex(this.splitter2, 0);
@@ -345,7 +345,7 @@ namespace ZenbeVel.SPGen{
 		/// in place. External entities are not resolved (XmlResolver is null). The foreach on
 		/// XmlElement requires that every child node be an element.
 		/// </summary>
-		private void ReadXMLFile()
+		private void SavePrefix()
 		{
 			XmlTextReader reader = new XmlTextReader(configFile);
 			reader.XmlResolver = null;
@@ -384,7 +384,7 @@ namespace ZenbeVel.SPGen{
 		/// connection for the chosen database type from Step2. Any failure, including a bad step
 		/// lookup, is shown in frmException rather than thrown.
 		/// </summary>
-		private void Step1_ShowStep(object sender, ShowStepEventArgs e)
+		private void Step4_ShowStep(object sender, ShowStepEventArgs e)
 		{
 			try
 			{
@@ -561,9 +561,9 @@ namespace ZenbeVel.SPGen{
 			}
 			lvTable.EndUpdate();
 		}
-		private bool IsColumnExist(string colName, ArrayList a)
+		private bool IsColumnExist(string colName, ArrayList columns)
 		{
-			foreach(Column c in a)
+			foreach(Column c in columns)
 			{
 				if(colName == c.Name)
 					return true;
@@ -665,7 +665,7 @@ namespace ZenbeVel.SPGen{
 					t.TableName, t.TableSchema);
 
 				String insertProc = String.Empty, viewProc = String.Empty, deleteProc = String.Empty, 
-					updateProc = String.Empty, readProc = String.Empty;;
+					updateProc = String.Empty, readProc = String.Empty;
 				
 				String replaceableString = t.TableName;
 
@@ -738,7 +738,6 @@ namespace ZenbeVel.SPGen{
 					c.Scale = dt.Rows[i]["data_scale"].ToString();
 					c.Precision = dt.Rows[i]["data_precision"].ToString();
 					c.Length = dt.Rows[i]["data_length"].ToString();
-					c.Length = dt.Rows[i]["data_length"].ToString();
 					if(_Step2.IsSqlServer)
 					{
 						if( (c.DataType.ToLower() == "nvarchar") || (c.DataType.ToLower() == "nchar")
@@ -794,7 +793,6 @@ namespace ZenbeVel.SPGen{
                             
                             c.Scale = dt.Rows[k]["data_scale"].ToString();
                             c.Precision = dt.Rows[k]["data_precision"].ToString();
-                            c.Length = dt.Rows[k]["data_length"].ToString();
                             c.Length = dt.Rows[k]["data_length"].ToString();
                             if(_Step2.IsSqlServer)
                             {
@@ -864,7 +862,7 @@ namespace ZenbeVel.SPGen{
 		{
 			
 			SQLOutPath = txtSQLOutputPath.Text;
-			ReadXMLFile();
+			SavePrefix();
 			lblMessage.Text = "Extract meta data, wait...";
 			this.Refresh();
 			this.Cursor = Cursors.WaitCursor;
@@ -880,10 +878,10 @@ namespace ZenbeVel.SPGen{
 			// wizard has moved on.
 			if(_Step2.IsOracle)
 			{
-				ArrayList a = Check(_extractedDatabase);
-				if( a.Count > 0)
+				ArrayList longNames = FindLongProcedureNames(_extractedDatabase);
+				if( longNames.Count > 0)
 				{
-					frmCheckOracle frm = new frmCheckOracle(a);
+					frmCheckOracle frm = new frmCheckOracle(longNames);
 					frm.Show();
 				}
 			}
@@ -892,9 +890,9 @@ namespace ZenbeVel.SPGen{
 		/// Returns every stored procedure, across all tables, whose name is longer than 30
 		/// characters. An empty list means all names fit.
 		/// </summary>
-		private ArrayList Check(Database database)
+		private ArrayList FindLongProcedureNames(Database database)
 		{
-			ArrayList a = new ArrayList();
+			ArrayList longNames = new ArrayList();
 			ArrayList tables = database.Tables;
 			foreach(Table t in tables)
 			{
@@ -905,11 +903,11 @@ namespace ZenbeVel.SPGen{
 					StoredProcedure newSP =(StoredProcedure) (sp[o]);
 					if(newSP.ProcName.Length>30)
 					{
-						a.Add(newSP);
+						longNames.Add(newSP);
 					}
 				}
 			}
-			return a;
+			return longNames;
 		}
 		#endregion
 

@@ -209,9 +209,7 @@ namespace ZenbeVel.SPGen
 			// rather than by insertion.
 			foreach(string key in storedProcs.Keys)
 			{
-				StoredProcedure spElem = new StoredProcedure("", "", "", "");
-
-				spElem = (StoredProcedure)storedProcs[key];
+				StoredProcedure spElem = (StoredProcedure)storedProcs[key];
 
 				XmlNode procedure = AddElement(doc, zenbevel, "procedure");
 

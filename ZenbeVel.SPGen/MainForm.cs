@@ -5,13 +5,12 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Data.OleDb;
 using System.Xml;
-using ZenbeVel.SPGen;
 using Microsoft.Win32;
 
 namespace ZenbeVel.SPGen
 {
 	/// <summary>
-	/// Summary description for SPGenerator.
+	/// The SPGen wizard: reads Configuration.xml and registers the seven steps.
 	/// </summary>
 	internal class MainForm : BaseWizard
 	{
@@ -56,7 +55,7 @@ namespace ZenbeVel.SPGen
 			this.Name = "frmMain";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Text = "Fabrikam.SPGen - Stored Procedures Generator";
-			this.LoadSteps += new System.EventHandler(this.SPGenerator_LoadSteps);
+			this.LoadSteps += new System.EventHandler(this.MainForm_LoadSteps);
 			this.ResumeLayout(false);
 
 		}
@@ -242,7 +241,7 @@ namespace ZenbeVel.SPGen
 		/// <summary>
 		/// Add all the custom steps to the application
 		/// </summary>
-		private void SPGenerator_LoadSteps(object sender, System.EventArgs e)
+		private void MainForm_LoadSteps(object sender, System.EventArgs e)
 		{
 			// The step names must match FirstStepName, which is "Step1".
 			AddStep( "Step1" , new LicenseStep() );

@@ -22,11 +22,11 @@ namespace ZenbeVel.SPGen
 		/// </summary>
 		/// <param name="table">Table</param>
 		/// <param name="db">Database</param>
-		internal override void Generate(Table table, string db, ArrayList spList, string namespaces, string userpath, bool isOneFile, bool saveMetadata, bool createClassFromTemplate)
+		internal override void Generate(Table table, string db, ArrayList spList, string targetPath, string basePath, bool isOneFile, bool saveMetadata, bool createClassFromTemplate)
 		{
 			// Only set in one-file mode, where the template must treat the output as a shared file
 			// for all tables.
-			bool masterPage = false;
+			bool append = false;
 			// Create metadata xml document
 			XmlDocument metaDataDocument = BuildXmlDocument(table, db);
 			
@@ -34,11 +34,11 @@ namespace ZenbeVel.SPGen
 			if(saveMetadata)
 			{
 				// Create metadata directory if not exists.
-				if(!Directory.Exists(userpath + "Metadata\\MySQL\\"))
+				if(!Directory.Exists(basePath + "Metadata\\MySQL\\"))
 				{
-					Directory.CreateDirectory(userpath + "Metadata\\MySQL\\");
+					Directory.CreateDirectory(basePath + "Metadata\\MySQL\\");
 				}
-				metaDataDocument.Save(userpath + "Metadata\\MySQL\\" + table.TableName + ".xml");
+				metaDataDocument.Save(basePath + "Metadata\\MySQL\\" + table.TableName + ".xml");
 			}
 
 			// Check if 1table/file is on
@@ -47,7 +47,7 @@ namespace ZenbeVel.SPGen
 			// only once, when the list is still empty.
 			if(isOneFile)
 			{
-				masterPage = true;
+				append = true;
 				fileName = db + "_procedures.sql";
 				if(spList.Count < 1) spList.Add(fileName);
 			}
@@ -59,122 +59,121 @@ namespace ZenbeVel.SPGen
 			}
 
 			//	Save sp file
-			SaveSPFile(metaDataDocument, userpath, namespaces, fileName, masterPage);
+			SaveSPFile(metaDataDocument, basePath, targetPath, fileName, append);
 
 			// Only the C# and VB.NET classes are built here; no mapping file is written for MySQL.
 			if(createClassFromTemplate == true)
 			{
-				BuildCShpClass(metaDataDocument, table.TableName, userpath, namespaces);
-				BuildVBNetClass(metaDataDocument, table.TableName, userpath, namespaces);
+				BuildCSharpClass(metaDataDocument, table.TableName, basePath, targetPath);
+				BuildVBNetClass(metaDataDocument, table.TableName, basePath, targetPath);
 			}
 		}
 
 		/// <summary>
 		///		Build Mapping XML from metadata XML
 		/// </summary>
-		/// <param name="c">metadata XML</param>
-		/// <param name="db">database name or table name (if 1 table/file)</param>
-		/// <param name="userpath">store option path</param>
-		/// <param name="namespaces">namespace</param>
-		private void BuildMapping(XmlDocument c, string db, string userpath, string namespaces)
+		/// <param name="metaDataDocument">metadata XML</param>
+		/// <param name="className">table name</param>
+		/// <param name="basePath">application folder, used when no target path is given</param>
+		/// <param name="targetPath">output folder, or empty</param>
+		private void BuildMapping(XmlDocument metaDataDocument, string className, string basePath, string targetPath)
 		{
 			string templatePath = this.GetTemplatePath("MAPPING");
-			string fileDestName = db + ".config";
-			// An empty namespaces value means no custom output root, so files go under userpath
-			// with a MySQL subfolder; otherwise namespaces is used as the root path.
-			if(namespaces.Length == 0)
+			string fileDestName = className + ".config";
+			// An empty targetPath value means no custom output root, so files go under basePath
+			// with a MySQL subfolder; otherwise targetPath is used as the root path.
+			if(targetPath.Length == 0)
 			{
-				namespaces = userpath + "Map\\MySQL\\";
+				targetPath = basePath + "Map\\MySQL\\";
 			}
 			else
 			{
-				namespaces = namespaces + "Map\\";
+				targetPath = targetPath + "Map\\";
 			}
 
-			if(!Directory.Exists(namespaces))
-				Directory.CreateDirectory(namespaces);
+			if(!Directory.Exists(targetPath))
+				Directory.CreateDirectory(targetPath);
 
 			// The XML is passed as a string, so the template sees a fresh copy of the document
 			// each time.
-			this.Transform(c.OuterXml, templatePath, namespaces + fileDestName, false);
+			this.Transform(metaDataDocument.OuterXml, templatePath, targetPath + fileDestName, false);
 		}
 
 		/// <summary>
 		///		Build VB.Net class from metaData XmlDocument
 		/// </summary>
-		/// <param name="c">MetaData Xml</param>
-		/// <param name="db">Database or Table name (if 1 table/file is true)</param>
-		/// <param name="userpath">path where to store</param>
-		/// <param name="namespaces">Namespace</param>
-		private void BuildVBNetClass(XmlDocument c, string db, string userpath, string namespaces)
+		/// <param name="metaDataDocument">MetaData Xml</param>
+		/// <param name="className">table name</param>
+		/// <param name="basePath">application folder, used when no target path is given</param>
+		/// <param name="targetPath">output folder, or empty</param>
+		private void BuildVBNetClass(XmlDocument metaDataDocument, string className, string basePath, string targetPath)
 		{
 			string templatePath = this.GetTemplatePath("VBNET");
-			string fileDestName = db + ".vb";
-			if(namespaces.Length == 0)
+			string fileDestName = className + ".vb";
+			if(targetPath.Length == 0)
 			{
-				namespaces = userpath + "Classes\\MySQL\\VBNET\\";
+				targetPath = basePath + "Classes\\MySQL\\VBNET\\";
 			}
 			else
 			{
-				namespaces = namespaces + "Classes\\VBNET\\";
+				targetPath = targetPath + "Classes\\VBNET\\";
 			}
 
-			if(!Directory.Exists(namespaces))
-				Directory.CreateDirectory(namespaces);
+			if(!Directory.Exists(targetPath))
+				Directory.CreateDirectory(targetPath);
 
-			this.Transform(c.OuterXml, templatePath, namespaces + fileDestName, false);
+			this.Transform(metaDataDocument.OuterXml, templatePath, targetPath + fileDestName, false);
 		}
 		/// <summary>
 		///		Build C# class from metaData XmlDocument
 		/// </summary>
-		/// <param name="c">MetaData Xml</param>
-		/// <param name="db">Database or Table name (if 1 table/file is true)</param>
-		/// <param name="userpath">path where to store</param>
-		/// <param name="namespaces">Namespace</param>
-		private void BuildCShpClass(XmlDocument c, string db, string userpath, string namespaces)
+		/// <param name="metaDataDocument">MetaData Xml</param>
+		/// <param name="className">table name</param>
+		/// <param name="basePath">application folder, used when no target path is given</param>
+		/// <param name="targetPath">output folder, or empty</param>
+		private void BuildCSharpClass(XmlDocument metaDataDocument, string className, string basePath, string targetPath)
 		{
 			string templatePath = this.GetTemplatePath("CSHARP");
-			string fileDestName = db + ".cs";
-			if(namespaces.Length == 0)
+			string fileDestName = className + ".cs";
+			if(targetPath.Length == 0)
 			{
-				namespaces = userpath + "Classes\\MySQL\\CSharp\\";
+				targetPath = basePath + "Classes\\MySQL\\CSharp\\";
 			}
 			else
 			{
-				namespaces = namespaces + "Classes\\CSharp\\";
+				targetPath = targetPath + "Classes\\CSharp\\";
 			}
 
-			if(!Directory.Exists(namespaces))
-				Directory.CreateDirectory(namespaces);
+			if(!Directory.Exists(targetPath))
+				Directory.CreateDirectory(targetPath);
 
-			this.Transform(c.OuterXml, templatePath, namespaces + fileDestName, false);
+			this.Transform(metaDataDocument.OuterXml, templatePath, targetPath + fileDestName, false);
 		}
 		/// <summary>
 		///		Save SP into a file
 		/// </summary>
-		/// <param name="c">XML Metadata Document</param>
-		/// <param name="serverpath">Path on Server</param>
-		/// <param name="userpath">Path on Application</param>
-		/// <param name="db">Database Name</param>
-		/// <param name="isMasterPage">type of sp file</param>
-		private void SaveSPFile(XmlDocument c, string userpath, string serverpath, string db, bool isMasterPage)
+		/// <param name="metaDataDocument">XML Metadata Document</param>
+		/// <param name="basePath">application folder, used when no target path is given</param>
+		/// <param name="targetPath">output folder, or empty</param>
+		/// <param name="fileName">script file name</param>
+		/// <param name="append">append to the file (one file for all tables)</param>
+		private void SaveSPFile(XmlDocument metaDataDocument, string basePath, string targetPath, string fileName, bool append)
 		{
 			string templatePath = this.GetTemplatePath("SP");
-			// serverpath receives the namespaces argument from GenerateFiles; empty means output
-			// goes under userpath in SQLScript\MySQL.
-			if(serverpath.Length == 0)
+			// An empty targetPath means output goes under basePath in SQLScript\MySQL.
+			if(targetPath.Length == 0)
 			{
-				serverpath = userpath + "SQLScript\\MySQL\\";
+				targetPath = basePath + "SQLScript\\MySQL\\";
 			}
 			else
 			{
-				serverpath = serverpath + "SQLScript\\";
+				targetPath = targetPath + "SQLScript\\";
 			}
 
-			if(!Directory.Exists(serverpath))
-				Directory.CreateDirectory(serverpath);
+			if(!Directory.Exists(targetPath))
+				Directory.CreateDirectory(targetPath);
 
-			this.Transform(c.OuterXml, templatePath, serverpath + db, isMasterPage);
+			this.Transform(metaDataDocument.OuterXml, templatePath, targetPath + fileName, append);
 		}
 		/// <summary>
 		///		Build Metadata from Table
@@ -202,8 +201,6 @@ namespace ZenbeVel.SPGen
 			// ordered by key rather than by insertion.
 			foreach(string s in storedProcs.Keys)
 			{
-				sp = new StoredProcedure("","","","");
-				// The object created on the line above is replaced at once by the list entry.
 				sp = (StoredProcedure)storedProcs[s];
 				
 				// Create Stored Procedure tags

@@ -156,9 +156,7 @@ namespace ZenbeVel.SPGen
 		SortedList storedProcedures = table.StoredProcedures;
 		foreach(string key in storedProcedures.Keys) 
 		{
-			// The placeholder object is replaced at once by the cast on the next line.
-			StoredProcedure sp = new StoredProcedure("", "", "", "");
-			sp = (StoredProcedure) storedProcedures[key] ;
+			StoredProcedure sp = (StoredProcedure) storedProcedures[key] ;
 
 			XmlNode proceduresNode  = AddElement(xmlDoc, node, "procedure");
 			AddElement(xmlDoc, proceduresNode, "name", sp.ProcName); 

@@ -17,7 +17,7 @@ namespace ZenbeVel.SPGen
 		private TreeView tvTables;
 		private ImageList imgTree;
 		private IContainer components = null;
-		private ConnectionStep sp2;
+		private ConnectionStep step2;
 		private Splitter splitter2;
 		private Database database;
 		Database db=new Database();
@@ -257,7 +257,7 @@ namespace ZenbeVel.SPGen
 			this.Name = "Step5";
 			this.NextStep = "Step6";
 			this.PreviousStep = "Step4";
-			this.ShowStep += new ShowStepEventHandler(this.Step3_ShowStep);
+			this.ShowStep += new ShowStepEventHandler(this.Step5_ShowStep);
 			this.StepDescription = "This step allow you to change stored procedure\'s name and exclude column(s).";
 			this.StepTitle = "Edit stored procedure(s)";
 			this.Controls.SetChildIndex(this.tvTables, 0);
@@ -277,18 +277,18 @@ namespace ZenbeVel.SPGen
 		/// Runs each time the step is shown, so the tree is rebuilt from the database held by Step4
 		/// and any earlier edits in that object are kept.
 		/// </summary>
-		private void Step3_ShowStep(object sender, ShowStepEventArgs e)
+		private void Step5_ShowStep(object sender, ShowStepEventArgs e)
 		{
-			ExtractMetaDataStep Step4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
-			sp2= Wizard.GetStep("Step2") as ConnectionStep;
-			if(Step4 == null)
+			ExtractMetaDataStep step4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
+			step2= Wizard.GetStep("Step2") as ConnectionStep;
+			if(step4 == null)
 			{
 				throw new System.ApplicationException("Step3 of the wizard wasn't really step2");
 			}
 
 			// Both fields point at the same Database object, so saves made through db are what
 			// Step6 later reads through GetDatabase.
-			db=Step4.ExtractedDatabase;
+			db=step4.ExtractedDatabase;
 			database=db;
 			this.LoadDatabase(db);
 		}
@@ -372,7 +372,7 @@ namespace ZenbeVel.SPGen
 				txtProcName.Text=sp.ProcName;
 				// The sequence option is only offered for INSERT procedures on Oracle or
 				// PostgreSQL; GetPrimaryKeyColumn then shows it when the key qualifies.
-				if(sp2.IsOracle || sp2.IsPostgres)
+				if(step2.IsOracle || step2.IsPostgres)
 				{
 					if(sp.ProcType.Equals("INSERT"))
 					{
@@ -459,7 +459,7 @@ namespace ZenbeVel.SPGen
 		private void btnSave_Click(object sender, System.EventArgs e)
 		{
 			// A ticked sequence box needs a sequence; the procedure stays as it is until one is picked.
-			if((sp2.IsOracle || sp2.IsPostgres) && chkSequence.Checked && cmbSequence.SelectedItem==null)
+			if((step2.IsOracle || step2.IsPostgres) && chkSequence.Checked && cmbSequence.SelectedItem==null)
 			{
 				MessageBox.Show(this, "Select the sequence that fills the key column.", "Sequence", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return;
@@ -477,12 +477,12 @@ namespace ZenbeVel.SPGen
 			foreach(Column col in al)
 			{
 				//Setting Identity Property.
-				if((sp2.IsOracle || sp2.IsPostgres) && chkSequence.Checked && col.PrimaryKey)
+				if((step2.IsOracle || step2.IsPostgres) && chkSequence.Checked && col.PrimaryKey)
 				{
 					col.Identity=true;
 					col.SequenceName=cmbSequence.SelectedItem.ToString();
 				}
-				else if((sp2.IsSqlServer || sp2.IsDb2) && col.PrimaryKey)
+				else if((step2.IsSqlServer || step2.IsDb2) && col.PrimaryKey)
 				{
 					col.Identity=true;
 				}
@@ -492,7 +492,7 @@ namespace ZenbeVel.SPGen
 				}
 
 				//Setting Excluded property
-				if(ChkColumn(col.Name))
+				if(IsExcluded(col.Name))
 				{
 					col.Excluded=true;
 				}
@@ -521,7 +521,7 @@ namespace ZenbeVel.SPGen
 		/// <summary>
 		/// Returns true when the column is to be excluded, i.e. when no checked row has that name.
 		/// </summary>
-		private bool ChkColumn(string strCol)
+		private bool IsExcluded(string strCol)
 		{
 			foreach(ListViewItem item in lvColumn.CheckedItems)
 			{
@@ -563,20 +563,20 @@ namespace ZenbeVel.SPGen
 		/// </summary>
 		private void GetSequence()
 		{
-			SchemaProviderBase sqlo=null;
-			if(sp2.IsOracle)
+			SchemaProviderBase provider=null;
+			if(step2.IsOracle)
 			{
-				 sqlo=new OracleProvider();
+				 provider=new OracleProvider();
 			}
-			else if(sp2.IsPostgres)
+			else if(step2.IsPostgres)
 			{
-				sqlo=new PostgreSqlSchemaProvider();
+				provider=new PostgreSqlSchemaProvider();
 			}
-			sqlo.ServerName=sp2.ServerName;
-			sqlo.DatabaseName=sp2.CatalogName;
-			sqlo.UserId=sp2.UserName;
-			sqlo.Password=sp2.Password;
-			DataTable dt=sqlo.GetSequences();
+			provider.ServerName=step2.ServerName;
+			provider.DatabaseName=step2.CatalogName;
+			provider.UserId=step2.UserName;
+			provider.Password=step2.Password;
+			DataTable dt=provider.GetSequences();
 			for(int i=0;i<dt.Rows.Count;i++)
 			{
 				

@@ -1,11 +1,11 @@
 namespace ZenbeVel.SPGen
 {
 	/// <summary>
-	/// Pairs the default script generator with the Db2 schema provider.
+	/// Pairs the DB2 generator with the DB2 schema provider.
 	/// </summary>
-	internal class DefaultFactory : ProviderFactoryBase
+	internal class Db2Factory : ProviderFactoryBase
 	{
-		public DefaultFactory()
+		public Db2Factory()
 		{
 		}
 
@@ -23,9 +23,9 @@ namespace ZenbeVel.SPGen
 	/// <summary>
 	/// Pairs the MySQL generator with the MySQL schema provider.
 	/// </summary>
-	internal class KeyedFactory : ProviderFactoryBase
+	internal class MySqlFactory : ProviderFactoryBase
 	{
-		public KeyedFactory()
+		public MySqlFactory()
 		{
 		}
 
@@ -43,9 +43,9 @@ namespace ZenbeVel.SPGen
 	/// <summary>
 	/// Pairs the Oracle generator with the Oracle schema provider.
 	/// </summary>
-	internal class ExtendedFactory : ProviderFactoryBase
+	internal class OracleFactory : ProviderFactoryBase
 	{
-		public ExtendedFactory()
+		public OracleFactory()
 		{
 		}
 
@@ -63,9 +63,9 @@ namespace ZenbeVel.SPGen
 	/// <summary>
 	/// Pairs the PostgreSQL generator with the PostgreSQL schema provider.
 	/// </summary>
-	internal class LegacyFactory : ProviderFactoryBase
+	internal class PostgreSqlFactory : ProviderFactoryBase
 	{
-		public LegacyFactory()
+		public PostgreSqlFactory()
 		{
 		}
 
@@ -83,9 +83,9 @@ namespace ZenbeVel.SPGen
 	/// <summary>
 	/// Pairs the SQL Server generator with the SQL Server schema provider.
 	/// </summary>
-	internal class ModernFactory : ProviderFactoryBase
+	internal class SqlServerFactory : ProviderFactoryBase
 	{
-		public ModernFactory()
+		public SqlServerFactory()
 		{
 		}
 

@@ -20,7 +20,7 @@ namespace ZenbeVel.SPGen
 			this.Name = "Step6";
 			this.StepTitle = "Now generating!";
 			this.StepDescription = "SPGen is now generating stored procedures, please wait...";
-			this.ShowStep += new ShowStepEventHandler(this.Step2_ShowStep);
+			this.ShowStep += new ShowStepEventHandler(this.Step6_ShowStep);
 			this.ResumeLayout(false);
 		}
 	}

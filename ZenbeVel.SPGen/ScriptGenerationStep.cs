@@ -21,8 +21,8 @@ namespace ZenbeVel.SPGen
 		private System.ComponentModel.IContainer components = null;
 		private Database db;
 		private DatabaseTypes databaseTypes;
-		private ScriptGeneratorBase sqlOperation;
-		private ArrayList fileName;
+		private ScriptGeneratorBase generator;
+		private ArrayList generatedScripts;
 		#endregion
 		private string sqlOutPath;
 
@@ -58,12 +58,12 @@ namespace ZenbeVel.SPGen
 		/// <summary>
 		/// Starts the script generation in the background.
 		/// </summary>
-		private void Step2_ShowStep(object sender, ShowStepEventArgs e)
+		private void Step6_ShowStep(object sender, ShowStepEventArgs e)
 		{
 			// SaveSP runs on a thread-pool thread; when it ends, the callback overload of
-			// Step2_ShowStep moves the wizard on.
+			// Step6_ShowStep moves the wizard on.
 			System.Threading.ThreadStart invoker=new ThreadStart(SaveSP);
-			invoker.BeginInvoke(new AsyncCallback(Step2_ShowStep),null);
+			invoker.BeginInvoke(new AsyncCallback(Step6_ShowStep),null);
 		}
 		
 		/// <summary>
@@ -76,16 +76,16 @@ namespace ZenbeVel.SPGen
 			
 			string path="";
 
-			Step5 Step4=Wizard.GetStep("Step5") as Step5;
-			ExtractMetaDataStep Step2=Wizard.GetStep("Step4") as ExtractMetaDataStep;
+			Step5 step5=Wizard.GetStep("Step5") as Step5;
+			ExtractMetaDataStep step4=Wizard.GetStep("Step4") as ExtractMetaDataStep;
 
 			try
 			{
 
 				// Wherever generated SQL scripts need to stored i.e. "Out Path"
-				if(Step2.SQLOutPath.Length > 0)
+				if(step4.SQLOutPath.Length > 0)
 				{
-					path=Step2.SQLOutPath.ToString();
+					path=step4.SQLOutPath;
 					path=path + @"\";
 				}
 				SQLOutPath=path;
@@ -98,27 +98,27 @@ namespace ZenbeVel.SPGen
 				// Pick the script generator for the selected database
 				if(step2.IsSqlServer)
 				{
-					sqlOperation=databaseTypes.Create(DatabaseTypes.DatabaseType.SqlServer);
+					generator=databaseTypes.Create(DatabaseTypes.DatabaseType.SqlServer);
 				}
 				else if(step2.IsOracle)
 				{
-					sqlOperation=databaseTypes.Create(DatabaseTypes.DatabaseType.Oracle);
+					generator=databaseTypes.Create(DatabaseTypes.DatabaseType.Oracle);
 				}
 				else if(step2.IsDb2)
 				{
-					sqlOperation=databaseTypes.Create(DatabaseTypes.DatabaseType.Db2);
+					generator=databaseTypes.Create(DatabaseTypes.DatabaseType.Db2);
 				}
 				else if(step2.IsPostgres)
 				{
-					sqlOperation=databaseTypes.Create(DatabaseTypes.DatabaseType.PostgreSql);
+					generator=databaseTypes.Create(DatabaseTypes.DatabaseType.PostgreSql);
 				}
 				else if(step2.IsMySql)
 				{
-					sqlOperation=databaseTypes.Create(DatabaseTypes.DatabaseType.MySql);
+					generator=databaseTypes.Create(DatabaseTypes.DatabaseType.MySql);
 				}
-				db=Step4.GetDatabase;
+				db=step5.GetDatabase;
 				
-				ArrayList fileName=new ArrayList();
+				ArrayList scripts=new ArrayList();
 				// The maximum is ten per table; this suits PerformStep only if the bar's Step is
 				// 10, e.g. 4 tables give a maximum of 40.
 				MinMax(db.Tables.Count);
@@ -130,11 +130,11 @@ namespace ZenbeVel.SPGen
 					// Pauses one second per table, so the wizard takes at least that many seconds
 					// to finish.
 					System.Threading.Thread.Sleep(1000);
-					sqlOperation.Generate(tbl,db.DatabaseName,fileName,path,appPath,Step2.OutputAsOneFile,Step2.GenerateMetaData,Step2.GenerateTransferObject);
+					generator.Generate(tbl,db.DatabaseName,scripts,path,appPath,step4.OutputAsOneFile,step4.GenerateMetaData,step4.GenerateTransferObject);
 					StepPerformed();
 				}
 				// Not reached after an exception, so GeneratedScripts keeps its earlier value.
-				this.GeneratedScripts=fileName;
+				this.GeneratedScripts=scripts;
 			}
 			catch(Exception sp_exp)
 			{
@@ -198,13 +198,13 @@ namespace ZenbeVel.SPGen
 		/// Moves on to the final step once the scripts are generated.
 		/// </summary>
 		/// <param name="result"></param>
-		private void Step2_ShowStep(System.IAsyncResult result)
+		private void Step6_ShowStep(System.IAsyncResult result)
 		{
 			// The async callback arrives on a worker thread and so is marshalled to the UI thread
 			// before changing steps.
 			if(this.InvokeRequired)
 			{
-				AsyncCallback d=new AsyncCallback(Step2_ShowStep);
+				AsyncCallback d=new AsyncCallback(Step6_ShowStep);
 				this.Invoke(d, new object[] {result});
 			}
 			else
@@ -220,8 +220,8 @@ namespace ZenbeVel.SPGen
 		/// </summary>
 		public ArrayList GeneratedScripts
 		{
-			get {return fileName;}
-			set {fileName=value;}
+			get {return generatedScripts;}
+			set {generatedScripts=value;}
 		}
 
 

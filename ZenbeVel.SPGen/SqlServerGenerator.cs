@@ -172,8 +172,7 @@ namespace ZenbeVel.SPGen
 			SortedList storedProcedures = table.StoredProcedures;
 			foreach(string key in storedProcedures.Keys) 
 			{
-				StoredProcedure sp = new StoredProcedure("", "", "", "");
-				sp = (StoredProcedure) storedProcedures[key] ;
+				StoredProcedure sp = (StoredProcedure) storedProcedures[key] ;
 
 				XmlNode proceduresNode  = AddElement(xmlDoc, node, "procedure");
 				AddElement(xmlDoc, proceduresNode, "name", sp.ProcName); 

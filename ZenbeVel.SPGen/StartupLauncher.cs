@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 namespace ZenbeVel.SPGen
 {
-	using ZenbeVel.SPGen;
 	internal class StartupLauncher
 	{
 		[STAThread]

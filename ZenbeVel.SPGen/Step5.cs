@@ -319,15 +319,15 @@ namespace ZenbeVel.SPGen
 		{
 			// Metadata comes from the step registered as "Step4", and connection settings come
 			// from "Step2"; the tree is rebuilt each time this step is shown.
-			ExtractMetaDataStep oStep1 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
+			ExtractMetaDataStep step4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
 			step2 = Wizard.GetStep("Step2") as ConnectionStep;
 
-			if(oStep1 == null) 
+			if(step4 == null) 
 			{
 				throw new ApplicationException("Step3 of the wizard wasn't really step2");
 			}
 				
-			db = oStep1.ExtractedDatabase;
+			db = step4.ExtractedDatabase;
 			dBase = db;
 		
 			CreateTreeviews(db);
@@ -408,23 +408,23 @@ namespace ZenbeVel.SPGen
 		{		
 			// Only Oracle and Postgres are handled here, matching the only cases in which the
 			// sequence box is shown.
-			SchemaProviderBase dbs = null;
+			SchemaProviderBase provider = null;
 
 			if(step2.IsOracle)
 			{			
-				dbs = new OracleProvider();
+				provider = new OracleProvider();
 			}
 			else if(step2.IsPostgres)
 			{
-				dbs = new PostgreSqlSchemaProvider();
+				provider = new PostgreSqlSchemaProvider();
 			}
 
-			dbs.ServerName = step2.ServerName;
-			dbs.DatabaseName = step2.CatalogName;
-			dbs.UserId = step2.UserName;
-			dbs.Password = step2.Password;
+			provider.ServerName = step2.ServerName;
+			provider.DatabaseName = step2.CatalogName;
+			provider.UserId = step2.UserName;
+			provider.Password = step2.Password;
 
-			DataTable dt = dbs.GetSequences();
+			DataTable dt = provider.GetSequences();
 			
 			for(int i=0; i<dt.Rows.Count; i++)
 			{
@@ -621,9 +621,8 @@ namespace ZenbeVel.SPGen
 					col.Identity = false;
 				}
 				
-				// findIncluded returns true when the column is not ticked in the list view, so an
-				// unticked column becomes excluded.
-				if(findIncluded(col.Name))
+				// An unticked column becomes excluded.
+				if(isExcluded(col.Name))
 				{
 					col.Excluded = true;
 				}
@@ -651,19 +650,19 @@ namespace ZenbeVel.SPGen
 			btnSave.Enabled = true;
 		}
 
-		// check if column is excluded or not
-		private bool findIncluded(string colData)
+		// true when the column is not ticked in the list view
+		private bool isExcluded(string colData)
 		{
-			bool isFound = true;
+			bool excluded = true;
 			foreach(ListViewItem li in lvColumn.CheckedItems)
 			{
 				if(li.Text.ToString() == colData)
 				{
-					isFound = false;
+					excluded = false;
 					break;
 				}
 			}
-			return isFound;
+			return excluded;
 		}
 		
 		private void chkSequence_CheckedChanged(object sender, System.EventArgs e)

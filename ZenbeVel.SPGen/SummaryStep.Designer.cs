@@ -24,7 +24,7 @@ namespace ZenbeVel.SPGen
 			this.Name = "Step7";
 			this.StepTitle = "Summary";
 			this.StepDescription = "The output folder and the generated files.";
-			this.ShowStep += new ShowStepEventHandler(this.OpenTree);
+			this.ShowStep += new ShowStepEventHandler(this.ShowSummary);
 			this.ResumeLayout(false);
 		}
 	}

@@ -51,24 +51,24 @@ namespace ZenbeVel.SPGen
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		void OpenTree(object sender, ShowStepEventArgs e)
+		void ShowSummary(object sender, ShowStepEventArgs e)
 		{
-			Step5 Step4=Wizard.GetStep("Step5") as Step5;
-			if(Step4 == null)
+			Step5 step5=Wizard.GetStep("Step5") as Step5;
+			if(step5 == null)
 			{
 				throw new System.ApplicationException("Step4 of the wizard wasn't really step4");
 			}
-			ScriptGenerationStep Step5=Wizard.GetStep("Step6") as ScriptGenerationStep;
-			if(Step5 == null)
+			ScriptGenerationStep step6=Wizard.GetStep("Step6") as ScriptGenerationStep;
+			if(step6 == null)
 			{
 				throw new System.ApplicationException("Step5 of the wizard wasn't really step5");
 			}
 			// Null when Step6 failed before any scripts were recorded; the list is then empty.
-			fileName=Step5.GeneratedScripts;
+			fileName=step6.GeneratedScripts;
 			StringBuilder sb=new StringBuilder();
 			sb.Append("SQL script files were created in following directory:\r\n");
 			// Ends with a backslash whenever a path was given, since Step6 appended one.
-			sb.Append(Step5.SQLOutPath);
+			sb.Append(step6.SQLOutPath);
 			sb.Append("\r\n\r\n");
 			sb.Append("-The following SQL scripts were generated:\r\n\r\n");
 			for(int i=0;fileName!=null && i<fileName.Count;i++)
@@ -76,7 +76,6 @@ namespace ZenbeVel.SPGen
 				sb.Append(fileName[i] + "\r\n");	
 			}			
 			// Fill Text Field
-			txtSP.Text="";
 			txtSP.Text=sb.ToString();
 			
 		}

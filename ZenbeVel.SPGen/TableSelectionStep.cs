@@ -15,11 +15,11 @@ namespace ZenbeVel.SPGen
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.ColumnHeader columnHeader2;
 		private System.Windows.Forms.ListView lvView;
-		private DatabaseTypes GenSetObj = new DatabaseTypes();
-		private Database Db;
-		private SchemaProviderBase objData;
+		private DatabaseTypes databaseTypes = new DatabaseTypes();
+		private Database database;
+		private SchemaProviderBase provider;
 		private System.Windows.Forms.CheckBox chkView;
-		private Database objTable;
+		private Database resultDatabase;
 		private System.Windows.Forms.Splitter splitter2;
 		private System.Windows.Forms.Panel panel2;
 		private System.Windows.Forms.ListView lvTable;
@@ -232,55 +232,55 @@ namespace ZenbeVel.SPGen
 				this.Cursor = Cursors.WaitCursor;
 				// gives reference of the step2 to read the radio button value 
 				// to check the type of tables you wish to generate
-				ConnectionStep objStep2 = Wizard.GetStep("Step2") as ConnectionStep;
+				ConnectionStep step2 = Wizard.GetStep("Step2") as ConnectionStep;
 				// gives reference of the step4 to check whether the user is coming back from it
-				ExtractMetaDataStep objStep4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
+				ExtractMetaDataStep step4 = Wizard.GetStep("Step4") as ExtractMetaDataStep;
 				// The "as" cast yields null when Step2 is not a ConnectionStep, so this guards the
 				// property reads below.
-				if (objStep2 == null)
+				if (step2 == null)
 				{
 					throw new System.ApplicationException("Step2 of the wizard wasn't really step2");
 				}
-				if (objStep2.IsSqlServer == true)
+				if (step2.IsSqlServer == true)
 				{
-					objData = GenSetObj.GetDatabaseFactory(DatabaseTypes.DatabaseType.SqlServer);
+					provider = databaseTypes.GetDatabaseFactory(DatabaseTypes.DatabaseType.SqlServer);
 				}
-				else if (objStep2.IsOracle == true)
+				else if (step2.IsOracle == true)
 				{
-					objData = GenSetObj.GetDatabaseFactory(DatabaseTypes.DatabaseType.Oracle);
+					provider = databaseTypes.GetDatabaseFactory(DatabaseTypes.DatabaseType.Oracle);
 				}
-				else if (objStep2.IsDb2 == true)
+				else if (step2.IsDb2 == true)
 				{
-					objData = GenSetObj.GetDatabaseFactory(DatabaseTypes.DatabaseType.Db2);
+					provider = databaseTypes.GetDatabaseFactory(DatabaseTypes.DatabaseType.Db2);
 				}
-				else if (objStep2.IsPostgres == true)
+				else if (step2.IsPostgres == true)
 				{
-					objData = GenSetObj.GetDatabaseFactory(DatabaseTypes.DatabaseType.PostgreSql);
+					provider = databaseTypes.GetDatabaseFactory(DatabaseTypes.DatabaseType.PostgreSql);
 				}
-				else if (objStep2.IsMySql == true)
+				else if (step2.IsMySql == true)
 				{
-					objData = GenSetObj.GetDatabaseFactory(DatabaseTypes.DatabaseType.MySql);
+					provider = databaseTypes.GetDatabaseFactory(DatabaseTypes.DatabaseType.MySql);
 				}
 
 				// Pass the connection details provided to the provider
-				objData.ServerName = objStep2.ServerName;
-				objData.DatabaseName = objStep2.CatalogName;
-				objData.UserId = objStep2.UserName;
-				objData.Password=objStep2.Password;
-				objData.AdditionalOptions = objStep2.Port;
+				provider.ServerName = step2.ServerName;
+				provider.DatabaseName = step2.CatalogName;
+				provider.UserId = step2.UserName;
+				provider.Password=step2.Password;
+				provider.AdditionalOptions = step2.Port;
 
 				#region Io modifications
 				// With Windows authentication the provider is told to use default credentials. The
 				// user name and password are still copied above.
-				if (objStep2.UseWindowsAuth == true)
+				if (step2.UseWindowsAuth == true)
 				{
-					objData.IntegratedSecurity = true;
+					provider.IntegratedSecurity = true;
 				}
 				#endregion Io modifications
 
 				// The lists are refilled only when the user is not coming back from Step4. This
 				// keeps their earlier picks, because refilling would check every item again.
-				if (!objStep4.IsGoingBack)
+				if (!step4.IsGoingBack)
 				{
 					//Populate Table Name & Procedures Info
 					PopulateTable(lvTable,true);
@@ -292,8 +292,8 @@ namespace ZenbeVel.SPGen
 			{
 				// Any failure while loading is shown in a dialog instead of escaping the ShowStep
 				// handler, so the step still appears with whatever was filled.
-				frmException fex = new frmException(ex);
-				fex.ShowDialog();
+				frmException exceptionForm = new frmException(ex);
+				exceptionForm.ShowDialog();
 			}
 			finally
 			{
@@ -311,7 +311,7 @@ namespace ZenbeVel.SPGen
 		private void step3_ValidateStep(object sender, CancelEventArgs e)
 		{
 			// Without a provider, loading failed before one was made: there is nothing to pick from.
-			if (objData == null)
+			if (provider == null)
 			{
 				e.Cancel = true;
 				return;
@@ -330,19 +330,19 @@ namespace ZenbeVel.SPGen
 		/// <summary>
 		/// This function populates table in two grids of the step depending on the option selected
 		/// </summary>
-		/// <param name="c"></param>
-		/// <param name="type"></param>
-		private void PopulateTable(ListView c,bool type)
+		/// <param name="list"></param>
+		/// <param name="tables">true for the tables, false for the views</param>
+		private void PopulateTable(ListView list,bool tables)
 		{
 			//Populate Table Name & Procedures Info
 			int i = 0;
 			DataTable dt = new DataTable();
 			LicenseStep ObjStep1 = Wizard.GetStep("Step1") as LicenseStep;
-			if(type == true)
+			if(tables == true)
 			{
 				try
 				{
-					dt = objData.GetTables();
+					dt = provider.GetTables();
 				}
 				catch (Exception ex)
 				{
@@ -356,7 +356,7 @@ namespace ZenbeVel.SPGen
 			{
 				try
 				{
-					dt = objData.GetViews();
+					dt = provider.GetViews();
 				}
 				catch (Exception ex)
 				{
@@ -382,8 +382,8 @@ namespace ZenbeVel.SPGen
 				i = dt.Rows.Count;
 			}
 			// Clearing first means repeated fills replace the items rather than append duplicates.
-			c.Items.Clear();
-			c.BeginUpdate();
+			list.Items.Clear();
+			list.BeginUpdate();
 			for (int j=0; j < i; j++)
 			{
 				string[] items = new string[2];
@@ -391,14 +391,14 @@ namespace ZenbeVel.SPGen
 				// as the schema, so this order must stay in step with it.
 				items[0] = dt.Rows[j][0].ToString();
 				items[1] = dt.Rows[j][1].ToString();
-				System.Windows.Forms.ListViewItem c1 = new System.Windows.Forms.ListViewItem(items);
-				c1.Font = new System.Drawing.Font("tahoma",8);
+				System.Windows.Forms.ListViewItem listItem = new System.Windows.Forms.ListViewItem(items);
+				listItem.Font = new System.Drawing.Font("tahoma",8);
 				// Every item starts checked to match the "Select All" boxes, which start checked.
-				c1.Checked = true;
-				c.Items.Add(c1);
+				listItem.Checked = true;
+				list.Items.Add(listItem);
 
 			}
-			c.EndUpdate();
+			list.EndUpdate();
 		}
 		/// <summary>
 		/// This function gets the database after checking the user's options and populate it 
@@ -408,32 +408,32 @@ namespace ZenbeVel.SPGen
 		{
 			// A new Database is built on each validation, so earlier selections are replaced, not
 			// merged.
-			Db = new Database();
-			Db.DatabaseName = objData.DatabaseName;
+			database = new Database();
+			database.DatabaseName = provider.DatabaseName;
 
 			// Populate User's selections in Database class object
-			Table objTable;
+			Table table;
 			foreach(System.Windows.Forms.ListViewItem itm in lvTable.CheckedItems)
 			{
-				objTable = new Table();
-				objTable.TableName = itm.Text.ToString();
+				table = new Table();
+				table.TableName = itm.Text.ToString();
 				// TableType records whether the pick came from the table list or the view list,
 				// and views get "VIEW" below.
-				objTable.TableType = "TABLE";
-				objTable.TableSchema = itm.SubItems[1].Text.ToString();
-				Db.AddTable(objTable);
+				table.TableType = "TABLE";
+				table.TableSchema = itm.SubItems[1].Text.ToString();
+				database.AddTable(table);
 			}
 			foreach(System.Windows.Forms.ListViewItem itm in lvView.CheckedItems)
 			{
-				objTable = new Table();
-				objTable.TableName = itm.Text.ToString();
-				objTable.TableType = "VIEW";
-				objTable.TableSchema = itm.SubItems[1].Text.ToString();
-				Db.AddTable(objTable);
+				table = new Table();
+				table.TableName = itm.Text.ToString();
+				table.TableType = "VIEW";
+				table.TableSchema = itm.SubItems[1].Text.ToString();
+				database.AddTable(table);
 			}
 			// The result is stored in the field that ResultDatabase returns, so it holds the picks
 			// of the last validation.
-			this.objTable = Db;
+			this.resultDatabase = database;
 		}
 
 		/// <summary>
@@ -497,16 +497,16 @@ namespace ZenbeVel.SPGen
 				}
 		}
 
-		// allows the method to get/set the system value of objTable
+		// allows the method to get/set the system value of table
 		public Database ResultDatabase
 		{
 			get
 			{
-				return objTable;
+				return resultDatabase;
 			}
 			set
 			{
-				objTable = value;
+				resultDatabase = value;
 			}
 		}
 
