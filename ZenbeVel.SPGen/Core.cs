@@ -54,12 +54,12 @@ internal abstract class ScriptGeneratorBase
   /// <param name="table"></param>
   /// <param name="dbname"></param>
   /// <param name="spFile"></param>
-  /// <param name="templatePath"></param>
-  /// <param name="outputPath"></param>
-  /// <param name="isUserStoredProc"></param>
+  /// <param name="targetPath"></param>
+  /// <param name="basePath"></param>
+  /// <param name="oneFile"></param>
   /// <param name="generateMetaData"></param>
   /// <param name="generateCode"></param>
-  abstract internal void Generate(Table table, String dbname, ArrayList spFile, String templatePath, String outputPath, Boolean isUserStoredProc, Boolean generateMetaData, Boolean generateCode);
+  abstract internal void Generate(Table table, String dbname, ArrayList spFile, String targetPath, String basePath, Boolean oneFile, Boolean generateMetaData, Boolean generateCode);
 
   /// <summary>
   /// Creates the XML document describing the table
@@ -296,12 +296,12 @@ internal class Db2Generator : ScriptGeneratorBase
   /// <param name="table"></param>
   /// <param name="dbname"></param>
   /// <param name="spFile"></param>
-  /// <param name="templatePath"></param>
-  /// <param name="outputPath"></param>
-  /// <param name="isUserStoredProc"></param>
+  /// <param name="targetPath"></param>
+  /// <param name="basePath"></param>
+  /// <param name="oneFile"></param>
   /// <param name="generateMetaData"></param>
   /// <param name="generateCode"></param>
-  internal override void Generate(Table table, string dbname, ArrayList spFile, string templatePath, string outputPath, bool isUserStoredProc, bool generateMetaData, bool generateCode)
+  internal override void Generate(Table table, string dbname, ArrayList spFile, string targetPath, string basePath, bool oneFile, bool generateMetaData, bool generateCode)
   {
     bool append = false;
     
@@ -312,15 +312,15 @@ internal class Db2Generator : ScriptGeneratorBase
     if (generateMetaData)
     {
             
-      if (!Directory.Exists(outputPath + "Metadata\\DB2\\"))
-        Directory.CreateDirectory(outputPath + "Metadata\\DB2\\");
+      if (!Directory.Exists(basePath + "Metadata\\DB2\\"))
+        Directory.CreateDirectory(basePath + "Metadata\\DB2\\");
 
       // There is one metadata file per table, overwritten on each run.
-      doc.Save(outputPath + "Metadata\\DB2\\" + table.TableName + ".xml");
+      doc.Save(basePath + "Metadata\\DB2\\" + table.TableName + ".xml");
     }
 
     string FileName = "";
-    if (isUserStoredProc)
+    if (oneFile)
     {
       // In this mode every table appends to a single file named after the database, which is
       // recorded in spFile only while the list is empty. For example, three tables in database
@@ -341,67 +341,67 @@ internal class Db2Generator : ScriptGeneratorBase
       spFile.Add(FileName);
     }
 
-    CreateSprocScript(doc, outputPath, templatePath, FileName, append);
+    CreateSprocScript(doc, basePath, targetPath, FileName, append);
 
     if (generateCode)
     {
       //Generate Code
-      CreateCSharpClass(doc, table.TableName, outputPath, templatePath);
+      CreateCSharpClass(doc, table.TableName, basePath, targetPath);
     
-      CreateVBClass(doc, table.TableName, outputPath, templatePath);
+      CreateVBClass(doc, table.TableName, basePath, targetPath);
     }
   }
 
-  private void CreateSprocScript(XmlDocument doc, string outputPath, string templatePath, string pc_FilePath, bool append)
+  private void CreateSprocScript(XmlDocument doc, string basePath, string targetPath, string pc_FilePath, bool append)
   {
     
     string pc_XslPath = GetTemplatePath("SP");
     
-    // With an empty templatePath, output goes under outputPath in a DB2 folder. Otherwise it goes
-    // under templatePath with no DB2 level. Either way the path must end with a separator.
-    if (templatePath.Length  == 0)
-      templatePath = outputPath + "SQLScript\\DB2\\";
+    // With an empty targetPath, output goes under basePath in a DB2 folder. Otherwise it goes
+    // under targetPath with no DB2 level. Either way the path must end with a separator.
+    if (targetPath.Length  == 0)
+      targetPath = basePath + "SQLScript\\DB2\\";
     else
-      templatePath = templatePath + "SQLScript\\";
+      targetPath = targetPath + "SQLScript\\";
 
-    if (!Directory.Exists(templatePath))
-      Directory.CreateDirectory(templatePath);
+    if (!Directory.Exists(targetPath))
+      Directory.CreateDirectory(targetPath);
 
     // The document is passed as text and parsed again inside Transform.
-    Transform(doc.OuterXml, pc_XslPath, templatePath + pc_FilePath, append);
+    Transform(doc.OuterXml, pc_XslPath, targetPath + pc_FilePath, append);
   }
 
-  private void CreateCSharpClass(XmlDocument doc, string className, string outputPath, string templatePath)
+  private void CreateCSharpClass(XmlDocument doc, string className, string basePath, string targetPath)
   {
     string pc_XslPath = GetTemplatePath("CSHARP");
     string pc_FilePath = className + ".cs";
 
-    if (templatePath.Length == 0)
-      templatePath = outputPath + "Classes\\DB2\\CSharp\\";
+    if (targetPath.Length == 0)
+      targetPath = basePath + "Classes\\DB2\\CSharp\\";
     else
-      templatePath = templatePath + "Classes\\CSharp\\";
+      targetPath = targetPath + "Classes\\CSharp\\";
 
-    if (!Directory.Exists(templatePath))
-      Directory.CreateDirectory(templatePath);
+    if (!Directory.Exists(targetPath))
+      Directory.CreateDirectory(targetPath);
 
-    Transform(doc.OuterXml, pc_XslPath, templatePath + pc_FilePath, false);
+    Transform(doc.OuterXml, pc_XslPath, targetPath + pc_FilePath, false);
   }
  
-  private void CreateVBClass(XmlDocument doc, string className, string outputPath, string templatePath)
+  private void CreateVBClass(XmlDocument doc, string className, string basePath, string targetPath)
   {
     string pc_XslPath = GetTemplatePath("VBNET");
     string pc_FilePath = className + ".vb";
 
-    if (templatePath.Length == 0)
-      templatePath = outputPath + "Classes\\DB2\\VBNET\\";
+    if (targetPath.Length == 0)
+      targetPath = basePath + "Classes\\DB2\\VBNET\\";
     else
-      templatePath = templatePath + "Classes\\VBNET\\";
+      targetPath = targetPath + "Classes\\VBNET\\";
 
 
-    if (!Directory.Exists(templatePath))
-      Directory.CreateDirectory(templatePath);
+    if (!Directory.Exists(targetPath))
+      Directory.CreateDirectory(targetPath);
 
-    Transform(doc.OuterXml, pc_XslPath, templatePath + pc_FilePath, false);
+    Transform(doc.OuterXml, pc_XslPath, targetPath + pc_FilePath, false);
   }
 }// End: class Db2Generator : ScriptGeneratorBase
 

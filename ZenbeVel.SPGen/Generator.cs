@@ -32,37 +32,35 @@ namespace ZenbeVel.SPGen
 		}
 
 		/// <summary>
-		/// Writes every output for one table. The metadata XML is saved only when subClass is true,
-		/// and createFK alone decides whether the C# and VB.NET class files are produced. splist
-		/// collects script file names across calls, so the caller passes the same list for every
-		/// table.
+		/// Writes every output for one table. The metadata XML is saved only when saveMetadata is
+		/// true, and generateCode alone decides whether the C# and VB.NET class files are produced.
+		/// spList collects script file names across calls, so the caller passes the same list for
+		/// every table.
 		/// </summary>
 		override internal void Generate(Table table,
 										string databaseName,
-										ArrayList splist,
-										string appPath,
-										string outPath,
+										ArrayList spList,
+										string targetPath,
+										string basePath,
 										bool oneScript,
-										bool subClass,
-										bool createFK)
+										bool saveMetadata,
+										bool generateCode)
 		{
 			bool oneScriptFile = false;
 			XmlDocument tableDoc;
 
 			tableDoc = BuildXmlDocument(table, databaseName);
 
-			if(subClass)
+			if(saveMetadata)
 			{
-				//only save the xml file when we want to subclass, we need it the
-				//next time.
-				if(!System.IO.Directory.Exists(outPath + @"Metadata\PostgreSQL\"))
+				if(!System.IO.Directory.Exists(basePath + @"Metadata\PostgreSQL\"))
 				{
-					System.IO.Directory.CreateDirectory(outPath + @"Metadata\PostgreSQL\");
+					System.IO.Directory.CreateDirectory(basePath + @"Metadata\PostgreSQL\");
 				}
 
 				// The file name is schema and table joined by an underscore: schema "public" and
-				// table "orders" give Metadata\PostgreSQL\public_orders.xml under outPath.
-				tableDoc.Save(outPath + @"Metadata\PostgreSQL\"
+				// table "orders" give Metadata\PostgreSQL\public_orders.xml under basePath.
+				tableDoc.Save(basePath + @"Metadata\PostgreSQL\"
 					+ String.Format("{0}_{1}",
 							  		table.TableSchema,
 									table.TableName) + ".xml");
@@ -78,53 +76,53 @@ namespace ZenbeVel.SPGen
 				spFileName = databaseName + "_procedures.sql";
 				// In one-script mode every table shares this file name, so only the first call
 				// adds it. With 3 tables the list still holds one entry.
-				if(splist.Count < 1) //if splist has been used for spFiles
-					splist.Add(spFileName);
+				if(spList.Count < 1) //if spList has been used for spFiles
+					spList.Add(spFileName);
 			}
 			else
 			{
 				// Per-table scripts carry the schema, e.g. public_orders_procedures.sql, so
 				// same-named tables in different schemas get separate files.
 				spFileName = table.TableSchema + "_" + table.TableName + "_procedures.sql";
-				splist.Add(spFileName);
+				spList.Add(spFileName);
 			}
 
-			GenerateStoreProcedures(tableDoc, outPath, appPath, spFileName, oneScriptFile);
+			GenerateStoredProcedures(tableDoc, basePath, targetPath, spFileName, oneScriptFile);
 
-			if(createFK)
+			if(generateCode)
 			{
-				GenerateCSharpClassFiles(tableDoc, table.TableName, outPath, appPath);
-				GenerateVBClassFiles(tableDoc, table.TableName, outPath, appPath);
+				GenerateCSharpClassFiles(tableDoc, table.TableName, basePath, targetPath);
+				GenerateVBClassFiles(tableDoc, table.TableName, basePath, targetPath);
 			}
 		}
 
 		/// <summary>
-		/// With an empty appPath the class goes under outPath in a PostgreSQL-specific folder.
-		/// Otherwise it goes under appPath without the database folder. The folder is created when
+		/// With an empty targetPath the class goes under basePath in a PostgreSQL-specific folder.
+		/// Otherwise it goes under targetPath without the database folder. The folder is created when
 		/// missing, and the file is named after the table alone, without its schema.
 		/// </summary>
 		private void GenerateVBClassFiles(XmlDocument tableDoc,
 											string tableName,
-											string outPath,
-											string appPath)
+											string basePath,
+											string targetPath)
 		{
 			string xsltString = GetTemplatePath("VBNET");
 			string fileName =  tableName + ".vb";
-			if (appPath.Length == 0)
+			if (targetPath.Length == 0)
 			{
-				 appPath = outPath + @"Classes\PostgreSQL\VBNET\";
+				 targetPath = basePath + @"Classes\PostgreSQL\VBNET\";
 			}
 			else
 			{
-				appPath = appPath + @"Classes\VBNET\";
+				targetPath = targetPath + @"Classes\VBNET\";
 			}
 
-			if(!System.IO.Directory.Exists(appPath))
+			if(!System.IO.Directory.Exists(targetPath))
 			{
-				System.IO.Directory.CreateDirectory(appPath);
+				System.IO.Directory.CreateDirectory(targetPath);
 			}
 
-			base.Transform(tableDoc.OuterXml, xsltString, appPath + fileName, false);
+			base.Transform(tableDoc.OuterXml, xsltString, targetPath + fileName, false);
 		}
 
 		/// <summary>
@@ -133,55 +131,55 @@ namespace ZenbeVel.SPGen
 		/// </summary>
 		private void GenerateCSharpClassFiles(XmlDocument tableDoc,
 											string tableName,
-											string outPath,
-											string appPath)
+											string basePath,
+											string targetPath)
 		{
 			string xsltString = GetTemplatePath("CSHARP");
 			string fileName =  tableName + ".cs";
-			if (appPath.Length == 0)
+			if (targetPath.Length == 0)
 			{
-				 appPath = outPath + @"Classes\PostgreSQL\CSharp\";
+				 targetPath = basePath + @"Classes\PostgreSQL\CSharp\";
 			}
 			else
 			{
-				appPath = appPath + @"Classes\CSharp\";
+				targetPath = targetPath + @"Classes\CSharp\";
 			}
 
-			if(!System.IO.Directory.Exists(appPath))
+			if(!System.IO.Directory.Exists(targetPath))
 			{
-				System.IO.Directory.CreateDirectory(appPath);
+				System.IO.Directory.CreateDirectory(targetPath);
 			}
 
-			base.Transform(tableDoc.OuterXml, xsltString, appPath + fileName, false);
+			base.Transform(tableDoc.OuterXml, xsltString, targetPath + fileName, false);
 		}
 
 		/// <summary>
 		/// Uses the same folder choice as the class files, under SQLScript. The last Transform flag
 		/// is true only in one-script mode, when every table writes to the same file name.
 		/// </summary>
-		private void GenerateStoreProcedures(XmlDocument tableDoc,
-												string outPath,
-												string appPath,
+		private void GenerateStoredProcedures(XmlDocument tableDoc,
+												string basePath,
+												string targetPath,
 												string fileName,
 												bool oneScriptFile)
 		{
 			string xsltString = GetTemplatePath("SP");
-			//so now we have the xml, now time to genereate the sp from the sql template xslt
-			if (appPath.Length == 0)
+			//so now we have the xml, now time to generate the sp from the sql template xslt
+			if (targetPath.Length == 0)
 			{
-				 appPath = outPath + @"SQLScript\PostgreSQL\";
+				 targetPath = basePath + @"SQLScript\PostgreSQL\";
 			}
 			else
 			{
-				appPath = appPath + @"SQLScript\";
+				targetPath = targetPath + @"SQLScript\";
 			}
 
-			if(!System.IO.Directory.Exists(appPath))
+			if(!System.IO.Directory.Exists(targetPath))
 			{
-				System.IO.Directory.CreateDirectory(appPath);
+				System.IO.Directory.CreateDirectory(targetPath);
 			}
 
-			base.Transform(tableDoc.OuterXml, xsltString, appPath + fileName, oneScriptFile);
+			base.Transform(tableDoc.OuterXml, xsltString, targetPath + fileName, oneScriptFile);
 		}
 
 		/// <summary>
@@ -288,7 +286,7 @@ namespace ZenbeVel.SPGen
 		}
 
 		/// <summary>
-		/// Maps a template key to an XSL file under spGenTemplatePath. Any key other than SP,
+		/// Maps a template key to an XSL file under TemplateRoot. Any key other than SP,
 		/// CSHARP or VBNET yields an empty string.
 		/// </summary>
 		internal override string GetTemplatePath(string key)
@@ -644,9 +642,9 @@ namespace ZenbeVel.SPGen
 					// Each table waits one second before generating, so 20 tables take at least 20
 					// seconds.
 					Thread.Sleep(1000);
-					// Arguments are positional. The wizard's output folder goes to the appPath
-					// parameter and the application base directory to outPath, so an empty output
-					// folder makes the generator use its own folders under the base directory.
+					// The wizard's output folder goes to targetPath and the application base
+					// directory to basePath, so an empty output folder makes the generator use its
+					// own folders under the base directory.
 					generator.Generate(table,
 											database.DatabaseName,
 											files,

@@ -7,7 +7,7 @@ namespace ZenbeVel.SPGen
 {
 
 	/// <summary>
-	/// Summary description for GenerateCodeORA.
+	/// Summary description for OracleCodeGenerator.
 	/// </summary>
 	internal class OracleCodeGenerator : ScriptGeneratorBase
 	{
@@ -16,8 +16,8 @@ namespace ZenbeVel.SPGen
 		{
 		}
 
-		internal override void Generate( Table tbl , string schema , ArrayList procList , string xmlPath , string outPath , 
-			bool createFileEachSP , bool saveXML , bool createClass )
+		internal override void Generate( Table tbl , string schema , ArrayList procList , string targetPath , string basePath , 
+			bool oneFile , bool saveXML , bool createClass )
 		{
 			// create oracle sql script
 			bool combine=false;
@@ -26,12 +26,12 @@ namespace ZenbeVel.SPGen
 
 			if(saveXML)
 			{		
-				// Paths are joined by plain concatenation, so outPath and xmlPath must end with a
+				// Paths are joined by plain concatenation, so basePath and targetPath must end with a
 				// backslash.
-				if(!Directory.Exists( outPath + @"Metadata\Oracle\" ) )
-					Directory.CreateDirectory( outPath + @"Metadata\Oracle\" );
+				if(!Directory.Exists( basePath + @"Metadata\Oracle\" ) )
+					Directory.CreateDirectory( basePath + @"Metadata\Oracle\" );
 
-				xmlDoc.Save(outPath + @"Metadata\Oracle\" + tbl.TableName + ".xml");
+				xmlDoc.Save(basePath + @"Metadata\Oracle\" + tbl.TableName + ".xml");
 			}
 
 			// create sp for each table
@@ -39,7 +39,7 @@ namespace ZenbeVel.SPGen
 			// When true, every table writes into one shared file named schema_packages.sql with
 			// combine set. When false, each table gets its own file, and that file is added to
 			// procList.
-			if(createFileEachSP)
+			if(oneFile)
 			{
 				combine = true;
 				file = schema+"_packages.sql";
@@ -53,87 +53,86 @@ namespace ZenbeVel.SPGen
 				file = tbl.TableName + "_package.sql";
 				procList.Add(file);
 			}					
-			// The parameter named tableName receives the script file name here.
-			GenerateStoredProcedures( xmlDoc , outPath , xmlPath, file , combine );
+			GenerateStoredProcedures( xmlDoc , basePath , targetPath, file , combine );
 			
 			if(createClass)
 			{
 				// create class|dataobject for each table inside (HOST)
-				GenerateCSharpClass( xmlDoc , tbl.TableName , outPath , xmlPath );
-				GenerateVBNetClass( xmlDoc , tbl.TableName , outPath , xmlPath );
+				GenerateCSharpClass( xmlDoc , tbl.TableName , basePath , targetPath );
+				GenerateVBNetClass( xmlDoc , tbl.TableName , basePath , targetPath );
 
 				// create mapping for each table
-				GenerateMapping( xmlDoc , tbl.TableName , outPath , xmlPath );
+				GenerateMapping( xmlDoc , tbl.TableName , basePath , targetPath );
 			}
 		}
 
-		private void GenerateMapping( XmlDocument xmlDoc , string tableName , string outPath , string xmlPath )
+		private void GenerateMapping( XmlDocument xmlDoc , string tableName , string basePath , string targetPath )
 		{
 			/// mapping
 			string templateMapping = GetTemplatePath( "MAPPING" );
 			string mapFile =  tableName + ".config";
-			// An empty xmlPath sends output under outPath in an Oracle-specific folder. Otherwise
-			// the folder under xmlPath has no Oracle level.
-			if(xmlPath.Length == 0)
-				xmlPath = outPath + @"Map\Oracle\";
+			// An empty targetPath sends output under basePath in an Oracle-specific folder. Otherwise
+			// the folder under targetPath has no Oracle level.
+			if(targetPath.Length == 0)
+				targetPath = basePath + @"Map\Oracle\";
 			else
-				xmlPath = xmlPath + @"Map\";
+				targetPath = targetPath + @"Map\";
 
-			if(!Directory.Exists( xmlPath ) )
-				Directory.CreateDirectory( xmlPath );
+			if(!Directory.Exists( targetPath ) )
+				Directory.CreateDirectory( targetPath );
 
-			Transform(xmlDoc.OuterXml , templateMapping , xmlPath + mapFile , false);
+			Transform(xmlDoc.OuterXml , templateMapping , targetPath + mapFile , false);
 			return;
 		}
 
-		private void GenerateStoredProcedures( XmlDocument xmlDoc , string outPath , string xmlPath , string tableName , bool combine )
+		private void GenerateStoredProcedures( XmlDocument xmlDoc , string basePath , string targetPath , string fileName , bool combine )
 		{
 
 			/// storedproc
 			string templateSP = GetTemplatePath( "SP" );
-			if(xmlPath.Length == 0)
-				xmlPath = outPath + @"SQLScript\Oracle\";
+			if(targetPath.Length == 0)
+				targetPath = basePath + @"SQLScript\Oracle\";
 			else
-				xmlPath = xmlPath + @"SQLScript\";
+				targetPath = targetPath + @"SQLScript\";
 
-			if(!Directory.Exists( xmlPath ) )
-				Directory.CreateDirectory( xmlPath );
+			if(!Directory.Exists( targetPath ) )
+				Directory.CreateDirectory( targetPath );
 
-			Transform(xmlDoc.OuterXml, templateSP , xmlPath + tableName , combine);
+			Transform(xmlDoc.OuterXml, templateSP , targetPath + fileName , combine);
 			return;
 		}
 
-		private void GenerateVBNetClass( XmlDocument xmlDoc , string tableName , string outPath , string xmlPath )
+		private void GenerateVBNetClass( XmlDocument xmlDoc , string tableName , string basePath , string targetPath )
 		{
 			/// vbnet
 			string templateVBNet = GetTemplatePath( "VBNET" );
 			string vbFile =  tableName + ".vb";
-			if(xmlPath.Length == 0)
-				xmlPath = outPath + @"Classes\Oracle\VBNET\";
+			if(targetPath.Length == 0)
+				targetPath = basePath + @"Classes\Oracle\VBNET\";
 			else
-				xmlPath = xmlPath + @"Classes\VBNET\";
+				targetPath = targetPath + @"Classes\VBNET\";
 
-			if(!Directory.Exists( xmlPath ) )
-				Directory.CreateDirectory( xmlPath );
+			if(!Directory.Exists( targetPath ) )
+				Directory.CreateDirectory( targetPath );
 
-			Transform(xmlDoc.OuterXml , templateVBNet , xmlPath + vbFile , false);
+			Transform(xmlDoc.OuterXml , templateVBNet , targetPath + vbFile , false);
 			return;
 		}
 
-		private void GenerateCSharpClass( XmlDocument xmlDoc , string tableName , string outPath , string xmlPath )
+		private void GenerateCSharpClass( XmlDocument xmlDoc , string tableName , string basePath , string targetPath )
 		{
 			/// csharp
 			string templateCSharp = GetTemplatePath( "CSHARP" );
 			string csFile =  tableName + ".cs";
-			if(xmlPath.Length == 0)
-				xmlPath = outPath + @"Classes\Oracle\CSharp\";
+			if(targetPath.Length == 0)
+				targetPath = basePath + @"Classes\Oracle\CSharp\";
 			else
-				xmlPath = xmlPath + @"Classes\CSharp\";
+				targetPath = targetPath + @"Classes\CSharp\";
 				
-			if(!Directory.Exists( xmlPath ) )
-				Directory.CreateDirectory( xmlPath );
+			if(!Directory.Exists( targetPath ) )
+				Directory.CreateDirectory( targetPath );
 
-			Transform(xmlDoc.OuterXml , templateCSharp , xmlPath + csFile , false);
+			Transform(xmlDoc.OuterXml , templateCSharp , targetPath + csFile , false);
 			return;
 		}
 

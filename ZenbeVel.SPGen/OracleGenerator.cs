@@ -21,34 +21,34 @@ namespace ZenbeVel.SPGen
 		/// Build XmlDocument and transform it with related XSL
 		/// </summary>
 		/// <param name="table">Table</param>
-		/// <param name="sh">Database</param>
-		internal override void Generate(Table table, string sh, ArrayList spList, string namespaces, string userpath, bool isOneFile, bool saveMetadata, bool createClassFromTemplate)
+		/// <param name="schema">Schema</param>
+		internal override void Generate(Table table, string schema, ArrayList spList, string targetPath, string basePath, bool isOneFile, bool saveMetadata, bool createClassFromTemplate)
 		{			
 			// Set only in one-file mode, telling the SP template that many tables share one output
 			// file.
-			bool masterPage = false;
+			bool append = false;
 			// Create metadata xml document
-			XmlDocument metaDataDocument = BuildXmlDocument(table, sh);
+			XmlDocument metaDataDocument = BuildXmlDocument(table, schema);
 			
 			// Save metadata document if it's required
 			if(saveMetadata)
 			{
 				// Create metadata directory if not exists.
-				if(!Directory.Exists(userpath + "Metadata\\Oracle\\"))
+				if(!Directory.Exists(basePath + "Metadata\\Oracle\\"))
 				{
-					Directory.CreateDirectory(userpath + "Metadata\\Oracle\\");
+					Directory.CreateDirectory(basePath + "Metadata\\Oracle\\");
 				}
-				metaDataDocument.Save(userpath + "Metadata\\Oracle\\" + table.TableName + ".xml");
+				metaDataDocument.Save(basePath + "Metadata\\Oracle\\" + table.TableName + ".xml");
 			}
 
 			// Check if 1table/file is on
 			string fileName = "";
 			if(isOneFile)
 			{
-				masterPage = true;
+				append = true;
 				// The shared file is named after the schema; it is listed in spList only on the
 				// first table.
-				fileName = sh + "_packages.sql";
+				fileName = schema + "_packages.sql";
 				if(spList.Count < 1) spList.Add(fileName);
 			}
 			else
@@ -58,119 +58,119 @@ namespace ZenbeVel.SPGen
 			}
 
 			//	Save sp file
-			SaveSPFile(metaDataDocument, userpath, namespaces, fileName, masterPage);
+			SaveSPFile(metaDataDocument, basePath, targetPath, fileName, append);
 
 			if(createClassFromTemplate == true)
 			{
-				BuildCShpClass(metaDataDocument, table.TableName, userpath, namespaces);
-				BuildVBNetClass(metaDataDocument, table.TableName, userpath, namespaces);
+				BuildCSharpClass(metaDataDocument, table.TableName, basePath, targetPath);
+				BuildVBNetClass(metaDataDocument, table.TableName, basePath, targetPath);
 				// Oracle also writes a mapping .config file per table, which the MySQL generator
 				// does not.
-				BuildMapping(metaDataDocument, table.TableName, userpath, namespaces);
+				BuildMapping(metaDataDocument, table.TableName, basePath, targetPath);
 			}
 		}
 
 		/// <summary>
 		///		Build C# class from metaData XmlDocument
 		/// </summary>
-		/// <param name="c">MetaData Xml</param>
-		/// <param name="db">Database or Table name (if 1 table/file is true)</param>
-		/// <param name="userpath">path where to store</param>
-		/// <param name="namespaces">Namespace</param>
-		private void BuildCShpClass(XmlDocument c, string db, string userpath, string namespaces)
+		/// <param name="metaDataDocument">MetaData Xml</param>
+		/// <param name="className">table name</param>
+		/// <param name="basePath">application folder, used when no target path is given</param>
+		/// <param name="targetPath">output folder, or empty</param>
+		private void BuildCSharpClass(XmlDocument metaDataDocument, string className, string basePath, string targetPath)
 		{
 			string templatePath = this.GetTemplatePath("CSHARP");
-			string fileDestName = db + ".cs";
-			if(namespaces.Length == 0)
+			string fileDestName = className + ".cs";
+			if(targetPath.Length == 0)
 			{
-				namespaces = userpath + "Classes\\Oracle\\CSharp\\";
+				targetPath = basePath + "Classes\\Oracle\\CSharp\\";
 			}
 			else
 			{
-				namespaces = namespaces + "Classes\\CSharp\\";
+				targetPath = targetPath + "Classes\\CSharp\\";
 			}
 
-			if(!Directory.Exists(namespaces))
-				Directory.CreateDirectory(namespaces);
+			if(!Directory.Exists(targetPath))
+				Directory.CreateDirectory(targetPath);
 
-			this.Transform(c.OuterXml, templatePath, namespaces + fileDestName, false);
+			this.Transform(metaDataDocument.OuterXml, templatePath, targetPath + fileDestName, false);
 		}
 		/// <summary>
 		///		Build VB.Net class from metaData XmlDocument
 		/// </summary>
-		/// <param name="c">MetaData Xml</param>
-		/// <param name="db">Database or Table name (if 1 table/file is true)</param>
-		/// <param name="userpath">path where to store</param>
-		/// <param name="namespaces">Namespace</param>
-		private void BuildVBNetClass(XmlDocument c, string db, string userpath, string namespaces)
+		/// <param name="metaDataDocument">MetaData Xml</param>
+		/// <param name="className">table name</param>
+		/// <param name="basePath">application folder, used when no target path is given</param>
+		/// <param name="targetPath">output folder, or empty</param>
+		private void BuildVBNetClass(XmlDocument metaDataDocument, string className, string basePath, string targetPath)
 		{
 			string templatePath = this.GetTemplatePath("VBNET");
-			string fileDestName = db + ".vb";
-			if(namespaces.Length == 0)
+			string fileDestName = className + ".vb";
+			if(targetPath.Length == 0)
 			{
-				namespaces = userpath + "Classes\\Oracle\\VBNET\\";
+				targetPath = basePath + "Classes\\Oracle\\VBNET\\";
 			}
 			else
 			{
-				namespaces = namespaces + "Classes\\VBNET\\";
+				targetPath = targetPath + "Classes\\VBNET\\";
 			}
 
-			if(!Directory.Exists(namespaces))
-				Directory.CreateDirectory(namespaces);
+			if(!Directory.Exists(targetPath))
+				Directory.CreateDirectory(targetPath);
 
-			this.Transform(c.OuterXml, templatePath, namespaces + fileDestName, false);
+			this.Transform(metaDataDocument.OuterXml, templatePath, targetPath + fileDestName, false);
 		}
 
 		/// <summary>
 		///		Build Mapping XML from metadata XML
 		/// </summary>
-		/// <param name="c">metadata XML</param>
-		/// <param name="db">database name or table name (if 1 table/file)</param>
-		/// <param name="userpath">store option path</param>
-		/// <param name="namespaces">namespace</param>
-		private void BuildMapping(XmlDocument c, string db, string userpath, string namespaces)
+		/// <param name="metaDataDocument">metadata XML</param>
+		/// <param name="className">table name</param>
+		/// <param name="basePath">application folder, used when no target path is given</param>
+		/// <param name="targetPath">output folder, or empty</param>
+		private void BuildMapping(XmlDocument metaDataDocument, string className, string basePath, string targetPath)
 		{
 			string templatePath = this.GetTemplatePath("MAPPING");
-			string fileDestName = db + ".config";
-			if(namespaces.Length == 0)
+			string fileDestName = className + ".config";
+			if(targetPath.Length == 0)
 			{
-				namespaces = userpath + "Map\\Oracle\\";
+				targetPath = basePath + "Map\\Oracle\\";
 			}
 			else
 			{
-				namespaces = namespaces + "Map\\";
+				targetPath = targetPath + "Map\\";
 			}
 
-			if(!Directory.Exists(namespaces))
-				Directory.CreateDirectory(namespaces);
+			if(!Directory.Exists(targetPath))
+				Directory.CreateDirectory(targetPath);
 
-			this.Transform(c.OuterXml, templatePath, namespaces + fileDestName, false);
+			this.Transform(metaDataDocument.OuterXml, templatePath, targetPath + fileDestName, false);
 		}
 
 		/// <summary>
 		///		Save SP into a file
 		/// </summary>
-		/// <param name="c">XML Metadata Document</param>
-		/// <param name="serverpath">Path on Server</param>
-		/// <param name="userpath">Path on Application</param>
-		/// <param name="db">Database Name</param>
-		/// <param name="isMasterPage">type of sp file</param>
-		private void SaveSPFile(XmlDocument c, string userpath, string serverpath, string db, bool isMasterPage)
+		/// <param name="metaDataDocument">XML Metadata Document</param>
+		/// <param name="basePath">application folder, used when no target path is given</param>
+		/// <param name="targetPath">output folder, or empty</param>
+		/// <param name="fileName">script file name</param>
+		/// <param name="append">append to the file (one file for all tables)</param>
+		private void SaveSPFile(XmlDocument metaDataDocument, string basePath, string targetPath, string fileName, bool append)
 		{
 			string templatePath = this.GetTemplatePath("SP");
-			if(serverpath.Length == 0)
+			if(targetPath.Length == 0)
 			{
-				serverpath = userpath + "SQLScript\\Oracle\\";
+				targetPath = basePath + "SQLScript\\Oracle\\";
 			}
 			else
 			{
-				serverpath = serverpath + "SQLScript\\";
+				targetPath = targetPath + "SQLScript\\";
 			}
 
-			if(!Directory.Exists(serverpath))
-				Directory.CreateDirectory(serverpath);
+			if(!Directory.Exists(targetPath))
+				Directory.CreateDirectory(targetPath);
 
-			this.Transform(c.OuterXml, templatePath, serverpath + db, isMasterPage);
+			this.Transform(metaDataDocument.OuterXml, templatePath, targetPath + fileName, append);
 		}
 		/// <summary>
 		///		Build Metadata from Table

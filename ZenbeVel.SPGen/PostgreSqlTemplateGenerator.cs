@@ -23,7 +23,7 @@ namespace ZenbeVel.SPGen
 	/// </summary>
 	internal override void Generate(Table table, string databaseName, ArrayList spFileNames, string targetPath, string basePath, bool mergeMode, bool saveMetadata, bool enableTransformation)
 	{
-	  bool isDefinedSuffix = false;
+	  bool append = false;
 		XmlDocument xd = this.BuildXmlDocument(table, databaseName);
 
 	  //(1) Save metadata into an external file located at Metadata directory
@@ -44,7 +44,7 @@ namespace ZenbeVel.SPGen
 		if(mergeMode)
 		{
 		  // The true flag goes through to Transform along with the shared file name.
-		  isDefinedSuffix = true;
+		  append = true;
 			spFilename = databaseName + "_procedures.sql";
 			if(spFileNames.Count < 1)
 			{
@@ -59,7 +59,7 @@ namespace ZenbeVel.SPGen
 			spFileNames.Add(spFilename);
 		}
 
-		this.CreateScriptSP(xd, basePath, targetPath, spFilename, isDefinedSuffix);
+		this.CreateScriptSP(xd, basePath, targetPath, spFilename, append);
 
 		// Class generation is optional, but the SQL script is always written.
 		if(enableTransformation)
@@ -115,7 +115,7 @@ namespace ZenbeVel.SPGen
 		Transform(xd.OuterXml, xslFilename, targetPath + scriptName, false);
 	}
 	
-	private void CreateScriptSP(XmlDocument xd, string basePath, string targetPath, String spFilename, bool isDefinedSuffix)
+	private void CreateScriptSP(XmlDocument xd, string basePath, string targetPath, String spFilename, bool append)
 	{
 		string xslFilename = this.GetTemplatePath("SP");
     // The same rule as for the classes: empty means basePath\SQLScript\PostgreSQL\, otherwise
@@ -133,7 +133,7 @@ namespace ZenbeVel.SPGen
     {
       Directory.CreateDirectory(targetPath);
     }
-    Transform(xd.OuterXml, xslFilename, targetPath + spFilename, isDefinedSuffix);
+    Transform(xd.OuterXml, xslFilename, targetPath + spFilename, append);
 	}
 
 	/// <summary>

@@ -16,7 +16,7 @@ namespace ZenbeVel.SPGen
 
 		internal override void Generate(Table table, string databaseName, ArrayList spFileNames, string targetPath, string basePath, bool mergeMode, bool saveMetadata, bool enableTransformation)
 		{
-			bool isDefinedSuffix = false;
+			bool append = false;
 
 			//(0) Create XmlDocument based on the Table's stored procedures
 			XmlDocument xd = this.BuildXmlDocument(table, databaseName);
@@ -37,7 +37,7 @@ namespace ZenbeVel.SPGen
 			// call.
 			if(mergeMode)
 			{
-				isDefinedSuffix = true;
+				append = true;
 				spFilename = databaseName + "_procedures.sql";
 				if(spFileNames.Count < 1)
 				{
@@ -51,7 +51,7 @@ namespace ZenbeVel.SPGen
 			}
 
 			//(3.2) Create SQL Stored Procedures
-			this.CreateScriptSP(xd, basePath, targetPath, spFilename, isDefinedSuffix);
+			this.CreateScriptSP(xd, basePath, targetPath, spFilename, append);
 
 			//(5) Output all the Classes and Configuration
 			if(enableTransformation)
@@ -136,9 +136,9 @@ namespace ZenbeVel.SPGen
 	
 		
 		/// <summary>
-		/// The isDefinedSuffix flag is passed to Transform as it is. It is true only in merge mode.
+		/// The append flag is passed to Transform as it is. It is true only in merge mode.
 		/// </summary>
-		private void CreateScriptSP(XmlDocument xd, string basePath, string targetPath, String spFilename, bool isDefinedSuffix)
+		private void CreateScriptSP(XmlDocument xd, string basePath, string targetPath, String spFilename, bool append)
 		{
 			string xslFilename = this.GetTemplatePath("SP");
 			if(targetPath.Length == 0)
@@ -154,7 +154,7 @@ namespace ZenbeVel.SPGen
 			{
 				Directory.CreateDirectory(targetPath);
 			}
-			this.Transform(xd.OuterXml, xslFilename, targetPath + spFilename, isDefinedSuffix);
+			this.Transform(xd.OuterXml, xslFilename, targetPath + spFilename, append);
 		}
 
 		internal override XmlDocument BuildXmlDocument(Table table, string databaseName)
