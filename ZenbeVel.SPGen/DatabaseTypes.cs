@@ -39,14 +39,9 @@ namespace ZenbeVel.SPGen
 			}
 		}
 
-		public SchemaProviderBase GetDatabaseFactory(DatabaseType type)
-		{
-			return GetFactory(type).CreateSchemaProvider();
-		}
-
 		public SchemaProviderBase GetProvider(DatabaseType type)
 		{
-			return GetDatabaseFactory(type);
+			return GetFactory(type).CreateSchemaProvider();
 		}
 
 		public ScriptGeneratorBase Create(DatabaseType type)

@@ -63,15 +63,15 @@ namespace ZenbeVel.SPGen
 		/// </summary>
 		/// <param name="type">Type of the Query - Table, View, Column</param>
 		/// <param name="databaseName">database on which the query will be executed</param>
-		/// <param name="resultFromListTable">Other value need on query, in this case for getting the result from listing tables</param>
+		/// <param name="viewName">table or view whose columns are listed</param>
 		/// <returns>Query of correesponding type</returns>
-		internal override string BuildQuery(SchemaObjectType type, string databaseName, string resultFromListTable, string tableSchema)
+		internal override string BuildQuery(SchemaObjectType type, string databaseName, string viewName, string tableSchema)
 		{
 			string strCommand = null;
 
 			// Single quotes are doubled so a table name can be embedded in a quoted SQL literal
 			// without ending it early.
-			if(resultFromListTable != null) resultFromListTable = resultFromListTable.Replace("'", "''");
+			if(viewName != null) viewName = viewName.Replace("'", "''");
 
 			switch(type)
 			{
@@ -98,15 +98,15 @@ namespace ZenbeVel.SPGen
 						"CASE WHEN (SELECT CASE b.TYPE WHEN 'F' THEN 1 END " +
 							"from SYSCAT.KEYCOLUSE a inner join SYSCAT.TABCONST b " +
 							"on a.CONSTNAME = b.CONSTNAME " +
-							"where a.TABNAME = '" + resultFromListTable.ToUpper() + "' and a.COLNAME = c.COLNAME and b.TYPE = 'F' FETCH FIRST ROW ONLY) = 1 THEN 1 ELSE 0 END as IsForeignKey, " +
+							"where a.TABNAME = '" + viewName.ToUpper() + "' and a.COLNAME = c.COLNAME and b.TYPE = 'F' FETCH FIRST ROW ONLY) = 1 THEN 1 ELSE 0 END as IsForeignKey, " +
 						"CASE WHEN (SELECT CASE b.TYPE WHEN 'U' THEN 1 END " +
 							"from SYSCAT.KEYCOLUSE a inner join SYSCAT.TABCONST b " +
 						"on "+
 							"a.CONSTNAME = b.CONSTNAME " +
 						"where "+
-							"a.TABNAME = '" + resultFromListTable.ToUpper() + "' and a.COLNAME = c.COLNAME and b.TYPE = 'U' FETCH FIRST ROW ONLY) =1 THEN 1 ELSE 0 END as HasUniqueConstraint " +
+							"a.TABNAME = '" + viewName.ToUpper() + "' and a.COLNAME = c.COLNAME and b.TYPE = 'U' FETCH FIRST ROW ONLY) =1 THEN 1 ELSE 0 END as HasUniqueConstraint " +
 						"FROM SYSCAT.COLUMNS AS c " +
-						"WHERE c.TABNAME = '" + resultFromListTable.ToUpper() + "'" ;
+						"WHERE c.TABNAME = '" + viewName.ToUpper() + "'" ;
 					break;
 				default:
 					strCommand = null;

@@ -23,15 +23,15 @@ namespace ZenbeVel.SPGen
 		private string _SQLOutPath;
 		private DatabaseTypes _databaseTypes = new DatabaseTypes();
 		private Database _tableDatabase;
-		private SchemaProviderBase _ds;
+		private SchemaProviderBase _provider;
 		private System.Windows.Forms.ColumnHeader columnHeader2;
 		private System.Windows.Forms.GroupBox groupBox1;
 		private System.Windows.Forms.Button btnBrowser;
 		private System.Windows.Forms.TextBox txtSQLOutputPath;
-		private FolderBrowser fBro;
+		private FolderBrowser folderBrowser;
 		private System.Windows.Forms.Button btnExtract;
 		private System.Windows.Forms.Label lblMessage;
-		private Database _ti;
+		private Database _extractedDatabase;
 		private Database _spDatabase;
 		private System.Windows.Forms.Panel panel1;
 		private System.Windows.Forms.Splitter splitter2;
@@ -74,7 +74,7 @@ namespace ZenbeVel.SPGen
 			this.groupBox1 = new System.Windows.Forms.GroupBox();
 			this.btnBrowser = new System.Windows.Forms.Button();
 			this.txtSQLOutputPath = new System.Windows.Forms.TextBox();
-			this.fBro = new FolderBrowser();
+			this.folderBrowser = new FolderBrowser();
 			this.btnExtract = new System.Windows.Forms.Button();
 			this.lblMessage = new System.Windows.Forms.Label();
 			this.panel1 = new System.Windows.Forms.Panel();
@@ -353,42 +353,42 @@ namespace ZenbeVel.SPGen
 				// constructor.
 				if (this._step2.IsSqlServer)
 				{
-					this._ds = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.SqlServer);
+					this._provider = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.SqlServer);
 					this._spDatabase = this._dbList["SQL Server"] as Database;
 				}
 				else if (this._step2.IsOracle)
 				{
-					this._ds = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.Oracle);
+					this._provider = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.Oracle);
 					this._spDatabase = this._dbList["Oracle"] as Database;
 				}
 				else if (this._step2.IsDb2)
 				{
-					this._ds = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.Db2);
+					this._provider = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.Db2);
 					this._spDatabase = this._dbList["DB2"] as Database;
 				}
 				else if (this._step2.IsPostgres)
 				{
-					this._ds = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.PostgreSql);
+					this._provider = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.PostgreSql);
 					this._spDatabase = this._dbList["PostgreSQL"] as Database;
 				}
 				else if (this._step2.IsMySql)
 				{
-					this._ds = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.MySql);
+					this._provider = this._databaseTypes.GetProvider(DatabaseTypes.DatabaseType.MySql);
 					this._spDatabase = this._dbList["MySQL"] as Database;
 				}
 
 				this.txtPrefix.Text = this._spDatabase.Prefix;
 
-				this._ds.ServerName = this._step2.ServerName;
-				this._ds.DatabaseName = this._step2.CatalogName;
-				this._ds.UserId = this._step2.UserName;
-				this._ds.Password = this._step2.Password;
+				this._provider.ServerName = this._step2.ServerName;
+				this._provider.DatabaseName = this._step2.CatalogName;
+				this._provider.UserId = this._step2.UserName;
+				this._provider.Password = this._step2.Password;
 
 				// WindowsAuth is only ever set to true here. A false setting from step 2 leaves
 				// the provider value as it was.
 				if (this._step2.UseWindowsAuth)
 				{
-					this._ds.IntegratedSecurity = true;
+					this._provider.IntegratedSecurity = true;
 				}
 				
 				this.txtPrefix.Text = this._spDatabase.Prefix;
@@ -588,7 +588,7 @@ namespace ZenbeVel.SPGen
 				
 				// One schema row per column. The same rows feed every procedure built for this
 				// table.
-				System.Data.DataTable dt = this._ds.GetColumns(this._tableDatabase.DatabaseName, item.Text.ToString(), table.TableSchema);
+				System.Data.DataTable dt = this._provider.GetColumns(this._tableDatabase.DatabaseName, item.Text.ToString(), table.TableSchema);
 
 				string insertSPName = string.Empty;
 				string readAllSPName = string.Empty;
@@ -733,7 +733,7 @@ namespace ZenbeVel.SPGen
 
 				this._tableDatabase.AddTable(table);
 			}
-			this._ti = this._tableDatabase;
+			this._extractedDatabase = this._tableDatabase;
 		}
 
 		#endregion
@@ -758,8 +758,8 @@ namespace ZenbeVel.SPGen
 
 		private void btnBrowser_Click(object sender, System.EventArgs e)
 		{
-			this.fBro.ShowDialog();
-			this.txtSQLOutputPath.Text = this.fBro.DirectoryPath;
+			this.folderBrowser.ShowDialog();
+			this.txtSQLOutputPath.Text = this.folderBrowser.DirectoryPath;
 			this.SQLOutPath = this.txtSQLOutputPath.Text;
 		}
 
@@ -785,10 +785,10 @@ namespace ZenbeVel.SPGen
 			// characters are listed in a separate window.
 			if (this._step2.IsOracle)
 			{
-				ArrayList arr1 = LengthExceededLimit(this._ti);
-				if (arr1.Count > 0)
+				ArrayList longNames = LengthExceededLimit(this._extractedDatabase);
+				if (longNames.Count > 0)
 				{
-					frmCheckOracle frm = new frmCheckOracle(arr1);
+					frmCheckOracle frm = new frmCheckOracle(longNames);
 					frm.Show();
 				}
 			}
@@ -907,11 +907,11 @@ namespace ZenbeVel.SPGen
 		{
 			get
 			{
-				return this._ti;
+				return this._extractedDatabase;
 			}
 			set
 			{
-				this._ti = value;
+				this._extractedDatabase = value;
 			}
 		}
 

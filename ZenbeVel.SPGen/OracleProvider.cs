@@ -35,12 +35,7 @@ namespace ZenbeVel.SPGen
 			// doubled before being embedded.
 			string sql = "select sequence_name as name from all_sequences where sequence_owner ='"
 						+ this.DatabaseName.ToUpper().Replace("'", "''") + "'";
-			string conn;
-			DataTable ret = null;
-			// get listseq connection
-			conn = BuildConnectionString();
-			ret = OleDbHelper.ExecuteDataTable(conn, CommandType.Text, sql, null);
-			return ret;
+			return OleDbHelper.ExecuteDataTable(BuildConnectionString(), CommandType.Text, sql, null);
 		}
 
 		/// <summary>
@@ -66,12 +61,12 @@ namespace ZenbeVel.SPGen
 		/// <param name="databaseName">Database On which the query will be executed</param>
 		/// <param name="resultFromListTable">Required value of the Query</param>
 		/// <returns>Oracle Query</returns>
-		internal override string BuildQuery(SchemaObjectType type, string databaseName, string resultFromListTable, string tableSchema)
+		internal override string BuildQuery(SchemaObjectType type, string databaseName, string viewName, string tableSchema)
 		{
 			string strCommand = null;
 
 			if(databaseName != null) databaseName = databaseName.Replace("'", "''");
-			if(resultFromListTable != null) resultFromListTable = resultFromListTable.Replace("'", "''");
+			if(viewName != null) viewName = viewName.Replace("'", "''");
 
 			switch(type)
 			{
@@ -96,7 +91,7 @@ namespace ZenbeVel.SPGen
 						"FROM all_cons_columns a, all_constraints b "+
 						"WHERE a.owner = '" + databaseName.ToUpper() + "' "+
 						"and a.constraint_name = b.constraint_name "+
-							"AND a.table_name = '" + resultFromListTable.ToUpper() + "' "+
+							"AND a.table_name = '" + viewName.ToUpper() + "' "+
 							"and b.constraint_type = 'P' "+
 							"AND a.column_name = all_tab_columns.column_name "+
 							"and rownum = 1), "+
@@ -106,7 +101,7 @@ namespace ZenbeVel.SPGen
 						"from all_cons_columns a, all_constraints b "+
 						"WHERE a.owner = '" + databaseName.ToUpper() + "' "+
 						"and a.constraint_name = b.constraint_name "+
-							"AND a.table_name = '" + resultFromListTable.ToUpper() + "' "+
+							"AND a.table_name = '" + viewName.ToUpper() + "' "+
 							"and b.constraint_type = 'R' "+
 							"AND a.column_name = all_tab_columns.column_name "+
 							"and rownum = 1), "+
@@ -116,13 +111,13 @@ namespace ZenbeVel.SPGen
 						"from all_cons_columns a, all_constraints b "+
 						"WHERE a.owner = '" + databaseName.ToUpper() + "' "+
 						"and a.constraint_name = b.constraint_name "+
-							"AND a.table_name = '" + resultFromListTable.ToUpper() + "' "+
+							"AND a.table_name = '" + viewName.ToUpper() + "' "+
 							"and b.constraint_type = 'U' "+
 							"AND a.column_name = all_tab_columns.column_name "+
 							"and rownum = 1), "+
 						"'U', 1, 0) as HasUniqueConstraint, "+
 						"DECODE((select sequence_name from all_sequences where sequence_owner = '" + databaseName.ToUpper() + "' and rownum = 1), null, 0, 0) as IsIdentity "+
-						"FROM all_tab_columns WHERE all_tab_columns.table_name = '" + resultFromListTable.ToUpper() + "' " +
+						"FROM all_tab_columns WHERE all_tab_columns.table_name = '" + viewName.ToUpper() + "' " +
 						"AND all_tab_columns.owner = '" + databaseName.ToUpper() + "'";					
 					break;
 				default:

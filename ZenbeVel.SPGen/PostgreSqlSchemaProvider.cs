@@ -40,16 +40,13 @@ namespace ZenbeVel.SPGen
 	internal override DataTable GetSequences()
 	{
 		string strSql = @"select relname as name from pg_statio_user_sequences;";
-		DataTable dt = null;
-		string oleDBConnectionString = this.BuildConnectionString();
-		dt = OleDbHelper.ExecuteDataTable(oleDBConnectionString, CommandType.Text, strSql);
-		return dt;
+		return OleDbHelper.ExecuteDataTable(this.BuildConnectionString(), CommandType.Text, strSql);
 	}
 
 	/// <summary>
 	/// Returns null for any object type not handled below.
 	/// </summary>
-	internal override string BuildQuery(SchemaObjectType type, string strFilter, string strTablename, string tableSchema)
+	internal override string BuildQuery(SchemaObjectType type, string database, string viewName, string tableSchema)
 	{
 		string text = null;
 
@@ -70,7 +67,7 @@ namespace ZenbeVel.SPGen
 			case SchemaObjectType.Column:
         // Single quotes are doubled so the name can sit inside the SQL string literals below. A
         // null name turns into an empty literal.
-        string safeTablename = strTablename == null ? null : strTablename.Replace("'", "''");
+        string safeTablename = viewName == null ? null : viewName.Replace("'", "''");
         // Each key flag is 1 when a matching constraint row exists for the column, otherwise 0.
         // IsIdentity is always 0 here, and the rows come back in column order. The table is
         // matched by name only, in every schema.

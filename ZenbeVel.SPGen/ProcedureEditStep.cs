@@ -445,7 +445,7 @@ namespace ZenbeVel.SPGen
 
 		private void RemoveStoredProcedure(string procGuid)
 		{
-			StoredProcedure sp=new StoredProcedure("",	"","",procGuid);
+			StoredProcedure sp;
 			foreach(Table table in db.Tables)
 			{
 				sp=(StoredProcedure)table.StoredProcedures[procGuid];

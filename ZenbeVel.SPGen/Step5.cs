@@ -555,7 +555,7 @@ namespace ZenbeVel.SPGen
 		//delete stored procedure on SP-tree
 		private void deleteStoredProc(string procGuid)
 		{
-			StoredProcedure strProc = new StoredProcedure("","","",procGuid); 
+			StoredProcedure strProc;
 			foreach(Table table in db.Tables)
 			{
 				strProc = (StoredProcedure)table.StoredProcedures[procGuid];

@@ -243,23 +243,23 @@ namespace ZenbeVel.SPGen
 				}
 				if (step2.IsSqlServer == true)
 				{
-					provider = databaseTypes.GetDatabaseFactory(DatabaseTypes.DatabaseType.SqlServer);
+					provider = databaseTypes.GetProvider(DatabaseTypes.DatabaseType.SqlServer);
 				}
 				else if (step2.IsOracle == true)
 				{
-					provider = databaseTypes.GetDatabaseFactory(DatabaseTypes.DatabaseType.Oracle);
+					provider = databaseTypes.GetProvider(DatabaseTypes.DatabaseType.Oracle);
 				}
 				else if (step2.IsDb2 == true)
 				{
-					provider = databaseTypes.GetDatabaseFactory(DatabaseTypes.DatabaseType.Db2);
+					provider = databaseTypes.GetProvider(DatabaseTypes.DatabaseType.Db2);
 				}
 				else if (step2.IsPostgres == true)
 				{
-					provider = databaseTypes.GetDatabaseFactory(DatabaseTypes.DatabaseType.PostgreSql);
+					provider = databaseTypes.GetProvider(DatabaseTypes.DatabaseType.PostgreSql);
 				}
 				else if (step2.IsMySql == true)
 				{
-					provider = databaseTypes.GetDatabaseFactory(DatabaseTypes.DatabaseType.MySql);
+					provider = databaseTypes.GetProvider(DatabaseTypes.DatabaseType.MySql);
 				}
 
 				// Pass the connection details provided to the provider
