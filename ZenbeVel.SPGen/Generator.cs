@@ -631,7 +631,7 @@ namespace ZenbeVel.SPGen
 					generator = connectionFactory.GetGenerator(DatabaseTypes.DatabaseType.MySql);
 				}
 
-				database = step5.GetDatabase;
+				database = step5.EditedDatabase;
 				ArrayList files = new ArrayList();
 
 				SetProgressMaximum(database.Tables.Count);

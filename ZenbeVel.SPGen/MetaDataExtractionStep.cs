@@ -738,7 +738,7 @@ namespace ZenbeVel.SPGen
 
 		#endregion
 
-		#region Properites
+		#region Properties
 
 		public string SQLOutPath
 		{

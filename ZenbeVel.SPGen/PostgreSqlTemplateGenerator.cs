@@ -26,7 +26,7 @@ namespace ZenbeVel.SPGen
 	  bool append = false;
 		XmlDocument xd = this.BuildXmlDocument(table, databaseName);
 
-	  //(1) Save metadata into an external file located at Metadata directory
+	  // Save metadata into an external file located at Metadata directory
 		if(saveMetadata)
 		{
 		  // The metadata file is named after the table, so a second run for the same table

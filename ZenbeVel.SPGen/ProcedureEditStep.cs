@@ -287,7 +287,7 @@ namespace ZenbeVel.SPGen
 			}
 
 			// Both fields point at the same Database object, so saves made through db are what
-			// Step6 later reads through GetDatabase.
+			// Step6 later reads through EditedDatabase.
 			db=step4.ExtractedDatabase;
 			database=db;
 			this.LoadDatabase(db);
@@ -543,7 +543,7 @@ namespace ZenbeVel.SPGen
 			get {return spname;}
 			set {spname=value;}
 		}
-		public Database GetDatabase
+		public Database EditedDatabase
 		{
 			get {return database;}
 			set {database=value;}

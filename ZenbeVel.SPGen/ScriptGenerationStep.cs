@@ -54,7 +54,7 @@ namespace ZenbeVel.SPGen
 			base.Dispose( disposing );
 		}
 
-		#region Task_Done_By_Left_Hand
+		#region Generation
 		/// <summary>
 		/// Starts the script generation in the background.
 		/// </summary>
@@ -116,7 +116,7 @@ namespace ZenbeVel.SPGen
 				{
 					generator=databaseTypes.Create(DatabaseTypes.DatabaseType.MySql);
 				}
-				db=step5.GetDatabase;
+				db=step5.EditedDatabase;
 				
 				ArrayList scripts=new ArrayList();
 				// The maximum is ten per table; this suits PerformStep only if the bar's Step is
@@ -192,7 +192,7 @@ namespace ZenbeVel.SPGen
 		}
 		#endregion
 		
-		#region Task_Done_By_Right_Hand
+		#region Completion
 		
 		/// <summary>
 		/// Moves on to the final step once the scripts are generated.

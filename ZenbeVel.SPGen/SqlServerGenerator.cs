@@ -18,10 +18,10 @@ namespace ZenbeVel.SPGen
 		{
 			bool append = false;
 
-			//(0) Create XmlDocument based on the Table's stored procedures
+			// Create XmlDocument based on the Table's stored procedures
 			XmlDocument xd = this.BuildXmlDocument(table, databaseName);
 
-			//(1) Save metadata into an external file located at Metadata directory
+			// Save metadata into an external file located at Metadata directory
 			if(saveMetadata)
 			{
 				if (!Directory.Exists(basePath + @"Metadata\SQLServer\"))
@@ -50,10 +50,10 @@ namespace ZenbeVel.SPGen
 				spFileNames.Add(spFilename);
 			}
 
-			//(3.2) Create SQL Stored Procedures
+			// Create SQL Stored Procedures
 			this.CreateScriptSP(xd, basePath, targetPath, spFilename, append);
 
-			//(5) Output all the Classes and Configuration
+			// Output all the Classes and Configuration
 			if(enableTransformation)
 			{
 				// The two class files and the map are written from the same XML. Each one makes

@@ -35,7 +35,7 @@ namespace ZenbeVel.SPGen
 			}
 		}
 
-		public Database GetDatabase
+		public Database EditedDatabase
 		{
 			set
 			{

@@ -269,14 +269,12 @@ namespace ZenbeVel.SPGen
 				provider.Password=step2.Password;
 				provider.AdditionalOptions = step2.Port;
 
-				#region Io modifications
 				// With Windows authentication the provider is told to use default credentials. The
 				// user name and password are still copied above.
 				if (step2.UseWindowsAuth == true)
 				{
 					provider.IntegratedSecurity = true;
 				}
-				#endregion Io modifications
 
 				// The lists are refilled only when the user is not coming back from Step4. This
 				// keeps their earlier picks, because refilling would check every item again.
