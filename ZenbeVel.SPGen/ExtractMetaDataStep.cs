@@ -494,8 +494,8 @@ namespace ZenbeVel.SPGen{
 			ArrayList percentPos = new ArrayList();
 			for(int i=0; i<rule.Length; i++)
 			{
-				string c = rule.Substring(i, 1);
-				if(c == "%") percentPos.Add(i);					
+				string character = rule.Substring(i, 1);
+				if(character == "%") percentPos.Add(i);					
 			}
 			StringBuilder spName = new StringBuilder();
 			if(percentPos.Count > 0) 
@@ -505,14 +505,14 @@ namespace ZenbeVel.SPGen{
 				// Steps two % positions at a time; a last % without a partner encloses no token.
 				for(int i=0; i+1<percentPos.Count; i+=2)
 				{
-					int k = (int)percentPos[i+1]-(int)percentPos[i];
-					string str = rule.Substring((int)percentPos[i] + 1, k - 1);
+					int length = (int)percentPos[i+1]-(int)percentPos[i];
+					string token = rule.Substring((int)percentPos[i] + 1, length - 1);
 		
-					if(str.ToUpper()=="TABLENAME") 
+					if(token.ToUpper()=="TABLENAME") 
 					{
 						spName.Append(tableName);
 					}
-					else if(str.ToUpper()=="COLUMNNAME") 
+					else if(token.ToUpper()=="COLUMNNAME") 
 					{
 						spName.Append(columnName);
 					}
@@ -525,10 +525,10 @@ namespace ZenbeVel.SPGen{
 					
 				}				
 				// The text after the last % runs to the end of the rule. When the rule ends in %,
-				// its length w is 0 and nothing is added.
-				int q = ((int)percentPos[percentPos.Count-1])+1;
-				int w = rule.Length - q;
-				spName.Append(rule.Substring(q, w));					
+				// tailLength is 0 and nothing is added.
+				int tailStart = ((int)percentPos[percentPos.Count-1])+1;
+				int tailLength = rule.Length - tailStart;
+				spName.Append(rule.Substring(tailStart, tailLength));					
 			}
 			else 
 			{

@@ -423,7 +423,7 @@ namespace ZenbeVel.SPGen
 		/// any other token is dropped. Text outside the markers is kept as written. Example:
 		/// "%TableName%_Ins" with table "Orders" gives "Orders_Ins".
 		/// </summary>
-		private string Final(string input, string tableName, string columnName)
+		private string ReplaceSPName(string input, string tableName, string columnName)
 		{
 			ArrayList arrPlace = new ArrayList();
 			for(int i = 0; i < input.Length; i++)
@@ -448,12 +448,12 @@ namespace ZenbeVel.SPGen
 					// Distance between an opening and a closing marker. The token is one character
 					// shorter because it starts after the opening '%'.
 					int length = (int)arrPlace[i+1] - (int)arrPlace[i];
-					string pie = input.Substring((int)arrPlace[i] + 1, length - 1);
-					if(pie.ToUpper() == "TABLENAME")
+					string token = input.Substring((int)arrPlace[i] + 1, length - 1);
+					if(token.ToUpper() == "TABLENAME")
 					{
 						sb.Append(tableName);
 					}
-					else if(pie.ToUpper() == "COLUMNNAME")
+					else if(token.ToUpper() == "COLUMNNAME")
 					{
 						sb.Append(columnName);
 					}
@@ -596,19 +596,19 @@ namespace ZenbeVel.SPGen
 				string updateSPName = string.Empty;
 				string deleteSPName = string.Empty;
 
-				insertSPName = ConcatPrefix(Final(this._spDatabase.InsertProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
-				updateSPName = ConcatPrefix(Final(this._spDatabase.UpdateProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
-				deleteSPName = ConcatPrefix(Final(this._spDatabase.DeleteProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
-				readSPName = ConcatPrefix(Final(this._spDatabase.ReadProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
+				insertSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.InsertProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
+				updateSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.UpdateProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
+				deleteSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.DeleteProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
+				readSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.ReadProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
 				// Base tables use the read-all template; anything else, such as a view, uses the
 				// view template.
 				if(table.TableType.ToUpper() == "TABLE")
 				{
-					readAllSPName = ConcatPrefix(Final(this._spDatabase.ReadAllProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
+					readAllSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.ReadAllProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
 				}
 				else
 				{
-					readAllSPName = ConcatPrefix(Final(this._spDatabase.ViewProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
+					readAllSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.ViewProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
 				}
 				StoredProcedure spInsert = new StoredProcedure(insertSPName, "INSERT", item.Text.ToString(), GetGuid());
 				StoredProcedure spReadAll = new StoredProcedure(readAllSPName, "READALL", item.Text.ToString(), GetGuid());
@@ -686,7 +686,7 @@ namespace ZenbeVel.SPGen
 						
 						// SP Name
 						string readAllbyFKSPName = string.Empty;
-						readAllbyFKSPName = ConcatPrefix(Final(this._spDatabase.ReadByFKProc, item.Text.ToString(), tb.Name), this.txtPrefix.Text, this._spDatabase.Suffix);
+						readAllbyFKSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.ReadByFKProc, item.Text.ToString(), tb.Name), this.txtPrefix.Text, this._spDatabase.Suffix);
 
 						// Another Store Procedure
 						StoredProcedure spReadAllbyFK = new StoredProcedure(readAllbyFKSPName, "READALLFK", item.Text.ToString(), GetGuid());
@@ -798,10 +798,10 @@ namespace ZenbeVel.SPGen
 		/// Collects procedures whose generated name is longer than 30 characters, across all
 		/// tables.
 		/// </summary>
-		private ArrayList LengthExceededLimit(Database o)
+		private ArrayList LengthExceededLimit(Database database)
 		{
-			ArrayList arr = new ArrayList();
-			ArrayList arrTable = o.Tables;
+			ArrayList longNames = new ArrayList();
+			ArrayList arrTable = database.Tables;
 			foreach (Table t in arrTable)
 			{
 
@@ -811,11 +811,11 @@ namespace ZenbeVel.SPGen
 					StoredProcedure sp1 = (StoredProcedure)sp[key];
 					if (sp1.ProcName.Length > 30)
 					{
-						arr.Add(sp1);
+						longNames.Add(sp1);
 					}
 				}			
 			}
-			return arr;
+			return longNames;
 
 		}
 
