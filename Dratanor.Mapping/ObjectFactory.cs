@@ -377,7 +377,7 @@ namespace Dratanor.Mapping
       // Every row must be a Hashtable, or the foreach cast throws InvalidCastException.
       foreach (Hashtable data in readData)
       {
-        IDictionaryEnumerator de = (IDictionaryEnumerator)data.GetEnumerator();
+        IDictionaryEnumerator de = data.GetEnumerator();
 
         while (de.MoveNext())
         {
@@ -412,7 +412,7 @@ namespace Dratanor.Mapping
 
       foreach (Hashtable data in readData)
       {
-        IDictionaryEnumerator de = (IDictionaryEnumerator)data.GetEnumerator();
+        IDictionaryEnumerator de = data.GetEnumerator();
 
         while (de.MoveNext())
         {
@@ -455,7 +455,7 @@ namespace Dratanor.Mapping
       foreach (Hashtable data in readData)
       {
         count++;
-        IDictionaryEnumerator de = (IDictionaryEnumerator)data.GetEnumerator();
+        IDictionaryEnumerator de = data.GetEnumerator();
 
         while (de.MoveNext())
         {

@@ -654,9 +654,9 @@ namespace ZenbeVel.SPGen{
 			foreach(ListViewItem item in lvTable.Items)
 			{
 				t = new Table();
-				t.TableName =item.Text.ToString();
-				t.TableType =item.SubItems[1].Text.ToString();
-				t.TableSchema =item.SubItems[2].Text.ToString();
+				t.TableName =item.Text;
+				t.TableType =item.SubItems[1].Text;
+				t.TableSchema =item.SubItems[2].Text;
 				readpks = new ArrayList();
 				readfks = new ArrayList();
 
@@ -695,19 +695,19 @@ namespace ZenbeVel.SPGen{
 				}													
 
 				StoredProcedure spInsert = new StoredProcedure(insertProc, "INSERT", 
-					item.Text.ToString(), GetGUID());
+					item.Text, GetGUID());
 
 				StoredProcedure spView = new StoredProcedure(viewProc, 
-					"READALL", item.Text.ToString(), GetGUID());
+					"READALL", item.Text, GetGUID());
 
 				StoredProcedure spSelect = new StoredProcedure(readProc, "READ", 
-					item.Text.ToString(), GetGUID());
+					item.Text, GetGUID());
 
 				StoredProcedure spUpdate = new StoredProcedure(updateProc, 
-					"UPDATE", item.Text.ToString(), GetGUID());
+					"UPDATE", item.Text, GetGUID());
 
 				StoredProcedure spDelete = new StoredProcedure(deleteProc, 
-					"DELETE", item.Text.ToString(), GetGUID());
+					"DELETE", item.Text, GetGUID());
 
 				// The DELETE procedure is not given columns here. Its key columns are held by the
 				// table through AddPrimaryKey.
@@ -777,10 +777,10 @@ namespace ZenbeVel.SPGen{
 
                         // The read-by-FK name takes the prefix the user edits, like the other names.
                         readbyFKProc = GetSPName(ReplaceSPName(_databaseFormat.ReadByFKProc,
-                            item.Text.ToString(),ckey.Name), txtPrefix.Text, _databaseFormat.Suffix);
+                            item.Text,ckey.Name), txtPrefix.Text, _databaseFormat.Suffix);
  
                         StoredProcedure spSelectByFK = new StoredProcedure(readbyFKProc, 
-                            "READALLFK", item.Text.ToString(), GetGUID());
+                            "READALLFK", item.Text, GetGUID());
 
                         spSelectByFK.AddForeignKey(ckey);
 						
@@ -830,7 +830,7 @@ namespace ZenbeVel.SPGen{
 
 				// This test is case-sensitive, while the naming test above uses ToUpper, so a type
 				// of "table" gets a ReadAll name but no INSERT.
-				if(item.SubItems[1].Text.ToString()=="TABLE") 
+				if(item.SubItems[1].Text=="TABLE") 
 				{
 					t.AddStoredProcedure(spInsert);
 				}

@@ -600,7 +600,7 @@ namespace ZenbeVel.SPGen
 				// empty.
 				if(step4.SQLOutPath.Length > 0)
 				{
-					outPath = step4.SQLOutPath.ToString() + "\\";
+					outPath = step4.SQLOutPath + "\\";
 				}
 				sqlOutPath = outPath;
 

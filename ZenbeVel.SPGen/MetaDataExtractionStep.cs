@@ -579,16 +579,16 @@ namespace ZenbeVel.SPGen
 			foreach(ListViewItem item in this.lvTable.Items)
 			{
 				Table table = new Table();
-				table.TableName = item.Text.ToString();
-				table.TableType = item.SubItems[1].Text.ToString();
-				table.TableSchema = item.SubItems[2].Text.ToString();
+				table.TableName = item.Text;
+				table.TableType = item.SubItems[1].Text;
+				table.TableSchema = item.SubItems[2].Text;
 
 				ArrayList primaryKey = new ArrayList();
 				ArrayList foreignKey = new ArrayList();
 				
 				// One schema row per column. The same rows feed every procedure built for this
 				// table.
-				System.Data.DataTable dt = this._provider.GetColumns(this._tableDatabase.DatabaseName, item.Text.ToString(), table.TableSchema);
+				System.Data.DataTable dt = this._provider.GetColumns(this._tableDatabase.DatabaseName, item.Text, table.TableSchema);
 
 				string insertSPName = string.Empty;
 				string readAllSPName = string.Empty;
@@ -596,25 +596,25 @@ namespace ZenbeVel.SPGen
 				string updateSPName = string.Empty;
 				string deleteSPName = string.Empty;
 
-				insertSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.InsertProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
-				updateSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.UpdateProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
-				deleteSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.DeleteProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
-				readSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.ReadProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
+				insertSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.InsertProc, item.Text,""), this.txtPrefix.Text, this._spDatabase.Suffix);
+				updateSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.UpdateProc, item.Text,""), this.txtPrefix.Text, this._spDatabase.Suffix);
+				deleteSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.DeleteProc, item.Text,""), this.txtPrefix.Text, this._spDatabase.Suffix);
+				readSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.ReadProc, item.Text,""), this.txtPrefix.Text, this._spDatabase.Suffix);
 				// Base tables use the read-all template; anything else, such as a view, uses the
 				// view template.
 				if(table.TableType.ToUpper() == "TABLE")
 				{
-					readAllSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.ReadAllProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
+					readAllSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.ReadAllProc, item.Text,""), this.txtPrefix.Text, this._spDatabase.Suffix);
 				}
 				else
 				{
-					readAllSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.ViewProc, item.Text.ToString(),""), this.txtPrefix.Text, this._spDatabase.Suffix);
+					readAllSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.ViewProc, item.Text,""), this.txtPrefix.Text, this._spDatabase.Suffix);
 				}
-				StoredProcedure spInsert = new StoredProcedure(insertSPName, "INSERT", item.Text.ToString(), GetGuid());
-				StoredProcedure spReadAll = new StoredProcedure(readAllSPName, "READALL", item.Text.ToString(), GetGuid());
-				StoredProcedure spRead = new StoredProcedure(readSPName, "READ", item.Text.ToString(), GetGuid());
-				StoredProcedure spUpdate = new StoredProcedure(updateSPName, "UPDATE", item.Text.ToString(), GetGuid());
-				StoredProcedure spDelete = new StoredProcedure(deleteSPName, "DELETE", item.Text.ToString(), GetGuid());
+				StoredProcedure spInsert = new StoredProcedure(insertSPName, "INSERT", item.Text, GetGuid());
+				StoredProcedure spReadAll = new StoredProcedure(readAllSPName, "READALL", item.Text, GetGuid());
+				StoredProcedure spRead = new StoredProcedure(readSPName, "READ", item.Text, GetGuid());
+				StoredProcedure spUpdate = new StoredProcedure(updateSPName, "UPDATE", item.Text, GetGuid());
+				StoredProcedure spDelete = new StoredProcedure(deleteSPName, "DELETE", item.Text, GetGuid());
 
 				// The delete procedure gets no columns here; its key comes from the primary key
 				// list collected below.
@@ -686,10 +686,10 @@ namespace ZenbeVel.SPGen
 						
 						// SP Name
 						string readAllbyFKSPName = string.Empty;
-						readAllbyFKSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.ReadByFKProc, item.Text.ToString(), tb.Name), this.txtPrefix.Text, this._spDatabase.Suffix);
+						readAllbyFKSPName = ConcatPrefix(ReplaceSPName(this._spDatabase.ReadByFKProc, item.Text, tb.Name), this.txtPrefix.Text, this._spDatabase.Suffix);
 
 						// Another Store Procedure
-						StoredProcedure spReadAllbyFK = new StoredProcedure(readAllbyFKSPName, "READALLFK", item.Text.ToString(), GetGuid());
+						StoredProcedure spReadAllbyFK = new StoredProcedure(readAllbyFKSPName, "READALLFK", item.Text, GetGuid());
 						spReadAllbyFK.AddForeignKey(tb);
 						for(int j = 0; j < dt.Rows.Count; j++)
 						{
@@ -723,7 +723,7 @@ namespace ZenbeVel.SPGen
 					}
 				}
 				// Insert is only added when the type text is exactly "TABLE".
-				if(item.SubItems[1].Text.ToString() == "TABLE")
+				if(item.SubItems[1].Text == "TABLE")
 				{
 					table.AddStoredProcedure(spInsert);
 				}

@@ -468,7 +468,7 @@ namespace ZenbeVel.SPGen
 			// the key is still present would fail.
 			StoredProcedure sp=GetStoredProcedure(ProcedureEditStep.procGuid);
 			RemoveStoredProcedure(ProcedureEditStep.procGuid);
-			sp.ProcName=txtProcName.Text.ToString();
+			sp.ProcName=txtProcName.Text;
 			// A copy of the columns is iterated so that Columns can be cleared and refilled
 			// through AddColumn.
 			ArrayList al=(ArrayList)sp.Columns.Clone();
@@ -525,7 +525,7 @@ namespace ZenbeVel.SPGen
 		{
 			foreach(ListViewItem item in lvColumn.CheckedItems)
 			{
-				if(item.Text.ToString()==strCol)
+				if(item.Text==strCol)
 				{
 					return false;// If checked that means false, not to exclude.
 				}

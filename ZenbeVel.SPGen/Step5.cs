@@ -597,7 +597,7 @@ namespace ZenbeVel.SPGen
 			// by the same GUID, so the sorted list never holds it twice.
 			deleteStoredProc(storedProcGuid);
 
-			oStoredProc.ProcName = txtProcName.Text.ToString();
+			oStoredProc.ProcName = txtProcName.Text;
 			// Columns are copied first because the loop below clears and refills the same list it
 			// reads from.
 			ArrayList columnTMP = (ArrayList)oStoredProc.Columns.Clone();
@@ -656,7 +656,7 @@ namespace ZenbeVel.SPGen
 			bool excluded = true;
 			foreach(ListViewItem li in lvColumn.CheckedItems)
 			{
-				if(li.Text.ToString() == colData)
+				if(li.Text == colData)
 				{
 					excluded = false;
 					break;

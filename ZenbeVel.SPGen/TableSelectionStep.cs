@@ -414,19 +414,19 @@ namespace ZenbeVel.SPGen
 			foreach(System.Windows.Forms.ListViewItem itm in lvTable.CheckedItems)
 			{
 				table = new Table();
-				table.TableName = itm.Text.ToString();
+				table.TableName = itm.Text;
 				// TableType records whether the pick came from the table list or the view list,
 				// and views get "VIEW" below.
 				table.TableType = "TABLE";
-				table.TableSchema = itm.SubItems[1].Text.ToString();
+				table.TableSchema = itm.SubItems[1].Text;
 				database.AddTable(table);
 			}
 			foreach(System.Windows.Forms.ListViewItem itm in lvView.CheckedItems)
 			{
 				table = new Table();
-				table.TableName = itm.Text.ToString();
+				table.TableName = itm.Text;
 				table.TableType = "VIEW";
-				table.TableSchema = itm.SubItems[1].Text.ToString();
+				table.TableSchema = itm.SubItems[1].Text;
 				database.AddTable(table);
 			}
 			// The result is stored in the field that ResultDatabase returns, so it holds the picks
