@@ -22,7 +22,7 @@ namespace ZenbeVel.SPGen{
 		private System.Windows.Forms.ListView lvTable;
 		private System.Windows.Forms.ColumnHeader chTableName;
 		private System.Windows.Forms.Splitter splitter1;
-		private SchemaProviderBase _connection;
+		private SchemaProviderBase _provider;
 		private System.Windows.Forms.ColumnHeader chType;
 		private System.Windows.Forms.GroupBox groupBox1;
 		private System.Windows.Forms.Button btnBrowser;
@@ -50,18 +50,18 @@ namespace ZenbeVel.SPGen{
 		private bool _metaData;
 		private System.Windows.Forms.CheckBox chkValueObject;
 		private bool _valueObject = true;
-		private Hashtable _hash;
-		private ConnectionStep _Step2;
+		private Hashtable _databases;
+		private ConnectionStep _step2;
 		#endregion
 				
 		private string configFile = "Configuration.xml";
 
 		#region Method
-		public ExtractMetaDataStep(Hashtable hash)
+		public ExtractMetaDataStep(Hashtable databases)
 		{
 			InitializeComponent();
 			Logo = new Bitmap(typeof(TableSelectionStep),"customLogo.jpg");
-			this._hash = hash;	
+			this._databases = databases;	
 		}
 		protected override void Dispose( bool disposing )
 		{
@@ -391,7 +391,7 @@ namespace ZenbeVel.SPGen{
 				this.Cursor = Cursors.WaitCursor;
 				TableSelectionStep step3 = Wizard.GetStep("Step3") as TableSelectionStep;
 				LicenseStep step1 = Wizard.GetStep("Step1") as LicenseStep;
-				_Step2 = Wizard.GetStep("Step2") as ConnectionStep;
+				_step2 = Wizard.GetStep("Step2") as ConnectionStep;
 				if(step1.IsRestricted)
 				{
 					chkMetaData.Enabled = false;
@@ -406,52 +406,52 @@ namespace ZenbeVel.SPGen{
 				}
 				_database = step3.ResultDatabase;
 				ShowTables();
-				if(_Step2 == null)
+				if(_step2 == null)
 				{
 					throw new System.ApplicationException("Step2 of the wizard wasn't really step2");
 				}
-				if(_Step2.IsSqlServer)
+				if(_step2.IsSqlServer)
 				{
-					_connection = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.SqlServer);
-					_databaseFormat   = _hash["SQL Server"] as Database;
+					_provider = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.SqlServer);
+					_databaseFormat   = _databases["SQL Server"] as Database;
 				}
-				else if(_Step2.IsOracle)
+				else if(_step2.IsOracle)
 				{
-					_connection = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.Oracle);
-					_databaseFormat   = _hash["Oracle"] as Database;
+					_provider = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.Oracle);
+					_databaseFormat   = _databases["Oracle"] as Database;
 
 				}
-				else if(_Step2.IsDb2)
+				else if(_step2.IsDb2)
 				{
-					_connection = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.Db2);
-					_databaseFormat   = _hash["DB2"] as Database;
+					_provider = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.Db2);
+					_databaseFormat   = _databases["DB2"] as Database;
 
 				}
-				else if(_Step2.IsPostgres)
+				else if(_step2.IsPostgres)
 				{
-					_connection = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.PostgreSql);
-					_databaseFormat   = _hash["PostgreSQL"] as Database;
+					_provider = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.PostgreSql);
+					_databaseFormat   = _databases["PostgreSQL"] as Database;
 
 				}
-				else if(_Step2.IsMySql)
+				else if(_step2.IsMySql)
 				{
-					_connection = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.MySql);
-					_databaseFormat   = _hash["MySQL"] as Database;
+					_provider = _connectionFactory.GetProvider(DatabaseTypes.DatabaseType.MySql);
+					_databaseFormat   = _databases["MySQL"] as Database;
 
 				}
-				// _databaseFormat is null when none of the type flags match or the hash has no
+				// _databaseFormat is null when none of the type flags match or the databases has no
 				// entry for that key. This line then throws, and the error goes to the catch
 				// below.
 				txtPrefix.Text = _databaseFormat.Prefix;
 				
-				_connection.ServerName = _Step2.ServerName;
-				_connection.DatabaseName = _Step2.CatalogName;
-				_connection.UserId = _Step2.UserName;
-				_connection.Password = _Step2.Password;
-				_connection.AdditionalOptions = _Step2.Port;
-				if(_Step2.UseWindowsAuth)
+				_provider.ServerName = _step2.ServerName;
+				_provider.DatabaseName = _step2.CatalogName;
+				_provider.UserId = _step2.UserName;
+				_provider.Password = _step2.Password;
+				_provider.AdditionalOptions = _step2.Port;
+				if(_step2.UseWindowsAuth)
 				{
-					_connection.IntegratedSecurity = true;
+					_provider.IntegratedSecurity = true;
 				}
 				
 				txtPrefix.Text = _databaseFormat.Prefix;
@@ -586,7 +586,7 @@ namespace ZenbeVel.SPGen{
 				c.Nullable = dt.Rows[i]["isNullable"].ToString();    
 				c.ForeignKey= Convert.ToInt32(dt.Rows[i]["IsForeignKey"]) == 1 ? true : false;
 				c.PrimaryKey = Convert.ToInt32(dt.Rows[i]["IsPrimaryKey"]) == 1 ? true : false;
-				if(_Step2.IsSqlServer)
+				if(_step2.IsSqlServer)
 				{
 					// The IsComputed column is read only for SQL Server, and a DBNull value leaves
 					// ComputeColumn false.
@@ -602,7 +602,7 @@ namespace ZenbeVel.SPGen{
 				c.Scale = dt.Rows[i]["data_scale"].ToString();
 				c.Precision = dt.Rows[i]["data_precision"].ToString();
 				c.Length = dt.Rows[i]["data_length"].ToString();
-				if(_Step2.IsSqlServer)
+				if(_step2.IsSqlServer)
 				{
 					// For SQL Server character types, the "length" column takes the place of
 					// data_length.
@@ -661,7 +661,7 @@ namespace ZenbeVel.SPGen{
 				readfks = new ArrayList();
 
 				//get table's meta data
- 				DataTable dt = _connection.GetColumns(_database.DatabaseName, 
+ 				DataTable dt = _provider.GetColumns(_database.DatabaseName, 
 					t.TableName, t.TableSchema);
 
 				String insertProc = String.Empty, viewProc = String.Empty, deleteProc = String.Empty, 
@@ -738,7 +738,7 @@ namespace ZenbeVel.SPGen{
 					c.Scale = dt.Rows[i]["data_scale"].ToString();
 					c.Precision = dt.Rows[i]["data_precision"].ToString();
 					c.Length = dt.Rows[i]["data_length"].ToString();
-					if(_Step2.IsSqlServer)
+					if(_step2.IsSqlServer)
 					{
 						if( (c.DataType.ToLower() == "nvarchar") || (c.DataType.ToLower() == "nchar")
 							|| (c.DataType.ToLower() == "varchar") || (c.DataType.ToLower() == "char"))
@@ -794,7 +794,7 @@ namespace ZenbeVel.SPGen{
                             c.Scale = dt.Rows[k]["data_scale"].ToString();
                             c.Precision = dt.Rows[k]["data_precision"].ToString();
                             c.Length = dt.Rows[k]["data_length"].ToString();
-                            if(_Step2.IsSqlServer)
+                            if(_step2.IsSqlServer)
                             {
                                 if( (c.DataType.ToLower() == "nvarchar") || (c.DataType.ToLower() == "nchar")
                                     || (c.DataType.ToLower() == "varchar") || (c.DataType.ToLower() == "char"))
@@ -876,7 +876,7 @@ namespace ZenbeVel.SPGen{
 
 			// Oracle names longer than 30 characters are listed in a non-modal form after the
 			// wizard has moved on.
-			if(_Step2.IsOracle)
+			if(_step2.IsOracle)
 			{
 				ArrayList longNames = FindLongProcedureNames(_extractedDatabase);
 				if( longNames.Count > 0)
