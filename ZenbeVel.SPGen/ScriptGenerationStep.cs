@@ -13,8 +13,8 @@ namespace ZenbeVel.SPGen
 	/// </summary>
 	internal partial class ScriptGenerationStep : BaseStep
 	{
-		private System.Windows.Forms.Label miscLabel2;
-		private System.Windows.Forms.Label miscLabel1;
+		private System.Windows.Forms.Label lblTableCaption;
+		private System.Windows.Forms.Label lblTableName;
 		private System.Windows.Forms.ProgressBar pbSaveSP;
 		// Variables
 		#region variables
@@ -161,7 +161,7 @@ namespace ZenbeVel.SPGen
 			}
 			else
 			{
-				miscLabel1.Text=tableName;
+				lblTableName.Text=tableName;
 			}
 		}
 		private void MinMax(int MaxValue)

@@ -4,14 +4,14 @@ namespace ZenbeVel.SPGen
 	{
 		private void InitializeComponent()
 		{
-			this.label1 = new System.Windows.Forms.Label();
+			this.lblFinished = new System.Windows.Forms.Label();
 			this.txtSP = new System.Windows.Forms.TextBox();
 			this.cbNoThanks = new System.Windows.Forms.CheckBox();
 			this.SuspendLayout();
-			this.label1.Text = "SPGen has finished.";
-			this.label1.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Bold);
-			this.label1.Location = new System.Drawing.Point(176, 8);
-			this.label1.Size = new System.Drawing.Size(350, 20);
+			this.lblFinished.Text = "SPGen has finished.";
+			this.lblFinished.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Bold);
+			this.lblFinished.Location = new System.Drawing.Point(176, 8);
+			this.lblFinished.Size = new System.Drawing.Size(350, 20);
 			this.txtSP.Multiline = true;
 			this.txtSP.ReadOnly = true;
 			this.txtSP.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
@@ -20,7 +20,7 @@ namespace ZenbeVel.SPGen
 			this.cbNoThanks.Text = "Do not show this summary again";
 			this.cbNoThanks.Location = new System.Drawing.Point(176, 208);
 			this.cbNoThanks.Size = new System.Drawing.Size(300, 20);
-			this.Controls.AddRange(new System.Windows.Forms.Control[] { this.label1, this.txtSP, this.cbNoThanks });
+			this.Controls.AddRange(new System.Windows.Forms.Control[] { this.lblFinished, this.txtSP, this.cbNoThanks });
 			this.Name = "Step7";
 			this.StepTitle = "Summary";
 			this.StepDescription = "The output folder and the generated files.";

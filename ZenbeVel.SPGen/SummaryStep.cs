@@ -16,7 +16,7 @@ namespace ZenbeVel.SPGen
 		// Components defined by the user.
 		private System.Windows.Forms.CheckBox cbNoThanks;
 		private System.ComponentModel.IContainer components = null;
-		private Label label1;
+		private Label lblFinished;
 		private System.Windows.Forms.TextBox txtSP;
 		private Database tables;
 		private ArrayList fileName;
