@@ -345,7 +345,7 @@ namespace ZenbeVel.SPGen{
 		/// in place. External entities are not resolved (XmlResolver is null). The foreach on
 		/// XmlElement requires that every child node be an element.
 		/// </summary>
-		private void SavePrefix()
+		private void WritePrefix()
 		{
 			XmlTextReader reader = new XmlTextReader(configFile);
 			reader.XmlResolver = null;
@@ -862,7 +862,7 @@ namespace ZenbeVel.SPGen{
 		{
 			
 			SQLOutPath = txtSQLOutputPath.Text;
-			SavePrefix();
+			WritePrefix();
 			lblMessage.Text = "Extract meta data, wait...";
 			this.Refresh();
 			this.Cursor = Cursors.WaitCursor;

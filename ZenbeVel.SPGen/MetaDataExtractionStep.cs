@@ -51,7 +51,7 @@ namespace ZenbeVel.SPGen
 		private Hashtable _dbList;
 
 		private ConnectionStep _step2 = null;
-		private string _prefix = null;
+		private string _configFile = null;
 		public MetaDataExtractionStep(Hashtable dbList)
 		{
 			InitializeComponent();
@@ -925,12 +925,12 @@ namespace ZenbeVel.SPGen
 		/// </summary>
 		private void WritePrefix()
 		{
-			System.Xml.XmlTextReader tr = new System.Xml.XmlTextReader(this._prefix);
+			System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(this._configFile);
 			// With no resolver, external entities and DTDs referenced by the file are not fetched.
-			tr.XmlResolver = null;
+			reader.XmlResolver = null;
 			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
-			doc.Load(tr);
-			tr.Close();
+			doc.Load(reader);
+			reader.Close();
 
 			
 			System.Xml.XmlElement databases = doc.DocumentElement;
@@ -953,7 +953,7 @@ namespace ZenbeVel.SPGen
 					}
 				}
 			}
-			doc.Save(this._prefix);
+			doc.Save(this._configFile);
 		}
 
 		#endregion 

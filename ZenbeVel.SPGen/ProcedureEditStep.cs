@@ -592,13 +592,13 @@ namespace ZenbeVel.SPGen
 			string dataType="";
 			bool valid=false;
 			// Count primary key columns
-			int cnt=0;
+			int keyCount=0;
 			foreach(Column col in sp.Columns)
 			{
 				if(col.PrimaryKey)
 				{
-					cnt++;
-					// With several key columns this keeps the last one's type, but cnt then rules
+					keyCount++;
+					// With several key columns this keeps the last one's type, but keyCount then rules
 					// the choice out anyway.
 					dataType=col.DataType.ToString().Trim();
 				}
@@ -608,7 +608,7 @@ namespace ZenbeVel.SPGen
 			{
 				dataType=dataType.Substring(0,3).ToUpper();
 			}
-			if(cnt==1)
+			if(keyCount==1)
 			{
 				if(dataType=="NUM" || dataType=="INT")
 				{

@@ -345,14 +345,14 @@ namespace ZenbeVel.SPGen
 	  finally
 	  {
 		// Always free the root.
-		Win32API.IMalloc sh = GetSHMalloc();
+		Win32API.IMalloc malloc = GetSHMalloc();
 		// Both PIDLs are allocated by the shell and must be freed through its IMalloc. This runs
 		// on every return from inside the try block, the cancel paths included.
-		sh.Free(rootLocation);
+		malloc.Free(rootLocation);
 		if (selectedPidl != IntPtr.Zero)
 		{
 		  // This can be 0 if the user has cancelled.
-		  sh.Free(selectedPidl);
+		  malloc.Free(selectedPidl);
 		}
 	  }
 
