@@ -1,6 +1,5 @@
 namespace ZenbeVel.SPGen
 {
-  using ZenbeVel.SPGen;
   using System;
   using System.ComponentModel;
   using System.Drawing;
